@@ -1,0 +1,7 @@
+namespace com.Daldezo.Service
+{
+    public interface IGenericMgr : IQueryMgr
+    {
+        void Create(object instance);
+    }
+}
