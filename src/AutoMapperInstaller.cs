@@ -4,18 +4,12 @@ using AutoMapper;
 using com.Daldezo.Entity.SCM;
 using com.Daldezo.Entity.BIL;
 using Castle.MicroKernel.Registration;
-using Castle.MicroKernel;
+using Castle.MicroKernel.SubSystems.Configuration;
+using Castle.Windsor;
+using com.Daldezo.Entity.PRD;
 using com.Daldezo.Entity.MRP.TRANS;
-using com.Daldezo.Entity.MRP.VIEW;
 using com.Daldezo.Entity.INV;
 using com.Daldezo.Entity.INP;
-using com.Daldezo.Entity.SD;
-using com.Daldezo.Entity.ACC;
-using com.Daldezo.Entity.CUST;
-using com.Daldezo.Entity.WMS;
-using com.Daldezo.Entity.SCM.VIEW;
-using com.Daldezo.Service.Util;
-using com.Daldezo.Service.Utility;
 using com.Daldezo.Entity.MRP.MD;
 
 namespace com.Daldezo.Service
@@ -44,291 +38,321 @@ namespace com.Daldezo.Service
         /// helpers differ only in name and entity type. Which member each one drops depends on
         /// where it is passed in, not on its body.
         /// </summary>
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMstrVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_NoSpecialProperty(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_ForChange(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_OrderExtend(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_DASH(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Delievry(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Bill(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_BillETO(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_NPI(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_AddPrice(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_DelivPrice(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMstrVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_NoSpecialProperty(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_ForChange(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_OrderExtend(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_DASH(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Delievry(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Bill(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_BillETO(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_NPI(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_AddPrice(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_DelivPrice(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
 
         /// <summary>
         /// OrderDetail members passed here are skipped in the same way, and the numbered variants
         /// behave identically.
         /// </summary>
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_Change(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_NPI(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_OrderExtend(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_AddPrice(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_DelivPrice(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_DASH(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_Change(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_NPI(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_OrderExtend(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_AddPrice(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_DelivPrice(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_DASH(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
 
         /// <summary>
         /// FlowMaster and FlowDetail members passed to these helpers are left out of the copy. The
         /// suffixes do not change the behaviour.
         /// </summary>
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMstrVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_WithRouting(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_WithoutRouting(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMstrVAN_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowStrategy_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<FlowStrategy> o) { o.Ignore(); }
-        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<FlowDetail> o) { o.Ignore(); }
-        private static void Ignore_FlowDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<FlowDetail> o) { o.Ignore(); }
-        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation_WithRouting(IMemberConfigurationExpression<FlowDetail> o) { o.Ignore(); }
-        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation_WithoutRouting(IMemberConfigurationExpression<FlowDetail> o) { o.Ignore(); }
-        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<FlowDetail> o) { o.Ignore(); }
-        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation_NPI(IMemberConfigurationExpression<FlowDetail> o) { o.Ignore(); }
-        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation_For_FlowDetailHis_Capacity(IMemberConfigurationExpression<FlowDetail> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_For_Flow_Capacity(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_For_Flow_Train(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_For_Flow_LeanSchedule(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_SY(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_DASH(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_12(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_13(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_14(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_15(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_16(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_17(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
-        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_18(IMemberConfigurationExpression<FlowMaster> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMstrVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_WithRouting(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_WithoutRouting(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMstrVAN_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowStrategy_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<FlowStrategy, FlowStrategy, object> o) { o.Ignore(); }
+        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<FlowDetail, FlowDetail, object> o) { o.Ignore(); }
+        private static void Ignore_FlowDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<FlowDetail, FlowDetail, object> o) { o.Ignore(); }
+        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation_WithRouting(IMemberConfigurationExpression<FlowDetail, FlowDetail, object> o) { o.Ignore(); }
+        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation_WithoutRouting(IMemberConfigurationExpression<FlowDetail, FlowDetail, object> o) { o.Ignore(); }
+        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<FlowDetail, FlowDetail, object> o) { o.Ignore(); }
+        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation_NPI(IMemberConfigurationExpression<FlowDetail, FlowDetail, object> o) { o.Ignore(); }
+        private static void Ignore_FlowDetail_MappedProperties_NotHasAssociation_For_FlowDetailHis_Capacity(IMemberConfigurationExpression<FlowDetail, FlowDetail, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_For_Flow_Capacity(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_For_Flow_Train(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_For_Flow_LeanSchedule(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_SY(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_DASH(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_12(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_13(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_14(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_15(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_16(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_17(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
+        private static void Ignore_FlowMaster_MappedProperties_NotHasAssociation_18(IMemberConfigurationExpression<FlowMaster, FlowMaster, object> o) { o.Ignore(); }
 
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_FlsBill(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_Distribution(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_FlsDetail(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_ReceiveSP50(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_Expense(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_14(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_15(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_16(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_17(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_18(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_19(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_FlsBill(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_Distribution(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_FlsDetail(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_ReceiveSP50(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_Expense(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_14(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_15(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_16(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_17(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_18(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_19(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
 
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_FlsBill(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Department(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Expense(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_PrintTimes(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Tools(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Dock(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_NeedPrint(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_IsOrderPrinted(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_RoutingCost(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_FlsBill(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Department(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Expense(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_PrintTimes(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Tools(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_Dock(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_NeedPrint(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_IsOrderPrinted(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_RoutingCost(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
 
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_20(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_21(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_22(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_23(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_24(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_25(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_26(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_27(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_28(IMemberConfigurationExpression<OrderDetail> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_20(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_21(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_22(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_23(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_24(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_25(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_26(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_27(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderDetail_MappedProperties_NotHasAssociation_28(IMemberConfigurationExpression<OrderDetail, OrderDetail, object> o) { o.Ignore(); }
         
         /// <summary>
         /// IpMaster and IpDetail members handed to these helpers are skipped, so the destination
         /// keeps its own values for them.
         /// </summary>
-        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<IpMaster> o) { o.Ignore(); }
-        private static void Ignore_IpMstrVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<IpMaster> o) { o.Ignore(); }
-        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<IpMaster> o) { o.Ignore(); }
-        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_Distribution(IMemberConfigurationExpression<IpMaster> o) { o.Ignore(); }
-        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<IpMaster> o) { o.Ignore(); }
-        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<IpMaster> o) { o.Ignore(); }
-        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<IpMaster> o) { o.Ignore(); }
-        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<IpMaster> o) { o.Ignore(); }
-        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<IpMaster> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_InspectResult(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_HuNo(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_Distribution(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_FlsDetail(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_ReceiveSP51(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_10(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_11(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_12(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_13(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_14(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_15(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_16(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_17(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_18(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_19(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
-        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_20(IMemberConfigurationExpression<IpDetail> o) { o.Ignore(); }
+        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<IpMaster, IpMaster, object> o) { o.Ignore(); }
+        private static void Ignore_IpMstrVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<IpMaster, IpMaster, object> o) { o.Ignore(); }
+        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<IpMaster, IpMaster, object> o) { o.Ignore(); }
+        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_Distribution(IMemberConfigurationExpression<IpMaster, IpMaster, object> o) { o.Ignore(); }
+        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<IpMaster, IpMaster, object> o) { o.Ignore(); }
+        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<IpMaster, IpMaster, object> o) { o.Ignore(); }
+        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<IpMaster, IpMaster, object> o) { o.Ignore(); }
+        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<IpMaster, IpMaster, object> o) { o.Ignore(); }
+        private static void Ignore_IpMaster_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<IpMaster, IpMaster, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_InspectResult(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_HuNo(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_Distribution(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_FlsDetail(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_ReceiveSP51(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_10(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_11(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_12(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_13(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_14(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_15(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_16(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_17(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_18(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_19(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
+        private static void Ignore_IpDetail_MappedProperties_NotHasAssociation_20(IMemberConfigurationExpression<IpDetail, IpDetail, object> o) { o.Ignore(); }
         /// <summary>
         /// ReceiptMaster and ReceiptDetail members are skipped the same way.
         /// </summary>
-        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ReceiptMaster> o) { o.Ignore(); }
-        private static void Ignore_ReceiptMstrVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ReceiptMaster> o) { o.Ignore(); }
-        private static void Ignore_ReceiptMaster_NotHasAssociation_USE(IMemberConfigurationExpression<ReceiptMaster> o) { o.Ignore(); }
-        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<ReceiptMaster> o) { o.Ignore(); }
-        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<ReceiptMaster> o) { o.Ignore(); }
-        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<ReceiptMaster> o) { o.Ignore(); }
-        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<ReceiptMaster> o) { o.Ignore(); }
-        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<ReceiptMaster> o) { o.Ignore(); }
-        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ReceiptDetail> o) { o.Ignore(); }
-        private static void Ignore_ReceiptDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ReceiptDetail> o) { o.Ignore(); }
-        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_HuNo(IMemberConfigurationExpression<ReceiptDetail> o) { o.Ignore(); }
-        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_FlsDetail(IMemberConfigurationExpression<ReceiptDetail> o) { o.Ignore(); }
-        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_INSP(IMemberConfigurationExpression<ReceiptDetail> o) { o.Ignore(); }
-        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_ManualCreateDetail(IMemberConfigurationExpression<ReceiptDetail> o) { o.Ignore(); }
-        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<ReceiptDetail> o) { o.Ignore(); }
-        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<ReceiptDetail> o) { o.Ignore(); }
-        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<ReceiptDetail> o) { o.Ignore(); }
-        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_10(IMemberConfigurationExpression<ReceiptDetail> o) { o.Ignore(); }
+        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ReceiptMaster, ReceiptMaster, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptMstrVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ReceiptMaster, ReceiptMaster, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptMaster_NotHasAssociation_USE(IMemberConfigurationExpression<ReceiptMaster, ReceiptMaster, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<ReceiptMaster, ReceiptMaster, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<ReceiptMaster, ReceiptMaster, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<ReceiptMaster, ReceiptMaster, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<ReceiptMaster, ReceiptMaster, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptMaster_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<ReceiptMaster, ReceiptMaster, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ReceiptDetail, ReceiptDetail, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ReceiptDetail, ReceiptDetail, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_HuNo(IMemberConfigurationExpression<ReceiptDetail, ReceiptDetail, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_FlsDetail(IMemberConfigurationExpression<ReceiptDetail, ReceiptDetail, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_INSP(IMemberConfigurationExpression<ReceiptDetail, ReceiptDetail, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_ManualCreateDetail(IMemberConfigurationExpression<ReceiptDetail, ReceiptDetail, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<ReceiptDetail, ReceiptDetail, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<ReceiptDetail, ReceiptDetail, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<ReceiptDetail, ReceiptDetail, object> o) { o.Ignore(); }
+        private static void Ignore_ReceiptDetail_MappedProperties_NotHasAssociation_10(IMemberConfigurationExpression<ReceiptDetail, ReceiptDetail, object> o) { o.Ignore(); }
         /// <summary>
         /// PlanBill and ActingBill members routed here are not copied.
         /// </summary>
-        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<PlanBill> o) { o.Ignore(); }
-        private static void Ignore_PlanBillVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<PlanBill> o) { o.Ignore(); }
-        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<PlanBill> o) { o.Ignore(); }
-        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_DASH(IMemberConfigurationExpression<PlanBill> o) { o.Ignore(); }
-        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_Expense(IMemberConfigurationExpression<PlanBill> o) { o.Ignore(); }
-        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<PlanBill> o) { o.Ignore(); }
-        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<PlanBill> o) { o.Ignore(); }
-        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<PlanBill> o) { o.Ignore(); }
-        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<PlanBill> o) { o.Ignore(); }
-        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ActingBill> o) { o.Ignore(); }
-        private static void Ignore_ActingBillVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ActingBill> o) { o.Ignore(); }
-        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<ActingBill> o) { o.Ignore(); }
-        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_DASH(IMemberConfigurationExpression<ActingBill> o) { o.Ignore(); }
-        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_Department(IMemberConfigurationExpression<ActingBill> o) { o.Ignore(); }
-        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_Prod(IMemberConfigurationExpression<ActingBill> o) { o.Ignore(); }
-        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_StartOrderNo(IMemberConfigurationExpression<ActingBill> o) { o.Ignore(); }
-        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_Expense(IMemberConfigurationExpression<ActingBill> o) { o.Ignore(); }
+        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<PlanBill, PlanBill, object> o) { o.Ignore(); }
+        private static void Ignore_PlanBillVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<PlanBill, PlanBill, object> o) { o.Ignore(); }
+        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<PlanBill, PlanBill, object> o) { o.Ignore(); }
+        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_DASH(IMemberConfigurationExpression<PlanBill, PlanBill, object> o) { o.Ignore(); }
+        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_Expense(IMemberConfigurationExpression<PlanBill, PlanBill, object> o) { o.Ignore(); }
+        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<PlanBill, PlanBill, object> o) { o.Ignore(); }
+        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<PlanBill, PlanBill, object> o) { o.Ignore(); }
+        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<PlanBill, PlanBill, object> o) { o.Ignore(); }
+        private static void Ignore_PlanBill_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<PlanBill, PlanBill, object> o) { o.Ignore(); }
+        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ActingBill, ActingBill, object> o) { o.Ignore(); }
+        private static void Ignore_ActingBillVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ActingBill, ActingBill, object> o) { o.Ignore(); }
+        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<ActingBill, ActingBill, object> o) { o.Ignore(); }
+        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_DASH(IMemberConfigurationExpression<ActingBill, ActingBill, object> o) { o.Ignore(); }
+        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_Department(IMemberConfigurationExpression<ActingBill, ActingBill, object> o) { o.Ignore(); }
+        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_Prod(IMemberConfigurationExpression<ActingBill, ActingBill, object> o) { o.Ignore(); }
+        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_StartOrderNo(IMemberConfigurationExpression<ActingBill, ActingBill, object> o) { o.Ignore(); }
+        private static void Ignore_ActingBill_MappedProperties_NotHasAssociation_Expense(IMemberConfigurationExpression<ActingBill, ActingBill, object> o) { o.Ignore(); }
         /// <summary>
         /// LocationTransaction members routed here are not copied.
         /// </summary>
-        private static void Ignore_LocationTransactionVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<LocationTransaction> o) { o.Ignore(); }
-        private static void Ignore_LocationTransaction_MappedProperties_NotHasAssociation_2(IMemberConfigurationExpression<LocationTransaction> o) { o.Ignore(); }
-        private static void Ignore_LocationTransaction_MappedProperties_NotHasAssociation_3(IMemberConfigurationExpression<LocationTransaction> o) { o.Ignore(); }
+        private static void Ignore_LocationTransactionVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<LocationTransaction, LocationTransaction, object> o) { o.Ignore(); }
+        private static void Ignore_LocationTransaction_MappedProperties_NotHasAssociation_2(IMemberConfigurationExpression<LocationTransaction, LocationTransaction, object> o) { o.Ignore(); }
+        private static void Ignore_LocationTransaction_MappedProperties_NotHasAssociation_3(IMemberConfigurationExpression<LocationTransaction, LocationTransaction, object> o) { o.Ignore(); }
         /// <summary>
         /// PickListMaster members routed here are not copied.
         /// </summary>
-        private static void Ignore_PickListMaster_NotHasAssociati(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMstrVAN_NotHasAssociation(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_NotHasAssociation_USE(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_10(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_11(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_12(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_13(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_14(IMemberConfigurationExpression<PickListMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_NotGoBackHu(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_24(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_25(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_26(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_27(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_28(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_29(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_30(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_31(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_32(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_33(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_34(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_35(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
-        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_36(IMemberConfigurationExpression<OrderMaster> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_NotHasAssociati(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMstrVAN_NotHasAssociation(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_NotHasAssociation_USE(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_10(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_11(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_12(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_13(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_PickListMaster_MappedProperties_NotHasAssociation_14(IMemberConfigurationExpression<PickListMaster, PickListMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_NotGoBackHu(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_24(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_25(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_26(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_27(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_28(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_29(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_30(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_31(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_32(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_33(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_34(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_35(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
+        private static void Ignore_OrderMaster_MappedProperties_NotHasAssociation_36(IMemberConfigurationExpression<OrderMaster, OrderMaster, object> o) { o.Ignore(); }
         /// <summary>
         /// SequenceMaster members routed here are not copied.
         /// </summary>
-        private static void Ignore_SequenceMaster_NotHasAssociation(IMemberConfigurationExpression<SequenceMaster> o) { o.Ignore(); }
-        private static void Ignore_SequenceMstrVAN_NotHasAssociation(IMemberConfigurationExpression<SequenceMaster> o) { o.Ignore(); }
-        private static void Ignore_SequenceMaster_NotHasAssociation_USE(IMemberConfigurationExpression<SequenceMaster> o) { o.Ignore(); }
-        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_IsReceive(IMemberConfigurationExpression<SequenceMaster> o) { o.Ignore(); }
-        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<SequenceMaster> o) { o.Ignore(); }
-        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<SequenceMaster> o) { o.Ignore(); }
-        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<SequenceMaster> o) { o.Ignore(); }
-        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<SequenceMaster> o) { o.Ignore(); }
-        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<SequenceMaster> o) { o.Ignore(); }
+        private static void Ignore_SequenceMaster_NotHasAssociation(IMemberConfigurationExpression<SequenceMaster, SequenceMaster, object> o) { o.Ignore(); }
+        private static void Ignore_SequenceMstrVAN_NotHasAssociation(IMemberConfigurationExpression<SequenceMaster, SequenceMaster, object> o) { o.Ignore(); }
+        private static void Ignore_SequenceMaster_NotHasAssociation_USE(IMemberConfigurationExpression<SequenceMaster, SequenceMaster, object> o) { o.Ignore(); }
+        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_IsReceive(IMemberConfigurationExpression<SequenceMaster, SequenceMaster, object> o) { o.Ignore(); }
+        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<SequenceMaster, SequenceMaster, object> o) { o.Ignore(); }
+        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<SequenceMaster, SequenceMaster, object> o) { o.Ignore(); }
+        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<SequenceMaster, SequenceMaster, object> o) { o.Ignore(); }
+        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<SequenceMaster, SequenceMaster, object> o) { o.Ignore(); }
+        private static void Ignore_SequenceMaster_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<SequenceMaster, SequenceMaster, object> o) { o.Ignore(); }
         /// <summary>
         /// InspectResult members routed here are not copied, which leaves the destination's own
         /// values in place.
         /// </summary>
-        private static void Ignore_InspectResult_NotHasAssociation(IMemberConfigurationExpression<InspectResult> o) { o.Ignore(); }
-        private static void Ignore_InspectResultVAN_NotHasAssociation(IMemberConfigurationExpression<InspectResult> o) { o.Ignore(); }
-        private static void Ignore_InspectResult_NotHasAssociation_USE(IMemberConfigurationExpression<InspectResult> o) { o.Ignore(); }
-        private static void Ignore_InspectResult_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<InspectResult> o) { o.Ignore(); }
-        private static void Ignore_InspectResult_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<InspectResult> o) { o.Ignore(); }
-        private static void Ignore_InspectResult_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<InspectResult> o) { o.Ignore(); }
-        private static void Ignore_InspectResult_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<InspectResult> o) { o.Ignore(); }
-        private static void Ignore_InspectResult_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<InspectResult> o) { o.Ignore(); }
+        private static void Ignore_InspectResult_NotHasAssociation(IMemberConfigurationExpression<InspectResult, InspectResult, object> o) { o.Ignore(); }
+        private static void Ignore_InspectResultVAN_NotHasAssociation(IMemberConfigurationExpression<InspectResult, InspectResult, object> o) { o.Ignore(); }
+        private static void Ignore_InspectResult_NotHasAssociation_USE(IMemberConfigurationExpression<InspectResult, InspectResult, object> o) { o.Ignore(); }
+        private static void Ignore_InspectResult_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<InspectResult, InspectResult, object> o) { o.Ignore(); }
+        private static void Ignore_InspectResult_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<InspectResult, InspectResult, object> o) { o.Ignore(); }
+        private static void Ignore_InspectResult_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<InspectResult, InspectResult, object> o) { o.Ignore(); }
+        private static void Ignore_InspectResult_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<InspectResult, InspectResult, object> o) { o.Ignore(); }
+        private static void Ignore_InspectResult_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<InspectResult, InspectResult, object> o) { o.Ignore(); }
         /// <summary>
         /// Members of Hu routed here are not copied.
         /// </summary>
-        private static void Ignore_HuVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<Hu> o) { o.Ignore(); }
+        private static void Ignore_HuVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<Hu, Hu, object> o) { o.Ignore(); }
        
         /// <summary>
         /// RejectDetail, OrderBomDetail and InspectDetail members routed here are skipped. The
         /// RejectDetail helpers are split across two groups but act the same.
         /// </summary>
-        private static void Ignore_RejectDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_3(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderBomDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderBomDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderBomDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<OrderBomDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<OrderBomDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<OrderBomDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<OrderBomDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<OrderBomDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<OrderBomDetail> o) { o.Ignore(); }
-        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<OrderBomDetail> o) { o.Ignore(); }
-        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<InspectDetail> o) { o.Ignore(); }
-        private static void Ignore_InspectDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<InspectDetail> o) { o.Ignore(); }
-        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<InspectDetail> o) { o.Ignore(); }
-        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<InspectDetail> o) { o.Ignore(); }
-        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<InspectDetail> o) { o.Ignore(); }
-        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<InspectDetail> o) { o.Ignore(); }
-        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<InspectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_10(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_11(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_12(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_13(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
-        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_14(IMemberConfigurationExpression<RejectDetail> o) { o.Ignore(); }
+        private static void Ignore_RejectDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_3(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderBomDetail, OrderBomDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderBomDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<OrderBomDetail, OrderBomDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<OrderBomDetail, OrderBomDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<OrderBomDetail, OrderBomDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<OrderBomDetail, OrderBomDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<OrderBomDetail, OrderBomDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<OrderBomDetail, OrderBomDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<OrderBomDetail, OrderBomDetail, object> o) { o.Ignore(); }
+        private static void Ignore_OrderBomDetail_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<OrderBomDetail, OrderBomDetail, object> o) { o.Ignore(); }
+        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<InspectDetail, InspectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_InspectDetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<InspectDetail, InspectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<InspectDetail, InspectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<InspectDetail, InspectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<InspectDetail, InspectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<InspectDetail, InspectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_InspectDetail_MappedProperties_NotHasAssociation_7(IMemberConfigurationExpression<InspectDetail, InspectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_8(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_9(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_10(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_11(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_12(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_13(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
+        private static void Ignore_RejectDetail_MappedProperties_NotHasAssociation_14(IMemberConfigurationExpression<RejectDetail, RejectDetail, object> o) { o.Ignore(); }
 
         /// <summary>
         /// The MRP plan, production line, shift and calendar members routed here are not copied.
         /// </summary>
-        private static void Ignore_DetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpFiPlan> o) { o.Ignore(); }
-        private static void Ignore_SectionPlanVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpExSectionPlan> o) { o.Ignore(); }
-        private static void Ignore_ProdLineExInstanceVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ProdLineExInstance> o) { o.Ignore(); }
-        private static void Ignore_ProdLineExMstrVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ProdLineEx> o) { o.Ignore(); }
-        private static void Ignore_IteamPlanVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpExItemPlan> o) { o.Ignore(); }
-        private static void Ignore_IteamPlanVAN_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<MrpExItemPlan> o) { o.Ignore(); }
+        private static void Ignore_DetailVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpFiPlan, MrpFiPlan, object> o) { o.Ignore(); }
+        private static void Ignore_SectionPlanVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpExSectionPlan, MrpExSectionPlan, object> o) { o.Ignore(); }
+        private static void Ignore_ProdLineExInstanceVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ProdLineExInstance, ProdLineExInstance, object> o) { o.Ignore(); }
+        private static void Ignore_ProdLineExMstrVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<ProdLineEx, ProdLineEx, object> o) { o.Ignore(); }
+        private static void Ignore_IteamPlanVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpExItemPlan, MrpExItemPlan, object> o) { o.Ignore(); }
+        private static void Ignore_IteamPlanVAN_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<MrpExItemPlan, MrpExItemPlan, object> o) { o.Ignore(); }
 
-        private static void Ignore_ShiftPlanVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpExShiftPlan> o) { o.Ignore(); }
-        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<WorkCalendar> o) { o.Ignore(); }
-        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<WorkCalendar> o) { o.Ignore(); }
-        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation_3(IMemberConfigurationExpression<WorkCalendar> o) { o.Ignore(); }
-        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<WorkCalendar> o) { o.Ignore(); }
-        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<WorkCalendar> o) { o.Ignore(); }
-        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<WorkCalendar> o) { o.Ignore(); }
-        private static void Ignore_MrpMiShiftPlan_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpMiShiftPlan> o) { o.Ignore(); }
-        private static void Ignore_MrpShipPlan_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpShipPlan> o) { o.Ignore(); }
+        private static void Ignore_ShiftPlanVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpExShiftPlan, MrpExShiftPlan, object> o) { o.Ignore(); }
+        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<WorkCalendar, WorkCalendar, object> o) { o.Ignore(); }
+        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation_USE(IMemberConfigurationExpression<WorkCalendar, WorkCalendar, object> o) { o.Ignore(); }
+        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation_3(IMemberConfigurationExpression<WorkCalendar, WorkCalendar, object> o) { o.Ignore(); }
+        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation_4(IMemberConfigurationExpression<WorkCalendar, WorkCalendar, object> o) { o.Ignore(); }
+        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation_5(IMemberConfigurationExpression<WorkCalendar, WorkCalendar, object> o) { o.Ignore(); }
+        private static void Ignore_WorkCalendarVAN_MappedProperties_NotHasAssociation_6(IMemberConfigurationExpression<WorkCalendar, WorkCalendar, object> o) { o.Ignore(); }
+        private static void Ignore_MrpMiShiftPlan_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpMiShiftPlan, MrpMiShiftPlan, object> o) { o.Ignore(); }
+        private static void Ignore_MrpShipPlan_MappedProperties_NotHasAssociation(IMemberConfigurationExpression<MrpShipPlan, MrpShipPlan, object> o) { o.Ignore(); }
         #endregion 排除AM不能映射的属性
+
+        /// <summary>
+        /// Configures AutoMapper with a map for every pair that the managers map. Members of the same
+        /// name are copied; where a MapDomainMember helper supplies a member, the map uses it.
+        /// </summary>
+        public void Install(IWindsorContainer container, IConfigurationStore store)
+        {
+            Mapper.Initialize(cfg =>
+            {
+                cfg.CreateMap<MrpExSectionPlan, MrpExSectionPlan>();
+                cfg.CreateMap<MrpExShiftPlan, MrpExShiftPlan>();
+                cfg.CreateMap<MrpMiShiftPlan, MrpMiShiftPlan>();
+                cfg.CreateMap<MrpShipPlan, MrpShipPlan>();
+                cfg.CreateMap<MrpExItemPlan, MrpExItemPlan>();
+                cfg.CreateMap<ProdLineExInstance, MrpExSectionPlan>()
+                    .ForMember(d => d.MrpSpeed, o => o.MapFrom(s => MapDomainMemberMrpSpeed(s)));
+                cfg.CreateMap<IpDetail, IpDetail>();
+                cfg.CreateMap<FlowDetail, FlowDetail>();
+                cfg.CreateMap<FlowMaster, FlowMaster>()
+                    .ForMember(d => d.FlowStrategy, o => o.MapFrom(s => MapDomainMemberFlowStrategy(s)))
+                    .ForMember(d => d.Description, o => o.MapFrom(s => MapDomainMemberDescription(s)))
+                    .ForMember(d => d.Code, o => o.MapFrom(s => MapDomainMemberCode(s)));
+                cfg.CreateMap<OrderDetail, OrderDetail>()
+                    .ForMember(d => d.Sequence, o => o.MapFrom(s => MapDomainMemberSequence(s)))
+                    .ForMember(d => d.Id, o => o.MapFrom(s => MapDomainMemberID(s)));
+                cfg.CreateMap<RoutingDetail, OrderOperation>();
+                cfg.CreateMap<OrderBomDetail, OrderDetail>();
+                cfg.CreateMap<InspectDetail, OrderDetail>();
+            });
+        }
 
         #region 设置关系
         /// <summary>

@@ -10,12 +10,13 @@ namespace com.Daldezo.Service
 {
     /// <summary>
     /// The library's start: persistence from DALDEZO_DB, and every manager under its interfaces
-    /// with the transaction interceptor.
+    /// with the transaction interceptor, and the AutoMapper rules.
     /// </summary>
     public class ServiceInstaller : IWindsorInstaller
     {
         public void Install(IWindsorContainer container, IConfigurationStore store)
         {
+            container.Install(new AutoMapperInstaller());
             Configuration configuration = DatabaseSchema.BuildConfiguration();
             container.Register(
                 Component.For<Configuration>().Instance(configuration),

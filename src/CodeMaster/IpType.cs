@@ -1,0 +1,8 @@
+namespace com.Daldezo.CodeMaster
+{
+    public enum IpType
+    {
+        Normal = 0,
+        Sequence = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace com.Daldezo.CodeMaster
+{
+    public enum OrderSubType
+    {
+        Normal = 0,
+        Return = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace com.Daldezo.CodeMaster
+{
+    public enum QualityType
+    {
+        Qualified = 0,
+        Inspect = 1
+    }
+}

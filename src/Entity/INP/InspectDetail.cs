@@ -1,0 +1,7 @@
+namespace com.Daldezo.Entity.INP
+{
+    public class InspectDetail
+    {
+        public int Id { get; set; }
+    }
+}

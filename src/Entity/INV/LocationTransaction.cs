@@ -1,0 +1,7 @@
+namespace com.Daldezo.Entity.INV
+{
+    public class LocationTransaction
+    {
+        public long Id { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace com.Daldezo.Entity.MRP.MD
+{
+    public class ProdLineEx
+    {
+        public int Id { get; set; }
+        public double MrpSpeed { get; set; }
+    }
+}

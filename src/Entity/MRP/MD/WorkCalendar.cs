@@ -1,0 +1,7 @@
+namespace com.Daldezo.Entity.MRP.MD
+{
+    public class WorkCalendar
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace com.Daldezo.Entity.MRP.TRANS
+{
+    public class MrpFiPlan
+    {
+        public int Id { get; set; }
+    }
+}

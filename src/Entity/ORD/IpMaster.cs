@@ -1,0 +1,12 @@
+using com.Daldezo.CodeMaster;
+
+namespace com.Daldezo.Entity.ORD
+{
+    public class IpMaster
+    {
+        public string IpNo { get; set; }
+        public QualityType QualityType { get; set; }
+        public OrderType OrderType { get; set; }
+        public OrderSubType OrderSubType { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace com.Daldezo.Entity.ORD
+{
+    public class OrderOperation
+    {
+        public int Id { get; set; }
+        public int Operation { get; set; }
+        public string OpReference { get; set; }
+    }
+}

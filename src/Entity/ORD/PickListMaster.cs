@@ -1,0 +1,14 @@
+using System;
+using com.Daldezo.CodeMaster;
+
+namespace com.Daldezo.Entity.ORD
+{
+    public class PickListMaster
+    {
+        public string PickListNo { get; set; }
+        public DateTime WindowTime { get; set; }
+        public DateTime StartTime { get; set; }
+        public QualityType QualityType { get; set; }
+        public OrderType OrderType { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using com.Daldezo.CodeMaster;
+
+namespace com.Daldezo.Entity.ORD
+{
+    public class SequenceMaster
+    {
+        public string SequenceNo { get; set; }
+        public DateTime WindowTime { get; set; }
+        public DateTime StartTime { get; set; }
+        public SequenceStatus Status { get; set; }
+        public QualityType QualityType { get; set; }
+        public OrderType OrderType { get; set; }
+    }
+}

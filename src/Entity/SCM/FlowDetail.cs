@@ -1,0 +1,7 @@
+namespace com.Daldezo.Entity.SCM
+{
+    public class FlowDetail
+    {
+        public int Id { get; set; }
+    }
+}

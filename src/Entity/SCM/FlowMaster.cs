@@ -1,0 +1,11 @@
+
+
+namespace com.Daldezo.Entity.SCM
+{
+    public class FlowMaster
+    {
+        public string Code { get; set; }
+        public string Description { get; set; }
+        public com.Daldezo.CodeMaster.FlowStrategy FlowStrategy { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace com.Daldezo.Entity.SCM
+{
+    public class FlowStrategy
+    {
+        public string Flow { get; set; }
+    }
+}
