@@ -1,12 +1,17 @@
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using com.Daldezo.Stubs;
 using NHibernate;
 using NHibernate.Criterion;
+using NHibernate.Type;
 
 namespace com.Daldezo.Service.Impl
 {
     /// <summary>
     /// IGenericMgr and IQueryMgr over the current NHibernate session. Outside a transaction each
-    /// write is flushed at once.
+    /// write is flushed at once. Native SQL runs through the T-SQL rewrite of stubs/.
     /// </summary>
     public class GenericMgrImpl : BaseMgr, IGenericMgr
     {
@@ -31,15 +36,167 @@ namespace com.Daldezo.Service.Impl
             }
         }
 
+        private static IQuery SetParameters(IQuery query, object[] values, IType[] types = null)
+        {
+            for (int i = 0; values != null && i < values.Length; i++)
+            {
+                if (types != null && i < types.Length && types[i] != null)
+                {
+                    query.SetParameter(i, values[i], types[i]);
+                }
+                else
+                {
+                    query.SetParameter(i, values[i]);
+                }
+            }
+            return query;
+        }
+
         public IList<T> FindAll<T>(DetachedCriteria criteria)
         {
             return criteria.GetExecutableCriteria(Session).List<T>();
+        }
+
+        public IList<T> FindAll<T>()
+        {
+            return Session.CreateCriteria(typeof(T)).List<T>();
+        }
+
+        public IList<T> FindAll<T>(string hql, object value)
+        {
+            return FindAll<T>(hql, new object[] { value });
+        }
+
+        public IList<T> FindAll<T>(string hql, object[] values)
+        {
+            return FindAll<T>(hql, values, (IType[])null);
+        }
+
+        public IList<T> FindAll<T>(string hql, object[] values, IType[] types)
+        {
+            return SetParameters(Session.CreateQuery(hql), values, types).List<T>();
+        }
+
+        public IList<T> FindAll<T>(string hql, int firstRow, int maxRows)
+        {
+            return FindAll<T>(hql, null, firstRow, maxRows);
+        }
+
+        public IList<T> FindAll<T>(string hql, object[] values, int firstRow, int maxRows)
+        {
+            return SetParameters(Session.CreateQuery(hql), values).SetFirstResult(firstRow).SetMaxResults(maxRows).List<T>();
+        }
+
+        public IList<T> FindAllIn<T>(string hql, IEnumerable<object> inValues, IEnumerable<object> otherValues = null)
+        {
+            List<object> values = (otherValues ?? Enumerable.Empty<object>()).ToList();
+            int leading = values.Count;
+            values.AddRange(inValues);
+            if (values.Count == leading)
+            {
+                return new List<T>();
+            }
+            hql += string.Concat(Enumerable.Repeat(",?", values.Count - leading - 1)) + ")";
+            return FindAll<T>(hql, values.ToArray());
+        }
+
+        public T FindById<T>(object id)
+        {
+            return Session.Get<T>(id);
+        }
+
+        public IList<T> FindAllWithNamedQuery<T>(string queryName, object[] values)
+        {
+            return FindAllWithNamedQuery<T>(queryName, values, null);
+        }
+
+        public IList<T> FindAllWithNamedQuery<T>(string queryName, object[] values, IType[] types)
+        {
+            Session.Flush();
+            return SetParameters(Session.GetNamedQuery(queryName), values, types).List<T>();
+        }
+
+        public IList<T> FindAllWithNativeSql<T>(string sql, object[] values)
+        {
+            Session.Flush();
+            return SetParameters(Session.CreateSQLQuery(TSqlRewriter.Rewrite(sql)), values).List<T>();
+        }
+
+        public IList<T> FindEntityWithNativeSql<T>(string sql, object[] values)
+        {
+            Session.Flush();
+            return SetParameters(Session.CreateSQLQuery(TSqlRewriter.Rewrite(sql)).AddEntity(typeof(T)), values).List<T>();
         }
 
         public void Create(object instance)
         {
             Session.Save(instance);
             FlushOutsideTransaction();
+        }
+
+        public void Update(object instance)
+        {
+            Session.Update(instance);
+            FlushOutsideTransaction();
+        }
+
+        public void Delete(object instance)
+        {
+            Session.Delete(instance);
+            FlushOutsideTransaction();
+        }
+
+        public void Delete<T>(IList<T> instances)
+        {
+            foreach (T instance in instances)
+            {
+                Session.Delete(instance);
+            }
+            FlushOutsideTransaction();
+        }
+
+        public void BatchInsert<T>(IList<T> instances)
+        {
+            foreach (T instance in instances)
+            {
+                Session.Save(instance);
+            }
+            FlushOutsideTransaction();
+        }
+
+        public void BulkInsert<T>(IList<T> instances)
+        {
+            BatchInsert(instances);
+        }
+
+        public void FlushSession()
+        {
+            Session.Flush();
+        }
+
+        public void ExecuteStoredProcedure(string procedureName, SqlParameter[] parameters)
+        {
+            Session.Flush();
+            string sql = "select " + procedureName + "(" + string.Join(", ", parameters.Select(p => "?")) + ")";
+            SetParameters(Session.CreateSQLQuery(sql), parameters.Select(p => p.Value == System.DBNull.Value ? null : p.Value).ToArray(), parameters.Select(p => TypeOf(p.SqlDbType)).ToArray()).ExecuteUpdate();
+        }
+
+        /// <summary>
+        /// The NHibernate type of a SQL Server parameter type, so that null values bind typed.
+        /// </summary>
+        internal static IType TypeOf(SqlDbType type)
+        {
+            switch (type)
+            {
+                case SqlDbType.Int: return NHibernateUtil.Int32;
+                case SqlDbType.SmallInt: return NHibernateUtil.Int16;
+                case SqlDbType.BigInt: return NHibernateUtil.Int64;
+                case SqlDbType.Bit: return NHibernateUtil.Boolean;
+                case SqlDbType.Decimal: return NHibernateUtil.Decimal;
+                case SqlDbType.Float: return NHibernateUtil.Double;
+                case SqlDbType.DateTime: return NHibernateUtil.DateTime;
+                default: return NHibernateUtil.String;
+            }
         }
     }
 }

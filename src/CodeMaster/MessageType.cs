@@ -1,0 +1,9 @@
+namespace com.Daldezo.CodeMaster
+{
+    public enum MessageType
+    {
+        Info = 0,
+        Warning = 1,
+        Error = 2
+    }
+}
