@@ -332,6 +332,9 @@ namespace com.Daldezo.Service
         {
             Mapper.Initialize(cfg =>
             {
+                // .NET 10's System.Linq declares private generic extension methods with constraints
+                // that AutoMapper 8 fails to close over a member's type: it maps from public ones only.
+                ((System.Collections.Generic.List<System.Reflection.MethodInfo>)((AutoMapper.Configuration.IProfileConfiguration)cfg).SourceExtensionMethods).RemoveAll(method => !method.IsPublic);
                 cfg.CreateMap<MrpExSectionPlan, MrpExSectionPlan>();
                 cfg.CreateMap<MrpExShiftPlan, MrpExShiftPlan>();
                 cfg.CreateMap<MrpMiShiftPlan, MrpMiShiftPlan>();

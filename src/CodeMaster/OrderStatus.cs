@@ -6,6 +6,7 @@ namespace com.Daldezo.CodeMaster
         Submit = 1,
         InProcess = 2,
         Complete = 3,
-        Close = 4
+        Close = 4,
+        Cancel = 5
     }
 }

@@ -6,16 +6,12 @@ using com.Daldezo.Entity.ORD;
 using com.Daldezo.Entity.SCM;
 using com.Daldezo.Entity.SYS;
 using com.Daldezo.Utility;
-using NHibernate.Criterion;
 using com.Daldezo.Entity.Exception;
-using com.Daldezo.Entity;
 using NHibernate;
 using NHibernate.Type;
 using com.Daldezo.CodeMaster;
-using com.Daldezo.Service.Ext.MasterData;
 using AutoMapper;
 using com.Daldezo.Entity.VIEW;
-using com.Daldezo.Utility.Report; 
 
 namespace com.Daldezo.Service.Impl
 {
@@ -223,7 +219,7 @@ namespace com.Daldezo.Service.Impl
                 }
 
                 paras[i] = orderBindingIds[i];
-                types[i] = NHibernateUtil.UInt32;
+                types[i] = NHibernateUtil.Int32;
             }
             hql += ")";
             #endregion
@@ -381,7 +377,7 @@ namespace com.Daldezo.Service.Impl
                         #region Transfer Flow To Order
                         FlowMaster flowMaster = Mapper.Map<FlowMaster, FlowMaster>(orderBinding.CurrentBindFlowMaster);
                         //生成订单
-                        FlowStrategy flowStrategy = this.genericMgr.FindById<FlowStrategy>(flowMaster.Code);
+                        com.Daldezo.Entity.SCM.FlowStrategy flowStrategy = this.genericMgr.FindById<com.Daldezo.Entity.SCM.FlowStrategy>(flowMaster.Code);
                         flowMaster.FlowDetails = newFlowDetailList;
                         OrderMaster order = this.TransferFlow2Order(flowMaster, null, orderMaster.EffectiveDate.HasValue ? orderMaster.EffectiveDate.Value : DateTime.Now);
                         order.ExternalOrderNo = orderMaster.ExternalOrderNo;

@@ -4,16 +4,11 @@ namespace com.Daldezo.Service.Impl
     using System.Collections.Generic;
     using System.Linq;
     using com.Daldezo.Entity.ORD;
-    using com.Daldezo.Entity.MD;
     using com.Daldezo.Entity.ACC;
     using com.Daldezo.Entity.CUST;
     using com.Daldezo.Entity.Exception;
-    using com.Daldezo.Utility;
-    using com.Daldezo.Entity;
     using com.Daldezo.CodeMaster;
-    using NHibernate.Criterion;
     using Castle.Services.Transaction;
-    using com.Daldezo.Entity.INV;
 
 
     public partial class OrderMgrImpl : BaseMgr, IOrderMgr
@@ -154,7 +149,7 @@ namespace com.Daldezo.Service.Impl
             // The flow codes fill the trailing "in(?" list, after the fixed parameters. Only
             // orders whose window time falls before today's date are cleaned, and return orders
             // are excluded.
-            IList<OrderMaster> orderMasters = genericMgr.FindAllIn<OrderMaster>("from OrderMaster where  Status in(?,?,?) and SubType <>? and Windowtime<? and Flow in(?"
+            IList<OrderMaster> orderMasters = genericMgr.FindAllIn<OrderMaster>("from OrderMaster where  Status in(?,?,?) and SubType <>? and WindowTime<? and Flow in(?"
                                         , flowCodeList, new object[] { OrderStatus.Create, OrderStatus.Submit, OrderStatus.InProcess, OrderSubType.Return, DateTime.Now.Date });
             foreach (var orderMaster in orderMasters)
             {
@@ -605,8 +600,8 @@ namespace com.Daldezo.Service.Impl
                         }
                         sequenceMaster.Status = SequenceStatus.Cancel;
                         sequenceMaster.CancelDate = now;
-                        sequenceMaster.CancelUserId = com.Daldezo.Entity.SecurityContextHolder.Get().Id;
-                        sequenceMaster.CancelUserName = com.Daldezo.Entity.SecurityContextHolder.Get().FullName;
+                        sequenceMaster.CancelUserId = SecurityContextHolder.Get().Id;
+                        sequenceMaster.CancelUserName = SecurityContextHolder.Get().FullName;
                         this.genericMgr.Update(sequenceMaster);
 
                     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using com.Daldezo.CodeMaster;
 
 namespace com.Daldezo.Entity.ORD
@@ -5,7 +6,25 @@ namespace com.Daldezo.Entity.ORD
     public class OrderDetail
     {
         public int Id { get; set; }
+        public string OrderNo { get; set; }
         public int Sequence { get; set; }
+        public string Item { get; set; }
+        public string Uom { get; set; }
+        public string BaseUom { get; set; }
+        public decimal UnitQty { get; set; }
+        public decimal UnitCount { get; set; }
+        public decimal MinLotSize { get; set; }
+        public RoundUpOption RoundUpOption { get; set; }
+        public string LocationFrom { get; set; }
+        public string LocationTo { get; set; }
+        public decimal OrderedQty { get; set; }
+        public decimal RequiredQty { get; set; }
         public QualityType QualityType { get; set; }
+
+        // Not stored: filled by the TryLoad methods or by the code that builds an order.
+        public IList<OrderBomDetail> OrderBomDetails;
+        public IList<OrderOperation> OrderOperations;
+        public IList<OrderTracer> OrderTracerList;
+        public BindDemand BindDemand;
     }
 }

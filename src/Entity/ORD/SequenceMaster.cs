@@ -11,5 +11,8 @@ namespace com.Daldezo.Entity.ORD
         public SequenceStatus Status { get; set; }
         public QualityType QualityType { get; set; }
         public OrderType OrderType { get; set; }
+        public DateTime? CancelDate { get; set; }
+        public int CancelUserId { get; set; }
+        public string CancelUserName { get; set; }
     }
 }

@@ -1,4 +1,5 @@
-
+using System.Collections.Generic;
+using com.Daldezo.CodeMaster;
 
 namespace com.Daldezo.Entity.SCM
 {
@@ -6,6 +7,14 @@ namespace com.Daldezo.Entity.SCM
     {
         public string Code { get; set; }
         public string Description { get; set; }
+        public OrderType Type { get; set; }
         public com.Daldezo.CodeMaster.FlowStrategy FlowStrategy { get; set; }
+        public string PartyFrom { get; set; }
+        public string PartyTo { get; set; }
+        public string LocationFrom { get; set; }
+        public string LocationTo { get; set; }
+
+        // Not stored: the details the order code works with.
+        public IList<FlowDetail> FlowDetails;
     }
 }

@@ -1,0 +1,6 @@
+namespace com.Daldezo.CodeMaster
+{
+    public enum BindType
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace com.Daldezo.CodeMaster
+{
+    public enum WorkingCalendarType
+    {
+        Work = 0,
+        Rest = 1
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace com.Daldezo.Entity.ORD
+{
+    /// <summary>
+    /// The need of another order line (RefId) that an order line covers.
+    /// </summary>
+    public class OrderTracer
+    {
+        public string Code { get; set; }
+        public string Item { get; set; }
+        public decimal OrderedQty { get; set; }
+        public decimal Qty { get; set; }
+        public int RefId { get; set; }
+        public DateTime ReqTime { get; set; }
+    }
+}

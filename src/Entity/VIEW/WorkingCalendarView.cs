@@ -1,0 +1,18 @@
+using System;
+using com.Daldezo.CodeMaster;
+
+namespace com.Daldezo.Entity.VIEW
+{
+    /// <summary>
+    /// A period of the working calendar of a region (party) and flow; null ones apply to all.
+    /// </summary>
+    public class WorkingCalendarView
+    {
+        public int Id { get; set; }
+        public string Region { get; set; }
+        public string Flow { get; set; }
+        public DateTime DateFrom { get; set; }
+        public DateTime DateTo { get; set; }
+        public WorkingCalendarType Type { get; set; }
+    }
+}

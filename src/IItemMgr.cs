@@ -1,0 +1,7 @@
+namespace com.Daldezo.Service
+{
+    public interface IItemMgr
+    {
+        decimal ConvertItemUomQty(string item, string sourceUom, decimal sourceQty, string targetUom);
+    }
+}

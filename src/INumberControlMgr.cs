@@ -1,0 +1,9 @@
+using com.Daldezo.Entity.ORD;
+
+namespace com.Daldezo.Service
+{
+    public interface INumberControlMgr
+    {
+        string GetOrderNo(OrderMaster orderMaster);
+    }
+}

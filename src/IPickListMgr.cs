@@ -1,0 +1,9 @@
+namespace com.Daldezo.Service
+{
+    /// <summary>
+    /// Nothing of it is called yet.
+    /// </summary>
+    public interface IPickListMgr
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using com.Daldezo.Entity.VIEW;
+using NHibernate.Cfg.MappingSchema;
+using NHibernate.Mapping.ByCode;
+
+namespace com.Daldezo.Persistence
+{
+    public static partial class Mappings
+    {
+        static partial void MapView(ConventionModelMapper mapper, IList<HbmSqlQuery> queries)
+        {
+            mapper.Class<WorkingCalendarView>(c => { });
+        }
+    }
+}

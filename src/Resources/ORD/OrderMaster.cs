@@ -1,0 +1,13 @@
+namespace com.Daldezo.Resources.ORD
+{
+    /// <summary>
+    /// Message formats: {0} the order number, {1} its status.
+    /// </summary>
+    public static class OrderMaster
+    {
+        public const string Errors_StatusErrorWhenDeleteOrderDetail = "Order {0} is in status {1}; its lines cannot be deleted.";
+        public const string Errors_StatusErrorWhenUpdateOrderBinding = "Order {0} is in status {1}; its bindings cannot be changed.";
+        public const string Errors_StatusErrorWhenAddOrderBinding = "Order {0} is in status {1}; no binding can be added to it.";
+        public const string Errors_StatusErrorWhenDeleteOrderBinding = "Order {0} is in status {1}; its bindings cannot be deleted.";
+    }
+}
