@@ -23,6 +23,7 @@ namespace com.Daldezo.Service
                 Component.For<ISessionFactory>().Instance(configuration.BuildSessionFactory()),
                 Component.For<DatabaseSchema>(),
                 Component.For<TransactionInterceptor>(),
+                Component.For<ISqlDao>().ImplementedBy<SqlDao>(),
                 Classes.FromAssemblyContaining<ServiceInstaller>()
                     .Where(type => type.Name.EndsWith("MgrImpl"))
                     .WithServiceAllInterfaces()

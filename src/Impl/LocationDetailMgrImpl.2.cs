@@ -7,7 +7,6 @@ using com.Daldezo.Entity.PRD;
 using com.Daldezo.Entity.MD;
 using com.Daldezo.Entity;
 using com.Daldezo.CodeMaster;
-using com.Daldezo.Utility;
 using com.Daldezo.Entity.INP;
 using com.Daldezo.Entity.BIL;
 
@@ -46,12 +45,14 @@ namespace com.Daldezo.Service.Impl
                         //生产线上料,虚拟消耗
                         IList<InventoryTransaction> inventoryTransactionList =
                             this.BackflushProductLineLocationDetail(backflushInput, effectiveDate);
-                        // This sums the quantities of the transactions just taken from line stock.
-                        // The virtual quantity below is the required base quantity minus that sum.
+                        // This sums the quantities of the transactions just taken from line stock,
+                        // which are negative. The virtual quantity below is the required base
+                        // quantity less what the line stock gave.
                         decimal backflushQty = inventoryTransactionList.Sum(trans => trans.Qty);//真实上料数量
                         // Required base quantity is Qty times UnitQty. For example, 10 reported
-                        // with UnitQty 2 requires 20 in base units.
-                        decimal virtualBackflushQty = backflushInput.Qty * backflushInput.UnitQty -
+                        // with UnitQty 2 requires 20 in base units; with 15 taken from the line
+                        // (a sum of -15), 5 is consumed virtually.
+                        decimal virtualBackflushQty = backflushInput.Qty * backflushInput.UnitQty +
                             backflushQty;//虚拟消耗数量
                         // A virtual movement is written only when something is left over. A zero
                         // difference adds no transaction.
@@ -196,6 +197,8 @@ namespace com.Daldezo.Service.Impl
                             // The plan bill is settled against the location the stock came from,
                             // not the production line.
                             pb.CurrentLocation = productLineLocationDetail.LocationFrom;
+                            // What this detail gives now, in bill units.
+                            pb.CurrentActingQty = Math.Min(backFlushQty, productLineLocationDetail.RemainBackFlushQty) / pb.UnitQty;
                             settleBillTransaction = this.billMgr.SettleBill(pb, effectiveDate);
                         }
 

@@ -10,18 +10,14 @@ namespace com.Daldezo.Service.Impl
     using com.Daldezo.Entity;
     using com.Daldezo.Entity.ACC;
     using com.Daldezo.Entity.BIL;
-    using com.Daldezo.Entity.CUST;
     using com.Daldezo.Entity.Exception;
     using com.Daldezo.Entity.INV;
     using com.Daldezo.Entity.MD;
     using com.Daldezo.Entity.ORD;
     using com.Daldezo.Entity.VIEW;
-    using com.Daldezo.Utility;
     using NHibernate;
     using CodeMaster = com.Daldezo.CodeMaster;
     using Expression = NHibernate.Criterion.Expression;
-    using EntityPreference = com.Daldezo.Entity.ACC.EntityPreference;
-    using System.Web;
     using com.Daldezo.Entity.MRP;
     using NHibernate.Transform;
 
@@ -29,10 +25,6 @@ namespace com.Daldezo.Service.Impl
     [Transactional]
     public partial class LocationDetailMgrImpl : BaseMgr, ILocationDetailMgr
     {
-        public IGenericMgr genericMgr { get; set; }
-
-        public IHuMgr huMgr { get; set; }
-
         #region 装箱
         [Transaction(TransactionMode.Requires)]
         public IList<InventoryTransaction> InventoryPack(IList<InventoryPack> inventoryPackList, DateTime effectiveDate)

@@ -12,10 +12,8 @@ using System.Transactions;
 using Castle.Windsor;
 using com.Daldezo.Entity.ACC;
 using com.Daldezo.Entity.BIL;
-using com.Daldezo.Service.Criteria;
 using com.Daldezo.Entity.SCM;
 using com.Daldezo.Entity.PRD;
-using com.Daldezo.Utility.Report;
 
 namespace com.Daldezo.Service.Impl
 {

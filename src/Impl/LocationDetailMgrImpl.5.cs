@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using com.Daldezo.Entity;
 using com.Daldezo.Entity.INV;
-using com.Daldezo.Utility;
 using com.Daldezo.Persistence;
 using com.Daldezo.Entity.Exception;
 using com.Daldezo.Entity.MD;

@@ -1,25 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web;
 using com.Daldezo.Entity.MD;
 using com.Daldezo.Entity.VIEW;
 using com.Daldezo.Entity.INV;
-using com.Daldezo.Service.Criteria;
 using Castle.Services.Transaction;
 using com.Daldezo.Entity.ACC;
 using com.Daldezo.CodeMaster;
 using com.Daldezo.Entity;
 using com.Daldezo.Entity.PRD;
 using com.Daldezo.Entity.SCM;
-using EmitMapper;
-using EmitMapper.MappingConfiguration;
 using com.Daldezo.Entity.ORD;
 using com.Daldezo.Entity.BIL;
-using com.Daldezo.Utility.Report;
 using System.Collections.Concurrent;
 using com.Daldezo.Entity.Exception;
-using com.Daldezo.Utility;
 using com.Daldezo.Persistence;
 
 namespace com.Daldezo.Service.Impl
@@ -57,9 +51,9 @@ namespace com.Daldezo.Service.Impl
                 // Several lots can share one plan bill object, so its Current fields are reset for
                 // each lot just before it is settled.
                 PlanBill planBill = planBillDict[locationLotDetail.PlanBill.Value];
-                // Converts the lot quantity into the bill's unit with the sign reversed; for
-                // example Qty 12 with UnitQty 4 gives -3.
-                planBill.CurrentActingQty = -locationLotDetail.Qty / planBill.UnitQty;
+                // Converts the lot quantity into the bill's unit; for example Qty 12 with
+                // UnitQty 4 settles 3.
+                planBill.CurrentActingQty = locationLotDetail.Qty / planBill.UnitQty;
                 planBill.CurrentLocation = locationLotDetail.Location;
                 planBill.CurrentHuId = locationLotDetail.HuId;
 

@@ -10,12 +10,7 @@ using com.Daldezo.Entity.INV;
 using com.Daldezo.Entity;
 using com.Daldezo.Entity.ORD;
 using com.Daldezo.Entity.BIL;
-using com.Daldezo.Utility;
-using com.Daldezo.Service.Criteria;
-using com.Daldezo.Entity.SYS;
 using com.Daldezo.Entity.Exception;
-using NPOI.HSSF.UserModel;
-using NPOI.HSSF.Util;
 
 namespace com.Daldezo.Service.Impl
 {
@@ -214,7 +209,7 @@ namespace com.Daldezo.Service.Impl
             parm[1].Value = item;
             parm[2] = new SqlParameter("@HistoryDate", SD.SqlDbType.DateTime);
             parm[2].Value = historyDate;
-            SqlDataReader dataReader = sqlDao.GetDataReaderByStoredProcedure("USP_Busi_GetHuHistoryInv", parm);
+            IDataReader dataReader = sqlDao.GetDataReaderByStoredProcedure("USP_Busi_GetHuHistoryInv", parm);
             if (dataReader != null)
             {
                 IList<HuHistoryInventory> huHistoryInventoryList = new List<HuHistoryInventory>();

@@ -83,6 +83,8 @@ namespace com.Daldezo.Persistence
         private static void MapPrd(ConventionModelMapper mapper)
         {
             mapper.Class<RoutingDetail>(c => { });
+            mapper.Class<PlanBackflush>(c => { });
+            mapper.Class<ProductLineLocationDetail>(c => { });
         }
     }
 }

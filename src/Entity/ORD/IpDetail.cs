@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using com.Daldezo.CodeMaster;
 
 namespace com.Daldezo.Entity.ORD
@@ -6,5 +7,23 @@ namespace com.Daldezo.Entity.ORD
     {
         public int Id { get; set; }
         public QualityType QualityType { get; set; }
+        public string IpNo { get; set; }
+        public int Sequence { get; set; }
+        public string OrderNo { get; set; }
+        public OrderType OrderType { get; set; }
+        public OrderSubType OrderSubType { get; set; }
+        public int? OrderDetailId { get; set; }
+        public int OrderDetailSequence { get; set; }
+        public string Item { get; set; }
+        public string Uom { get; set; }
+        public string BaseUom { get; set; }
+        public decimal UnitQty { get; set; }
+        public string LocationFrom { get; set; }
+        public string LocationTo { get; set; }
+        public string CurrentPartyFrom { get; set; }
+        public string CurrentPartyTo { get; set; }
+        public bool IsVoid { get; set; }
+
+        public IList<IpDetailInput> IpDetailInputs;
     }
 }

@@ -9,5 +9,16 @@ namespace com.Daldezo.Entity.ORD
         public OrderSubType OrderSubType { get; set; }
         public FeedMethod FeedMethod { get; set; }
         public BackFlushMethod BackFlushMethod { get; set; }
+        public int Sequence { get; set; }
+        public string Bom { get; set; }
+        public string Location { get; set; }
+        public string ItemDescription { get; set; }
+        public string ReferenceItemCode { get; set; }
+        public string ManufactureParty { get; set; }
+        public string ReserveNo { get; set; }
+        public string ReserveLine { get; set; }
+        public string AUFNR { get; set; }
+        public string ICHARG { get; set; }
+        public string BWART { get; set; }
     }
 }

@@ -1,0 +1,8 @@
+namespace com.Daldezo.CodeMaster
+{
+    public enum JudgeResult
+    {
+        Qualified = 0,
+        Rejected = 1
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace com.Daldezo.Entity.INP
+{
+    public class InspectMaster
+    {
+        public string InspectNo { get; set; }
+        public string Region { get; set; }
+        public bool IsATP { get; set; }
+
+        public IList<InspectDetail> InspectDetails;
+    }
+}

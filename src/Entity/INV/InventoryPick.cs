@@ -1,0 +1,7 @@
+namespace com.Daldezo.Entity.INV
+{
+    public class InventoryPick
+    {
+        public string HuId { get; set; }
+    }
+}

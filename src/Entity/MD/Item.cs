@@ -1,0 +1,8 @@
+namespace com.Daldezo.Entity.MD
+{
+    public class Item
+    {
+        public string Code { get; set; }
+        public string Uom { get; set; }
+    }
+}

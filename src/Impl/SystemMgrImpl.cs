@@ -1,0 +1,6 @@
+namespace com.Daldezo.Service.Impl
+{
+    public class SystemMgrImpl : BaseMgr, ISystemMgr
+    {
+    }
+}

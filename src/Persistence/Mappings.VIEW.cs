@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using com.Daldezo.Entity.VIEW;
+using NHibernate.Cfg.MappingSchema;
+using NHibernate.Mapping.ByCode;
+
+namespace com.Daldezo.Persistence
+{
+    public static partial class Mappings
+    {
+        static partial void MapView(ConventionModelMapper mapper, IList<HbmSqlQuery> queries)
+        {
+            // The permissions granted to each user, kept as rows of their own here.
+            mapper.Class<UserPermissionView>(c => { });
+        }
+    }
+}
