@@ -10,14 +10,15 @@ using com.Daldezo.Entity.MD;
 using com.Daldezo.Entity.ORD;
 using com.Daldezo.Entity.PRD;
 using com.Daldezo.Entity.SCM;
+using com.Daldezo.Entity.VIEW;
 using Xunit;
 
 namespace com.Daldezo.Service.Tests
 {
     public class LocationDetailMgrTests : TestBase
     {
-        protected readonly ILocationDetailMgr mgr;
-        protected readonly DateTime now = DateTime.Now;
+        private readonly ILocationDetailMgr mgr;
+        private readonly DateTime now = DateTime.Now;
 
         public LocationDetailMgrTests()
         {
@@ -27,7 +28,7 @@ namespace com.Daldezo.Service.Tests
             genericMgr.Create(new Location { Code = "L2", Region = "R2", AllowNegative = true });
         }
 
-        protected LocationLotDetail Lot(string location, decimal qty, Action<LocationLotDetail> set = null)
+        private LocationLotDetail Lot(string location, decimal qty, Action<LocationLotDetail> set = null)
         {
             var lot = new LocationLotDetail { Location = location, Item = "I1", Qty = qty, IsATP = true };
             set?.Invoke(lot);
@@ -35,17 +36,17 @@ namespace com.Daldezo.Service.Tests
             return lot;
         }
 
-        protected IList<LocationLotDetail> Stock(string location)
+        private IList<LocationLotDetail> Stock(string location)
         {
             return genericMgr.FindAll<LocationLotDetail>("from LocationLotDetail where Location = ? order by Id", location);
         }
 
-        protected IList<LocationTransaction> LocationTransactions()
+        private IList<LocationTransaction> LocationTransactions()
         {
             return genericMgr.FindAll<LocationTransaction>("from LocationTransaction order by Id", new object[0]);
         }
 
-        protected PlanBill Bill(decimal unitQty)
+        private PlanBill Bill(decimal unitQty)
         {
             var planBill = new PlanBill { Party = "S1", BillAddress = "S1", Item = "I1", UnitQty = unitQty, PlanQty = 100 };
             genericMgr.Create(planBill);
@@ -78,6 +79,23 @@ namespace com.Daldezo.Service.Tests
             set?.Invoke(detail);
             genericMgr.Create(detail);
             return detail;
+        }
+
+        /// <summary>
+        /// A handling unit of qty boxes of 2 each; with a location, its stock there.
+        /// </summary>
+        private void Hu(string huId, decimal qty, string location = null, Action<LocationLotDetail> set = null)
+        {
+            genericMgr.Create(new Hu { HuId = huId, Item = "I1", LotNo = huId + "L", Uom = "BOX", BaseUom = "EA", UnitQty = 2, Qty = qty });
+            if (location != null)
+            {
+                Lot(location, qty * 2, l => { l.HuId = huId; l.LotNo = huId + "L"; set?.Invoke(l); });
+            }
+        }
+
+        private string StockOf(string location)
+        {
+            return string.Join(",", Stock(location).Select(l => (l.HuId ?? "-") + " " + l.Qty.ToString("0.##") + (l.IsConsignment ? " P" + l.PlanBill : "")));
         }
 
         private InspectMaster Inspect(decimal qty, string huId = null)
@@ -281,6 +299,158 @@ namespace com.Daldezo.Service.Tests
             HuHistoryInventory hu = mgr.GetHuHistoryLocationDetails("L1", null, now.AddDays(-3)).Single();
             Assert.Equal("L1 I1 H1 HL1 4 Qualified", hu.Location + " " + hu.Item + " " + hu.HuId + " " + hu.LotNo + " " + hu.Qty.ToString("0.##") + " " + hu.QualityType);
             Assert.Empty(mgr.GetHuHistoryLocationDetails("L1", null, now.AddDays(-6)));
+        }
+
+        [Fact]
+        public void InventoryPack_PacksLooseLotsIntoANewHu()
+        {
+            Hu("H1", 3);
+            Lot("L1", 4);
+            Lot("L1", 5);
+
+            IList<InventoryTransaction> result = mgr.InventoryPack(new List<InventoryPack> { new InventoryPack { HuId = "H1", Location = "L1" } }, now);
+
+            Assert.Equal(new decimal[] { -4, -2, 6 }, result.Select(t => t.Qty));
+            Assert.Equal("- 3,H1 6", StockOf("L1"));
+            Assert.Equal("H1L", mgr.GetHuLocationLotDetail("H1").LotNo);
+            Assert.Equal(com.Daldezo.CodeMaster.HuStatus.InLocation, container.Resolve<IHuMgr>().GetHuStatus("H1").Status);
+            Assert.Equal(new[] { "PACK_ISS Out -3 ", "PACK_RCT In 3 H1" }, LocationTransactions().Select(t => t.TransactionType + " " + t.IOType + " " + t.Qty + " " + t.HuId));
+        }
+
+        [Fact]
+        public void PackingLooseConsignmentOfSeveralPlanBillsSettlesIt()
+        {
+            Hu("H1", 3);
+            int planBill1 = Bill(1).Id, planBill2 = Bill(2).Id;
+            Lot("L1", 4, l => { l.IsConsignment = true; l.PlanBill = planBill1; });
+            Lot("L1", 4, l => { l.IsConsignment = true; l.PlanBill = planBill2; });
+
+            mgr.InventoryPack(new List<InventoryPack> { new InventoryPack { HuId = "H1", Location = "L1" } }, now);
+
+            Assert.Equal("- 2 P" + planBill2 + ",H1 6", StockOf("L1"));
+            Assert.Equal(new[] { planBill1 + " 4", planBill2 + " 1" }, genericMgr.FindAll<ActingBill>().Select(b => b.PlanBill + " " + b.Qty.ToString("0.##")).OrderBy(b => b));
+        }
+
+        [Fact]
+        public void PackingAnHuAlreadyInALocationIsRefusedWithTheCollectedMessages()
+        {
+            Hu("H1", 3, "L1");
+            Lot("L1", 10);
+
+            var e = Assert.Throws<BusinessException>(() => mgr.InventoryPack(new List<InventoryPack> {
+                new InventoryPack { HuId = "H1", Location = "L1" }, new InventoryPack { HuId = "H9", Location = "L1" } }, now));
+
+            Assert.Equal(new[] { "条码H1已经在库位L1中，不能装箱。", "条码H9不存在。" }, e.GetMessages().Select(m => m.GetMessageString()));
+            Assert.Equal("H1 6,- 10", StockOf("L1"));
+        }
+
+        [Fact]
+        public void InventoryUnPack_TurnsAnHuIntoLooseStock()
+        {
+            Hu("H1", 3, "L1");
+
+            IList<InventoryTransaction> result = mgr.InventoryUnPack(new List<InventoryUnPack> { new InventoryUnPack { HuId = "H1" } });
+
+            Assert.Equal(new decimal[] { -6, 6 }, result.Select(t => t.Qty));
+            Assert.Equal("- 6", StockOf("L1"));
+            Assert.Equal(com.Daldezo.CodeMaster.HuStatus.None, container.Resolve<IHuMgr>().GetHuStatus("H1").Status);
+            Assert.Equal(new[] { "UNPACK Out H1", "REPACK In " }, LocationTransactions().Select(t => t.TransactionType + " " + t.IOType + " " + t.HuId));
+        }
+
+        [Fact]
+        public void UnpackingConsignedStockNeedsThePermission()
+        {
+            int planBill = Bill(1).Id;
+            Hu("H1", 3, "L1", l => { l.IsConsignment = true; l.PlanBill = planBill; });
+            var unPack = new List<InventoryUnPack> { new InventoryUnPack { HuId = "H1" } };
+
+            Assert.Equal("寄售的条码H1不能拆箱。", Assert.Throws<BusinessException>(() => mgr.InventoryUnPack(unPack)).Message);
+            Assert.Equal("H1 6 P" + planBill, StockOf("L1"));
+
+            genericMgr.Create(new UserPermissionView { UserId = 1, PermissionCode = "Client_UnPackAllowCs" });
+            mgr.InventoryUnPack(unPack);
+            Assert.Equal("- 6 P" + planBill, StockOf("L1"));
+        }
+
+        [Fact]
+        public void InventoryRePack_RepacksOneHuIntoTwo()
+        {
+            Hu("H1", 3, "L1");
+            Hu("H2", 1);
+            Hu("H3", 2);
+
+            mgr.InventoryRePack(new List<InventoryRePack> {
+                new InventoryRePack { HuId = "H1", Type = RePackType.UnPack },
+                new InventoryRePack { HuId = "H2", Type = RePackType.Pack },
+                new InventoryRePack { HuId = "H3", Type = RePackType.Pack } });
+
+            Assert.Equal("H2 2,H3 4", StockOf("L1"));
+            Assert.Equal(new[] { "UNPACK Out H1 R1", "REPACK In H2 R1", "REPACK In H3 R1" }, LocationTransactions().Select(t => t.TransactionType + " " + t.IOType + " " + t.HuId + " " + t.PartyFrom));
+        }
+
+        [Fact]
+        public void RepackRulesTotalsMustAgreeAndConsignedSourcesMergeTheirPlanBills()
+        {
+            PlanBill planBill1 = Bill(1), planBill2 = Bill(1);
+            Hu("H1", 1, "L1", l => { l.IsConsignment = true; l.PlanBill = planBill1.Id; });
+            Hu("H2", 2, "L1", l => { l.IsConsignment = true; l.PlanBill = planBill2.Id; });
+            Hu("H3", 2);
+            Hu("H4", 3);
+
+            var e = Assert.Throws<BusinessException>(() => mgr.InventoryRePack(new List<InventoryRePack> {
+                new InventoryRePack { HuId = "H1", Type = RePackType.UnPack }, new InventoryRePack { HuId = "H3", Type = RePackType.Pack } }));
+            Assert.Equal("翻箱前的条码数量和翻箱后的条码数量不一致。", e.Message);
+
+            mgr.InventoryRePack(new List<InventoryRePack> {
+                new InventoryRePack { HuId = "H1", Type = RePackType.UnPack }, new InventoryRePack { HuId = "H2", Type = RePackType.UnPack },
+                new InventoryRePack { HuId = "H4", Type = RePackType.Pack } });
+
+            Assert.Equal("H4 6 P" + planBill1.Id, StockOf("L1"));
+            Assert.Equal(new decimal[] { 104, 96 }, new[] { planBill1.Id, planBill2.Id }.Select(id => genericMgr.FindById<PlanBill>(id).PlanQty));
+        }
+
+        [Fact]
+        public void InventoryPick_MarksTheHuPickedAndRecordsTheBin()
+        {
+            Hu("H1", 3, "L1", l => l.Bin = "B1");
+
+            mgr.InventoryPick(new List<InventoryPick> { new InventoryPick { HuId = "H1" } });
+
+            LocationLotDetail lot = mgr.GetHuLocationLotDetail("H1");
+            Assert.True(lot.IsPick);
+            Assert.Null(lot.Bin);
+            PickTransaction pick = genericMgr.FindAll<PickTransaction>().Single();
+            Assert.Equal("H1 H1L B1 L1 True Tester", pick.HuId + " " + pick.LotNo + " " + pick.Bin + " " + pick.Location + " " + pick.IsPick + " " + pick.CreateUserName);
+        }
+
+        [Fact]
+        public void SettleLocaitonLotDetail_TurnsConsignmentIntoOwnedStockWithItsBills()
+        {
+            genericMgr.Create(new Item { Code = "I1", Uom = "EA" });
+            PlanBill planBill1 = Bill(2), planBill2 = Bill(1);
+            LocationLotDetail lot1 = Lot("L1", 12, l => { l.IsConsignment = true; l.PlanBill = planBill1.Id; });
+            LocationLotDetail lot2 = Lot("L1", 5, l => { l.IsConsignment = true; l.PlanBill = planBill2.Id; });
+
+            mgr.SettleLocaitonLotDetail(new List<long> { lot1.Id, lot2.Id });
+
+            Assert.Equal("- 12,- 5", StockOf("L1"));
+            Assert.All(Stock("L1"), l => Assert.Equal("EA", l.BaseUom));
+            Assert.Equal(new decimal[] { 6, 5 }, new[] { planBill1.Id, planBill2.Id }.Select(id => genericMgr.FindById<PlanBill>(id).ActingQty));
+            IList<ActingBill> actingBills = genericMgr.FindAll<ActingBill>("from ActingBill order by Id", new object[0]);
+            Assert.Equal(new[] { "ISS_CONSIGNMENT -12 0", "RCT_CONSIGNMENT 12 " + actingBills[0].Id, "ISS_CONSIGNMENT -5 0", "RCT_CONSIGNMENT 5 " + actingBills[1].Id },
+                LocationTransactions().Select(t => t.TransactionType + " " + t.Qty.ToString("0.##") + " " + t.ActingBill));
+        }
+
+        [Fact]
+        public void SettlingALotThatIsNotConsignmentIsRefusedForTheWholeBatch()
+        {
+            int planBill = Bill(1).Id;
+            LocationLotDetail consigned = Lot("L1", 5, l => { l.IsConsignment = true; l.PlanBill = planBill; });
+            LocationLotDetail own = Lot("L1", 3);
+
+            Assert.Equal("不是寄售库存不能结算", Assert.Throws<BusinessException>(() => mgr.SettleLocaitonLotDetail(new List<long> { consigned.Id, own.Id })).Message);
+            Assert.Equal("- 5 P" + planBill + ",- 3", StockOf("L1"));
+            Assert.Empty(genericMgr.FindAll<ActingBill>());
         }
     }
 }
