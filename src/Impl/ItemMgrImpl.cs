@@ -26,5 +26,13 @@ namespace com.Daldezo.Service.Impl
             }
             return uomConversion.BaseUom == sourceUom ? sourceQty * uomConversion.AlterQty / uomConversion.BaseQty : sourceQty * uomConversion.BaseQty / uomConversion.AlterQty;
         }
+
+        /// <summary>
+        /// The item, from the session's cache once it has been read.
+        /// </summary>
+        public Item GetCacheItem(string itemCode)
+        {
+            return genericMgr.FindById<Item>(itemCode);
+        }
     }
 }

@@ -10,6 +10,9 @@ namespace com.Daldezo.Persistence
         static partial void MapMd(ConventionModelMapper mapper, IList<HbmSqlQuery> queries)
         {
             mapper.Class<UomConversion>(c => { });
+            mapper.Class<Location>(c => c.Id(x => x.Code, m => m.Generator(Generators.Assigned)));
+            mapper.Class<Item>(c => c.Id(x => x.Code, m => m.Generator(Generators.Assigned)));
+            mapper.Class<FinanceCalendar>(c => { });
         }
     }
 }

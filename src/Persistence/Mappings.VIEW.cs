@@ -10,6 +10,8 @@ namespace com.Daldezo.Persistence
         static partial void MapView(ConventionModelMapper mapper, IList<HbmSqlQuery> queries)
         {
             mapper.Class<WorkingCalendarView>(c => { });
+            // The permissions granted to each user, kept as rows of their own here.
+            mapper.Class<UserPermissionView>(c => { });
         }
     }
 }
