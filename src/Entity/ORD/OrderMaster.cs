@@ -11,5 +11,11 @@ namespace com.Daldezo.Entity.ORD
         public OrderPriority Priority { get; set; }
         public QualityType QualityType { get; set; }
         public FlowStrategy OrderStrategy { get; set; }
+        public string Flow { get; set; }
+        public string PartyTo { get; set; }
+        public string LocationFrom { get; set; }
+        public string LocationTo { get; set; }
+        public System.DateTime StartTime { get; set; }
+        public System.DateTime WindowTime { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-
+using com.Daldezo.CodeMaster;
 
 namespace com.Daldezo.Entity.SCM
 {
@@ -7,5 +7,14 @@ namespace com.Daldezo.Entity.SCM
         public string Code { get; set; }
         public string Description { get; set; }
         public com.Daldezo.CodeMaster.FlowStrategy FlowStrategy { get; set; }
+        public OrderType Type { get; set; }
+        public bool IsActive { get; set; }
+        public string PartyFrom { get; set; }
+        public string LocationFrom { get; set; }
+        public string LocationTo { get; set; }
+        public string ExtraLocationTo { get; set; }
+        public ResourceGroup ResourceGroup { get; set; }
+        public decimal HaltTime { get; set; }
+        public decimal TrialTime { get; set; }
     }
 }

@@ -3,5 +3,6 @@ namespace com.Daldezo.Entity.SCM
     public class FlowStrategy
     {
         public string Flow { get; set; }
+        public decimal LeadTime { get; set; }
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using com.Daldezo.Entity.MRP.MD;
 using com.Daldezo.Entity.MRP.TRANS;
 using com.Daldezo.Entity.MRP;
-using com.Daldezo.Entity.MD;
 using com.Daldezo.Entity.ACC;
 using com.Daldezo.CodeMaster;
 using com.Daldezo.Entity.MRP.ORD;
@@ -15,12 +14,8 @@ using System.Data;
 using com.Daldezo.Entity.VIEW;
 using NHibernate.Transform;
 using NHibernate.Criterion;
-using com.Daldezo.Entity.MRP.VIEW;
-using com.Daldezo.Service.Ext.MRP;
-using com.Daldezo.Service.Ext.MRP.Impl;
 using com.Daldezo.Entity;
 using Castle.Services.Transaction;
-using com.Daldezo.Service.Ext.Utility;
 
 namespace com.Daldezo.Service.MRP.Impl
 {
@@ -314,24 +309,23 @@ namespace com.Daldezo.Service.MRP.Impl
                 }
                 else if (dateType == CodeMaster.TimeUnit.Day)
                 {
-                    startDate = snapTime.AddDays(i);
+                    startDate = snapTime.Date.AddDays(i);
                     dateIndex = snapTime.AddDays(i).ToString("yyyy-MM-dd");
-                    endDate = snapTime.AddDays(i + 1);
+                    endDate = snapTime.Date.AddDays(i + 1);
                 }
                 else
                 {
                     throw new BusinessException("不支持此类型的计划");
                 }
 
-                // Keeps a record if it has no InvolvedDate, or if its day-of-week check passes and
+                // Keeps a record if it has no InvolvedDate or its day-of-week check passes, and
                 // its range touches the period: it covers the start, covers the end, or lies
                 // inside.
                 var _thisSpecialTimes = specialTimes
-             .Where(p => p.InvolvedDate == null ||
-                 (
-                   DateTimeHelper.IsDayOfTheWeek(p.InvolvedDate, p.HolidayType)
+             .Where(p => (p.InvolvedDate == null ||
+                   DateTimeHelper.IsDayOfTheWeek(p.InvolvedDate, p.HolidayType))
                    && ((p.StartTime <= startDate && p.EndTime >= startDate) || (p.StartTime <= endDate && p.EndTime >= endDate) || (p.StartTime >= startDate && p.EndTime <= endDate))
-                ));
+                );
 
                 foreach (var flow in dateFlowHaltTrials)
                 {
@@ -360,11 +354,9 @@ namespace com.Daldezo.Service.MRP.Impl
 
                     foreach (SpecialTime specialTime in workSpecialTimes)
                     {
-                        // Clips each special time to the period before measuring it. This writes
-                        // back into the SpecialTime objects, which are shared across flows and
-                        // later periods.
-                        specialTime.StartTime = ((specialTime.StartTime <= startDate) ? (startDate) : specialTime.StartTime);
-                        specialTime.EndTime = ((specialTime.EndTime >= endDate) ? (endDate) : specialTime.EndTime);
+                        // Clips each special time to the period before measuring it.
+                        DateTime specialStartTime = ((specialTime.StartTime <= startDate) ? (startDate) : specialTime.StartTime);
+                        DateTime specialEndTime = ((specialTime.EndTime >= endDate) ? (endDate) : specialTime.EndTime);
                         // Day calendars are in hours and sort by type: Holiday into HaltTime,
                         // Trial into TrialTime, Work into Holiday. Week and month calendars count
                         // only Work spans, in days.
@@ -372,22 +364,22 @@ namespace com.Daldezo.Service.MRP.Impl
                         {
                             if (specialTime.HolidayType == HolidayType.Holiday)
                             {
-                                workCalendar.HaltTime = workCalendar.HaltTime + (specialTime.EndTime - specialTime.StartTime).TotalHours;
+                                workCalendar.HaltTime = workCalendar.HaltTime + (specialEndTime - specialStartTime).TotalHours;
                             }
                             else if (specialTime.HolidayType == HolidayType.Trial)
                             {
-                                workCalendar.TrialTime = workCalendar.TrialTime + (specialTime.EndTime - specialTime.StartTime).TotalHours;
+                                workCalendar.TrialTime = workCalendar.TrialTime + (specialEndTime - specialStartTime).TotalHours;
                             }
                             else if (specialTime.HolidayType == HolidayType.Work)
                             {
-                                workCalendar.Holiday = workCalendar.Holiday + (specialTime.EndTime - specialTime.StartTime).TotalHours;
+                                workCalendar.Holiday = workCalendar.Holiday + (specialEndTime - specialStartTime).TotalHours;
                             }
                         }
                         else
                         {
                             if (specialTime.HolidayType == HolidayType.Work)
                             {
-                                workCalendar.Holiday = workCalendar.Holiday + (specialTime.EndTime - specialTime.StartTime).TotalDays;
+                                workCalendar.Holiday = workCalendar.Holiday + (specialEndTime - specialStartTime).TotalDays;
                             }
                         }
                     }

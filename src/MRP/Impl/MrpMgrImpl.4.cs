@@ -6,30 +6,17 @@ using AutoMapper;
 using com.Daldezo.Entity;
 
 using com.Daldezo.Entity.MRP.MD;
-using NHibernate.Expression;
 using System.Collections;
 using System;
 using com.Daldezo.Utility;
 using com.Daldezo.Entity.Exception;
-using com.Daldezo.Entity.MRP.VIEW;
-using com.Daldezo.Utility.EmitMapper;
-using com.Daldezo.Entity.MRP.MasterData;
 using NHibernate;
 using com.Daldezo.Persistence;
 using com.Daldezo.CodeMaster;
-using com.Daldezo.Service.PRD.Impl;
-using com.Daldezo.Entity.PRD_FLOW;
 using com.Daldezo.Entity.MRP.TRANS;
-using com.Daldezo.Entity.MD;
 using com.Daldezo.Entity.PRD;
-using com.Daldezo.Service.Criteria;
-using com.Daldezo.Service.Ext.MRP.MD;
-using com.Daldezo.Service.Ext.MRP;
 using com.Daldezo.Entity.ORD;
-using com.Daldezo.Service.MD;
 using Castle.Services.Transaction;
-using com.Daldezo.Entity.View;
-using com.Daldezo.Entity.BatchModel;
 using com.Daldezo.Entity.SCM;
 
 
@@ -38,7 +25,7 @@ namespace com.Daldezo.Service.MRP.Impl
     using MD = com.Daldezo.Entity.MRP.MD;
 
     [Transactional]
-    public class MrpMgrImpl : BaseMgr, IMrpMgr
+    public partial class MrpMgrImpl : BaseMgr, IMrpMgr
     {
         #region private member
         /// <summary>

@@ -1,4 +1,5 @@
 using Castle.Services.Transaction;
+using log4net;
 
 
 namespace com.Daldezo.Service.MRP.Impl
@@ -9,14 +10,17 @@ namespace com.Daldezo.Service.MRP.Impl
         #region 变量定义
 
         /// <summary>
-        /// Collaborators used by the planning runs for working calendar, flow, order, system
-        /// settings and customization data.
+        /// Data access of the planning runs. The collaborators for working calendar, flow, order,
+        /// system settings and customization data are the properties of MrpMgrImpl.2.cs; the
+        /// container fills them all.
         /// </summary>
-        private IWorkingCalendarMgr workingCalendarMgr;
-        private IFlowMgr flowMgr;
-        private IOrderMgr orderMgr;
-        private ISystemMgr systemMgr;
-        private ICustomizationMgr customizationMgr;
+        public IGenericMgr genericMgr { get; set; }
+
+        /// <summary>
+        /// One snapshot at a time within this process.
+        /// </summary>
+        private static readonly object GetMrpSnapShotLock = new object();
+        private static ILog logGenMrpSnapShot = LogManager.GetLogger("MrpSnapShotLog");
 
         #endregion
     }

@@ -1,0 +1,8 @@
+namespace com.Daldezo.CodeMaster
+{
+    public enum ApsPriorityType
+    {
+        Min = 1,
+        Stock = 2
+    }
+}

@@ -1,0 +1,8 @@
+namespace com.Daldezo.CodeMaster
+{
+    public enum MachineType
+    {
+        Model = 1,
+        Product = 2
+    }
+}

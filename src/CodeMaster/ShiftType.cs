@@ -1,0 +1,9 @@
+namespace com.Daldezo.CodeMaster
+{
+    public enum ShiftType
+    {
+        _1 = 1,
+        _2 = 2,
+        _3 = 3
+    }
+}

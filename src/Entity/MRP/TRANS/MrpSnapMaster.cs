@@ -1,0 +1,19 @@
+using System;
+using com.Daldezo.CodeMaster;
+
+namespace com.Daldezo.Entity.MRP.TRANS
+{
+    public class MrpSnapMaster
+    {
+        public DateTime SnapTime { get; set; }
+        public SnapType Type { get; set; }
+        public bool IsRelease { get; set; }
+        public MessageType Status { get; set; }
+        public int CreateUserId { get; set; }
+        public string CreateUserName { get; set; }
+        public DateTime CreateDate { get; set; }
+        public int LastModifyUserId { get; set; }
+        public string LastModifyUserName { get; set; }
+        public DateTime LastModifyDate { get; set; }
+    }
+}

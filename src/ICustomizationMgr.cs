@@ -1,0 +1,6 @@
+namespace com.Daldezo.Service
+{
+    public interface ICustomizationMgr
+    {
+    }
+}

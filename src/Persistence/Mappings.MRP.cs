@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using com.Daldezo.Entity.MRP.MD;
+using com.Daldezo.Entity.MRP.ORD;
+using com.Daldezo.Entity.MRP.TRANS;
+using NHibernate;
+using NHibernate.Cfg.MappingSchema;
+using NHibernate.Mapping.ByCode;
+
+namespace com.Daldezo.Persistence
+{
+    public static partial class Mappings
+    {
+        static partial void MapMrp(ConventionModelMapper mapper, IList<HbmSqlQuery> queries)
+        {
+            mapper.Class<MrpFlowDetail>(c => { });
+            mapper.Class<WorkCalendar>(c => { });
+            mapper.Class<SpecialTime>(c => { });
+            mapper.Class<Machine>(c => { });
+            mapper.Class<MachineInstance>(c => { });
+            mapper.Class<Island>(c => c.Id(x => x.Code, m => m.Generator(Generators.Assigned)));
+            mapper.Class<ProdLineEx>(c => { });
+            mapper.Class<ProdLineExInstance>(c => { });
+            mapper.Class<InventoryBalance>(c => { });
+            mapper.Class<TransitOrder>(c => { });
+            mapper.Class<ActiveOrder>(c => { });
+            mapper.Class<MrpSnapMaster>(c => c.Id(x => x.SnapTime, m => m.Generator(Generators.Assigned)));
+            mapper.Class<MrpSnapLog>(c => c.Property(x => x.Message, m => m.Type(NHibernateUtil.StringClob)));
+            // The stock rows already taken into a snapshot, by the Id of their VIEW_LocationDet row.
+            mapper.Class<LocationDetail>(c => c.Id(x => x.Id, m => m.Generator(Generators.Assigned)));
+
+            NamedQuery<TransitOrder>(queries, "USP_Busi_MRP_GetTransitOrder", "select * from USP_Busi_MRP_GetTransitOrder(?)");
+            NamedQuery<ActiveOrder>(queries, "USP_Busi_MRP_GetActiveOrder", "select * from USP_Busi_MRP_GetActiveOrder(?)");
+        }
+    }
+}
