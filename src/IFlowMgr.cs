@@ -1,8 +1,5 @@
 namespace com.Daldezo.Service
 {
-    /// <summary>
-    /// Nothing of it is called yet.
-    /// </summary>
     public interface IFlowMgr
     {
     }

@@ -2,7 +2,9 @@ namespace com.Daldezo.CodeMaster
 {
     public enum TimeUnit
     {
-        Hour = 1,
-        Day = 2
+        Day = 1,
+        Week = 2,
+        Month = 3,
+        Hour = 4
     }
 }

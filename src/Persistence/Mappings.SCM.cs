@@ -12,9 +12,14 @@ namespace com.Daldezo.Persistence
             mapper.Class<FlowMaster>(c =>
             {
                 c.Id(x => x.Code, m => m.Generator(Generators.Assigned));
+                c.Property(x => x.LocationFrom, m => m.Column("LocFrom"));
                 c.Property(x => x.LocationTo, m => m.Column("LocTo"));
             });
-            mapper.Class<FlowDetail>(c => c.Property(x => x.LocationTo, m => m.Column("LocTo")));
+            mapper.Class<FlowDetail>(c =>
+            {
+                c.Property(x => x.LocationFrom, m => m.Column("LocFrom"));
+                c.Property(x => x.LocationTo, m => m.Column("LocTo"));
+            });
             mapper.Class<FlowStrategy>(c => c.Id(x => x.Flow, m => m.Generator(Generators.Assigned)));
         }
     }

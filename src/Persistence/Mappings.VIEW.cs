@@ -12,6 +12,13 @@ namespace com.Daldezo.Persistence
             mapper.Class<WorkingCalendarView>(c => { });
             // The permissions granted to each user, kept as rows of their own here.
             mapper.Class<UserPermissionView>(c => { });
+            // Views of Sql/*.sql, read only.
+            mapper.Class<LocationDetailView>(c =>
+            {
+                c.Table("VIEW_LocationDet");
+                c.Mutable(false);
+                c.SchemaAction(SchemaAction.None);
+            });
         }
     }
 }

@@ -23,6 +23,9 @@ namespace com.Daldezo.Entity.ORD
         public string CurrentPartyFrom { get; set; }
         public string CurrentPartyTo { get; set; }
         public bool IsVoid { get; set; }
+        public decimal Qty { get; set; }
+        public decimal ReceivedQty { get; set; }
+        public bool IsClose { get; set; }
 
         public IList<IpDetailInput> IpDetailInputs;
     }

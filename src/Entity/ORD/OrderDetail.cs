@@ -20,6 +20,8 @@ namespace com.Daldezo.Entity.ORD
         public decimal OrderedQty { get; set; }
         public decimal RequiredQty { get; set; }
         public QualityType QualityType { get; set; }
+        public decimal ShippedQty { get; set; }
+        public decimal ReceivedQty { get; set; }
 
         // Not stored: filled by the TryLoad methods or by the code that builds an order.
         public IList<OrderBomDetail> OrderBomDetails;

@@ -22,6 +22,11 @@ namespace com.Daldezo.Entity.SCM
         public bool IsActive { get; set; }
         public DateTime? StartDate { get; set; }
         public DateTime? EndDate { get; set; }
+        public decimal SafeStock { get; set; }
+        public decimal MaxStock { get; set; }
+        public decimal MrpWeight { get; set; }
+        public string Bom { get; set; }
+        public string Machine { get; set; }
 
         // Not stored.
         public BindDemand BindDemand;

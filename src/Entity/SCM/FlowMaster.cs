@@ -13,6 +13,11 @@ namespace com.Daldezo.Entity.SCM
         public string PartyTo { get; set; }
         public string LocationFrom { get; set; }
         public string LocationTo { get; set; }
+        public bool IsActive { get; set; }
+        public string ExtraLocationTo { get; set; }
+        public ResourceGroup ResourceGroup { get; set; }
+        public decimal HaltTime { get; set; }
+        public decimal TrialTime { get; set; }
 
         // Not stored: the details the order code works with.
         public IList<FlowDetail> FlowDetails;
