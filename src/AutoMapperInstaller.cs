@@ -343,6 +343,7 @@ namespace com.Daldezo.Service
                 cfg.CreateMap<ProdLineExInstance, MrpExSectionPlan>()
                     .ForMember(d => d.MrpSpeed, o => o.MapFrom(s => MapDomainMemberMrpSpeed(s)));
                 cfg.CreateMap<IpDetail, IpDetail>();
+                cfg.CreateMap<IpLocationDetail, IpLocationDetail>();
                 cfg.CreateMap<FlowDetail, FlowDetail>();
                 cfg.CreateMap<FlowMaster, FlowMaster>()
                     .ForMember(d => d.FlowStrategy, o => o.MapFrom(s => MapDomainMemberFlowStrategy(s)))

@@ -1,9 +1,12 @@
+using com.Daldezo.Entity.ORD;
+
 namespace com.Daldezo.Service
 {
-    /// <summary>
-    /// Nothing of it is called yet.
-    /// </summary>
     public interface IIpMgr
     {
+        /// <summary>
+        /// Closes the notice when none of its lines is open any more.
+        /// </summary>
+        void TryCloseIp(IpMaster ipMaster);
     }
 }

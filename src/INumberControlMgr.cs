@@ -5,5 +5,7 @@ namespace com.Daldezo.Service
     public interface INumberControlMgr
     {
         string GetOrderNo(OrderMaster orderMaster);
+
+        string GetReceiptNo(ReceiptMaster receiptMaster);
     }
 }

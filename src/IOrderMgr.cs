@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using com.Daldezo.Entity.ORD;
 using com.Daldezo.Entity.SCM;
@@ -21,6 +22,12 @@ namespace com.Daldezo.Service
         decimal GetRoundOrderQty(FlowDetail flowDetail, decimal orderQty);
 
         void ReCreateBindOrder(OrderBinding orderBinding);
+
+        ReceiptMaster ReceiveIp(IList<IpDetail> ipDetailList);
+
+        ReceiptMaster ReceiveIp(IList<IpDetail> ipDetailList, DateTime effectiveDate);
+
+        ReceiptMaster ReceiveIp(IList<IpDetail> ipDetailList, bool isCheckKitTraceItem, DateTime effectiveDate);
 
         void CleanOrder(List<string> flowCodeList);
 

@@ -12,7 +12,19 @@ namespace com.Daldezo.Service.Impl
         /// </summary>
         public string GetOrderNo(OrderMaster orderMaster)
         {
-            string code = "O" + (int)orderMaster.Type;
+            return GetNextNo("O" + (int)orderMaster.Type);
+        }
+
+        /// <summary>
+        /// "R", the number of the order type and the next 8-digit number counted for that type.
+        /// </summary>
+        public string GetReceiptNo(ReceiptMaster receiptMaster)
+        {
+            return GetNextNo("R" + (int)receiptMaster.OrderType);
+        }
+
+        private string GetNextNo(string code)
+        {
             NumberControl numberControl = genericMgr.FindById<NumberControl>(code);
             if (numberControl == null)
             {

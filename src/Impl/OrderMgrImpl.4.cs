@@ -1,39 +1,15 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 
 using Castle.Services.Transaction;
 
-using NHibernate.Expression;
 
 using com.Daldezo.Entity.ORD;
 
-using com.Daldezo.Entity.VIEW;
-using com.Daldezo.Entity.MD;
 using com.Daldezo.Entity.Exception;
-using com.Daldezo.Service.Ext.Procurement;
-using com.Daldezo.Service.Ext.MasterData;
-using com.Daldezo.Service.Ext.Distribution;
-using com.Daldezo.Service.Exception;
 using com.Daldezo.CodeMaster;
-using com.Daldezo.Entity.PRD;
-using com.Daldezo.Service.Ext.Supply;
-using com.Daldezo.Service.Ext.Production;
-using com.Daldezo.Entity.INV;
-using com.Daldezo.Service.Ext.Warehouse;
-using com.Daldezo.Entity.SCM;
-using com.Daldezo.Service.Ext.Criteria;
-using com.Daldezo.Service.Ext.Hql;
-using com.Daldezo.Service.BatchJob.Impl;
-using com.Daldezo.Service.Impl;
-using System.Data.SqlClient;
-using System.Data;
-using com.Daldezo.Service.Ext.INV;
-using com.Daldezo.Entity.ACC;
-using com.Daldezo.Service.Ext.Hql.Impl;
-using com.Daldezo.Service.Hql;
 
 namespace com.Daldezo.Service.Impl
 {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using com.Daldezo.CodeMaster;
 
@@ -20,11 +21,29 @@ namespace com.Daldezo.Entity.ORD
         public decimal OrderedQty { get; set; }
         public decimal RequiredQty { get; set; }
         public QualityType QualityType { get; set; }
+        public OrderType OrderType { get; set; }
+        public decimal ShippedQty { get; set; }
+        public decimal ReceivedQty { get; set; }
+        public decimal ScrapQty { get; set; }
+        public string ExternalOrderNo { get; set; }
+        public string ExternalSequence { get; set; }
+        public ScheduleType ScheduleType { get; set; }
+        public DateTime? EndDate { get; set; }
 
         // Not stored: filled by the TryLoad methods or by the code that builds an order.
         public IList<OrderBomDetail> OrderBomDetails;
         public IList<OrderOperation> OrderOperations;
         public IList<OrderTracer> OrderTracerList;
         public BindDemand BindDemand;
+        public IList<OrderDetailInput> OrderDetailInputs;
+
+        public void AddOrderDetailInput(OrderDetailInput orderDetailInput)
+        {
+            if (OrderDetailInputs == null)
+            {
+                OrderDetailInputs = new List<OrderDetailInput>();
+            }
+            OrderDetailInputs.Add(orderDetailInput);
+        }
     }
 }

@@ -22,6 +22,7 @@ namespace com.Daldezo.Entity.ORD
         public string Uom { get; set; }
         public string BaseUom { get; set; }
         public decimal UnitQty { get; set; }
+        public decimal ReceivedQty { get; set; }
         public string LocationFrom { get; set; }
         public string LocationTo { get; set; }
         public string CurrentPartyFrom { get; set; }
