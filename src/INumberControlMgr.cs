@@ -7,5 +7,7 @@ namespace com.Daldezo.Service
         string GetOrderNo(OrderMaster orderMaster);
 
         string GetReceiptNo(ReceiptMaster receiptMaster);
+
+        string GetIpNo(IpMaster ipMaster);
     }
 }

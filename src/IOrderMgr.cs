@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using com.Daldezo.Entity.INP;
+using com.Daldezo.Entity.MD;
 using com.Daldezo.Entity.ORD;
 using com.Daldezo.Entity.SCM;
 
@@ -8,6 +11,10 @@ namespace com.Daldezo.Service
     public interface IOrderMgr
     {
         void CreateOrder(OrderMaster orderMaster);
+
+        string[] CreateRequisitionList(OrderMaster orderMaster);
+
+        string[] CreateRequisitionList(string orderNo);
 
         void DeleteOrderDetails(IList<int> orderDetailIds);
 
@@ -34,5 +41,19 @@ namespace com.Daldezo.Service
         void PauseProductOrder(string orderNo, int? pauseOperation);
 
         void PauseProductOrder(OrderMaster orderMaster, int? pauseOperation);
+
+        void CreateInspectTransfer(Location location, IList<InspectDetail> inspectDetailList);
+
+        string[] CreateEmTransferOrderFromXls(Stream inputStream);
+
+        string CreateTransferOrderFromXls(Stream inputStream, string regionFromCode, string regionToCode, DateTime effectiveDate);
+
+        string CreateFreeTransferOrderMaster(string regionFromCode, string regionToCode, IList<OrderDetail> orderDetailList, DateTime effectiveDate);
+
+        string CreateProcurementOrderFromXls(Stream inputStream, string flowCode, string extOrderNo, string refOrderNo, DateTime startTime, DateTime windowTime, com.Daldezo.CodeMaster.OrderPriority priority);
+
+        string CreateHuTransferOrder(string flowCode, IList<string> huIdList, DateTime effectiveDate);
+
+        OrderMaster GetAuthenticOrder(string orderNo);
     }
 }

@@ -2,6 +2,7 @@ namespace com.Daldezo.CodeMaster
 {
     public enum IpStatus
     {
+        Submit = 0,
         Closed = 1
     }
 }

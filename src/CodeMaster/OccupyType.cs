@@ -7,6 +7,7 @@ namespace com.Daldezo.CodeMaster
         Inspection = Inspect,
         PickList = 2,
         Sequence = 3,
-        Mis = 4
+        Mis = 4,
+        Borrow = 5
     }
 }

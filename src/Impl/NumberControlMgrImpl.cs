@@ -23,6 +23,14 @@ namespace com.Daldezo.Service.Impl
             return GetNextNo("R" + (int)receiptMaster.OrderType);
         }
 
+        /// <summary>
+        /// "I", the number of the order type and the next 8-digit number counted for that type.
+        /// </summary>
+        public string GetIpNo(IpMaster ipMaster)
+        {
+            return GetNextNo("I" + (int)ipMaster.OrderType);
+        }
+
         private string GetNextNo(string code)
         {
             NumberControl numberControl = genericMgr.FindById<NumberControl>(code);

@@ -3,22 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using com.Daldezo.CodeMaster;
 using AutoMapper;
-using System.IO;
-using System.Linq.Expressions;
 using com.Daldezo.Entity.MD;
 using Castle.Services.Transaction;
 using com.Daldezo.Entity.ORD;
-using com.Daldezo.Entity.BIL;
-using com.Daldezo.Utility;
-using com.Daldezo.Entity;
 using com.Daldezo.Entity.Exception;
-using com.Daldezo.Persistence;
-using com.Daldezo.Entity.INP;
-using com.Daldezo.Entity.ACC;
-using com.Daldezo.Entity.View;
 using com.Daldezo.Entity.SCM;
-using NPOI.HSSF.UserModel;
-using System.Data;
+using FlowStrategy = com.Daldezo.CodeMaster.FlowStrategy;
 
 namespace com.Daldezo.Service.Impl
 {

@@ -4,15 +4,9 @@ using System.Linq;
 using AutoMapper;
 using Castle.Services.Transaction;
 using com.Daldezo.CodeMaster;
-using com.Daldezo.Entity.CUST;
 using com.Daldezo.Entity.ORD;
-using com.Daldezo.Entity.SCM;
-using com.Daldezo.Entity.BIL;
 using com.Daldezo.Entity.MD;
-using com.Daldezo.Entity;
-using com.Daldezo.Entity.WMS;
 using com.Daldezo.Entity.Exception;
-using System.Linq.Expressions;
 using com.Daldezo.Entity.INP;
 
 namespace com.Daldezo.Service.Impl

@@ -5,28 +5,19 @@ namespace com.Daldezo.Service.Impl
     using System.Linq;
     using System.Collections;
     using System.Collections.Generic;
-    using System.Data;
     using System.IO;
-    using System.Web;
-    using System.Web.Services;
     #endregion
 
-    using System.DirectoryServices;
-    using NHibernate.Criterion;
-    using com.Daldezo.Entity;
     using com.Daldezo.Entity.Exception;
     using com.Daldezo.Entity.ORD;
     using com.Daldezo.Entity.SCM;
 
-    using com.Daldezo.Entity.INV;
     using com.Daldezo.Entity.PRD;
     using com.Daldezo.Entity.MD;
     using com.Daldezo.Entity.VIEW;
     using com.Daldezo.Utility;
-    using com.Daldezo.Entity.ACC;
     using NPOI.HSSF.UserModel;
     using NPOI.SS.UserModel;
-    using NPOI.POIFS.FileSystem;
 
     using Castle.Services.Transaction;
 
@@ -295,12 +286,12 @@ namespace com.Daldezo.Service.Impl
                 {
                     if (locationFromList[0].Region != regionFromCode)
                     {
-                        throw new BusinessException("指定区域不存在此库位" + locationFrom, (row.RowNum + 1).ToString(), locationFromIndex.ToString());
+                        throw new BusinessException("指定区域不存在此库位" + locationFrom + "（第{0}行第{1}列）", (row.RowNum + 1).ToString(), locationFromIndex.ToString());
                     }
                 }
                 else
                 {
-                    throw new BusinessException("指定区域不存在此库位" + regionToCode, (row.RowNum + 1).ToString(), locationFromIndex.ToString());
+                    throw new BusinessException("指定区域不存在此库位" + locationFrom + "（第{0}行第{1}列）", (row.RowNum + 1).ToString(), locationFromIndex.ToString());
                 }
                 #endregion
                 #region 目的库位
@@ -316,12 +307,12 @@ namespace com.Daldezo.Service.Impl
                 {
                     if (locationToList[0].Region != regionToCode)
                     {
-                        throw new BusinessException("指定区域不存在此库位" + regionToCode, (row.RowNum + 1).ToString(), locationFromIndex.ToString());
+                        throw new BusinessException("指定区域不存在此库位" + locationTo + "（第{0}行第{1}列）", (row.RowNum + 1).ToString(), locationToIndex.ToString());
                     }
                 }
                 else
                 {
-                    throw new BusinessException("指定区域不存在此库位" + regionToCode, (row.RowNum + 1).ToString(), locationFromIndex.ToString());
+                    throw new BusinessException("指定区域不存在此库位" + locationTo + "（第{0}行第{1}列）", (row.RowNum + 1).ToString(), locationToIndex.ToString());
                 }
                 #endregion
                 #region 订单数量
@@ -590,7 +581,7 @@ namespace com.Daldezo.Service.Impl
             orderMaster.OrderDetails = orderDetailList;
             orderMaster.EffectiveDate = effectiveDate;
             orderMaster.WindowTime = DateTime.Now;
-            orderMaster.StartDate = DateTime.Now;
+            orderMaster.StartTime = DateTime.Now;
             orderMaster.IsQuick = true;
             CreateOrder(orderMaster);
             return orderMaster.OrderNo;

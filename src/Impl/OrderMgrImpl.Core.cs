@@ -19,14 +19,17 @@ namespace com.Daldezo.Service.Impl
 
         /// <summary>
         /// Numbers the order, drops the lines without quantity, stores the master and the lines
-        /// under its number, and releases the order when IsAutoRelease is set.
+        /// under its number (a line without UnitQty gets it from its Uom and BaseUom, by default
+        /// the same; a line with a routing, its operations), and releases the order when
+        /// IsAutoRelease is set. A quick order (IsQuick) is released, shipped and received at once:
+        /// a notice made from its lines issues their inputs from stock and ReceiveIp receives it.
         /// </summary>
         [Transaction(TransactionMode.Requires)]
         public void CreateOrder(OrderMaster orderMaster)
         {
             orderMaster.OrderNo = numberControlMgr.GetOrderNo(orderMaster);
             orderMaster.OrderDetails = orderMaster.OrderDetails.Where(d => d.OrderedQty != 0).ToList();
-            if (orderMaster.IsAutoRelease)
+            if (orderMaster.IsAutoRelease || orderMaster.IsQuick)
             {
                 User user = SecurityContextHolder.Get();
                 orderMaster.Status = OrderStatus.Submit;
@@ -38,7 +41,57 @@ namespace com.Daldezo.Service.Impl
             foreach (OrderDetail orderDetail in orderMaster.OrderDetails)
             {
                 orderDetail.OrderNo = orderMaster.OrderNo;
+                orderDetail.OrderType = orderMaster.Type;
+                if (orderDetail.UnitQty == 0)
+                {
+                    orderDetail.BaseUom = orderDetail.BaseUom ?? orderDetail.Uom;
+                    orderDetail.UnitQty = orderDetail.Uom == orderDetail.BaseUom ? 1 : itemMgr.ConvertItemUomQty(orderDetail.Item, orderDetail.Uom, 1, orderDetail.BaseUom);
+                }
+                GenerateOrderOperation(orderDetail, orderMaster);
                 genericMgr.Create(orderDetail);
+                foreach (OrderOperation orderOperation in orderDetail.OrderOperations ?? new List<OrderOperation>())
+                {
+                    orderOperation.OrderNo = orderMaster.OrderNo;
+                    orderOperation.OrderDetailId = orderDetail.Id;
+                    genericMgr.Create(orderOperation);
+                }
+            }
+            if (orderMaster.IsQuick)
+            {
+                DateTime effectiveDate = orderMaster.EffectiveDate ?? DateTime.Now;
+                IpMaster ipMaster = ipMgr.TransferOrder2Ip(orderMaster);
+                ipMgr.CreateIp(ipMaster, effectiveDate);
+                foreach (OrderDetail orderDetail in orderMaster.OrderDetails)
+                {
+                    orderDetail.ShippedQty = ipMaster.IpDetails.Where(d => d.OrderDetailId == orderDetail.Id).Sum(d => d.Qty);
+                    genericMgr.Update(orderDetail);
+                }
+                orderMaster.Status = OrderStatus.InProcess;
+                genericMgr.Update(orderMaster);
+                foreach (IpDetailInput ipDetailInput in ipMaster.IpDetails.SelectMany(d => d.IpDetailInputs))
+                {
+                    ipDetailInput.ReceiveQty = ipDetailInput.ShipQty;
+                }
+                ReceiveIp(ipMaster.IpDetails, effectiveDate);
+            }
+        }
+
+        /// <summary>
+        /// Adds the handling units to the lines: a line per item and Uom, with an input per unit
+        /// that carries its HU, lot and quantity.
+        /// </summary>
+        private void AddHuToOrderDetailInput(IList<OrderDetail> orderDetailList, IList<string> huIdList)
+        {
+            foreach (com.Daldezo.Entity.VIEW.HuStatus huStatus in huMgr.GetHuStatus(huIdList))
+            {
+                OrderDetail orderDetail = orderDetailList.FirstOrDefault(d => d.Item == huStatus.Item && d.Uom == huStatus.Uom);
+                if (orderDetail == null)
+                {
+                    orderDetail = new OrderDetail { Sequence = orderDetailList.Count + 1, Item = huStatus.Item, Uom = huStatus.Uom, BaseUom = huStatus.BaseUom, UnitQty = huStatus.UnitQty, QualityType = huStatus.QualityType };
+                    orderDetailList.Add(orderDetail);
+                }
+                orderDetail.OrderedQty += huStatus.Qty;
+                orderDetail.AddOrderDetailInput(new OrderDetailInput { HuId = huStatus.HuId, LotNo = huStatus.LotNo, ReceiveQty = huStatus.Qty, QualityType = huStatus.QualityType });
             }
         }
 

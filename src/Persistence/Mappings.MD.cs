@@ -13,6 +13,17 @@ namespace com.Daldezo.Persistence
             mapper.Class<Location>(c => c.Id(x => x.Code, m => m.Generator(Generators.Assigned)));
             mapper.Class<Item>(c => c.Id(x => x.Code, m => m.Generator(Generators.Assigned)));
             mapper.Class<FinanceCalendar>(c => { });
+            // A region is a party: both in MD_Party, told apart by Type.
+            mapper.Class<Party>(c =>
+            {
+                c.Id(x => x.Code, m => m.Generator(Generators.Assigned));
+                c.Discriminator(d => d.Column("Type"));
+            });
+            mapper.Subclass<Region>(c =>
+            {
+                c.Lazy(false);
+                c.DiscriminatorValue("Region");
+            });
         }
     }
 }

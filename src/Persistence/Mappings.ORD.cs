@@ -29,6 +29,7 @@ namespace com.Daldezo.Persistence
             mapper.Class<ReceiptMaster>(c => c.Id(x => x.ReceiptNo, m => m.Generator(Generators.Assigned)));
             mapper.Class<ReceiptDetail>(c => { });
             mapper.Class<PickListDetail>(c => { });
+            mapper.Class<KBOrderBomDetail>(c => { });
         }
     }
 }

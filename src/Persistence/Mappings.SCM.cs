@@ -13,6 +13,7 @@ namespace com.Daldezo.Persistence
             {
                 c.Id(x => x.Code, m => m.Generator(Generators.Assigned));
                 c.Property(x => x.LocationTo, m => m.Column("LocTo"));
+                c.Property(x => x.IsReceiveScanHu, m => m.Column("IsRecScanHu"));
             });
             mapper.Class<FlowDetail>(c => c.Property(x => x.LocationTo, m => m.Column("LocTo")));
             mapper.Class<FlowStrategy>(c => c.Id(x => x.Flow, m => m.Generator(Generators.Assigned)));

@@ -83,6 +83,7 @@ namespace com.Daldezo.Persistence
         private static void MapPrd(ConventionModelMapper mapper)
         {
             mapper.Class<RoutingDetail>(c => { });
+            mapper.Class<RoutingMaster>(c => c.Id(x => x.Code, m => m.Generator(Generators.Assigned)));
             mapper.Class<PlanBackflush>(c => { });
             mapper.Class<ProductLineLocationDetail>(c => { });
         }

@@ -14,6 +14,7 @@ namespace com.Daldezo.Entity.INP
         public string LotNo { get; set; }
         public string LocationFrom { get; set; }
         public string CurrentLocation { get; set; }
+        public decimal CurrentTransferQty { get; set; }
         public string ManufactureParty { get; set; }
         public bool IsConsignment { get; set; }
         public int? PlanBill { get; set; }

@@ -6,6 +6,7 @@ namespace com.Daldezo.Entity.INP
     {
         public string InspectNo { get; set; }
         public string Region { get; set; }
+        public com.Daldezo.CodeMaster.InspectType Type { get; set; }
         public bool IsATP { get; set; }
 
         public IList<InspectDetail> InspectDetails;

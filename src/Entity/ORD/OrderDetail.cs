@@ -10,6 +10,9 @@ namespace com.Daldezo.Entity.ORD
         public string OrderNo { get; set; }
         public int Sequence { get; set; }
         public string Item { get; set; }
+        public string ItemDescription { get; set; }
+        public string ReferenceItemCode { get; set; }
+        public string Routing { get; set; }
         public string Uom { get; set; }
         public string BaseUom { get; set; }
         public decimal UnitQty { get; set; }
@@ -18,6 +21,9 @@ namespace com.Daldezo.Entity.ORD
         public RoundUpOption RoundUpOption { get; set; }
         public string LocationFrom { get; set; }
         public string LocationTo { get; set; }
+        public string LocationFromName { get; set; }
+        public string LocationToName { get; set; }
+        public DateTime? WindowTime { get; set; }
         public decimal OrderedQty { get; set; }
         public decimal RequiredQty { get; set; }
         public QualityType QualityType { get; set; }

@@ -9,6 +9,7 @@ namespace com.Daldezo.Entity.ORD
     public class OrderDetailInput
     {
         public decimal ReceiveQty { get; set; }
+        public QualityType QualityType { get; set; }
         public string HuId { get; set; }
         public string LotNo { get; set; }
         public string Bin { get; set; }

@@ -22,10 +22,21 @@ namespace com.Daldezo.Entity.ORD
         public string PartyTo { get; set; }
         public string LocationFrom { get; set; }
         public string LocationTo { get; set; }
+        public string PartyFromName { get; set; }
+        public string PartyToName { get; set; }
+        public string LocationFromName { get; set; }
+        public string LocationToName { get; set; }
+        public string Routing { get; set; }
         public DateTime StartTime { get; set; }
         public DateTime WindowTime { get; set; }
         public DateTime? EffectiveDate { get; set; }
         public bool IsAutoRelease { get; set; }
+        public bool IsQuick { get; set; }
+        public bool IsShipScanHu { get; set; }
+        public bool IsReceiveScanHu { get; set; }
+        public bool IsOrderFulfillUC { get; set; }
+        public bool IsShipFulfillUC { get; set; }
+        public bool IsReceiveFulfillUC { get; set; }
         public bool IsPause { get; set; }
         public bool IsPlanPause { get; set; }
         public bool IsProductLinePause { get; set; }

@@ -20,6 +20,8 @@ namespace com.Daldezo.Entity.SCM
         public string LocationTo { get; set; }
         public decimal OrderQty { get; set; }
         public bool IsActive { get; set; }
+        public bool IsAutoCreate { get; set; }
+        public int ExternalSequence { get; set; }
         public DateTime? StartDate { get; set; }
         public DateTime? EndDate { get; set; }
 

@@ -13,8 +13,22 @@ namespace com.Daldezo.Entity.SCM
         public string PartyTo { get; set; }
         public string LocationFrom { get; set; }
         public string LocationTo { get; set; }
+        public bool IsActive { get; set; }
+        public bool IsAutoCreate { get; set; }
+        public bool IsShipScanHu { get; set; }
+        public bool IsReceiveScanHu { get; set; }
+        public bool IsManualCreateDetail { get; set; }
 
         // Not stored: the details the order code works with.
         public IList<FlowDetail> FlowDetails;
+
+        public void AddFlowDetail(FlowDetail flowDetail)
+        {
+            if (FlowDetails == null)
+            {
+                FlowDetails = new List<FlowDetail>();
+            }
+            FlowDetails.Add(flowDetail);
+        }
     }
 }

@@ -1,0 +1,6 @@
+namespace com.Daldezo.Entity.MD
+{
+    public class Region : Party
+    {
+    }
+}

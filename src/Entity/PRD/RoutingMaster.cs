@@ -1,0 +1,7 @@
+namespace com.Daldezo.Entity.PRD
+{
+    public class RoutingMaster
+    {
+        public string Code { get; set; }
+    }
+}
