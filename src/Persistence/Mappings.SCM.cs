@@ -14,6 +14,7 @@ namespace com.Daldezo.Persistence
                 c.Id(x => x.Code, m => m.Generator(Generators.Assigned));
                 c.Property(x => x.LocationFrom, m => m.Column("LocFrom"));
                 c.Property(x => x.LocationTo, m => m.Column("LocTo"));
+                c.Property(x => x.IsReceiveScanHu, m => m.Column("IsRecScanHu"));
             });
             mapper.Class<FlowDetail>(c =>
             {

@@ -18,8 +18,21 @@ namespace com.Daldezo.Entity.SCM
         public ResourceGroup ResourceGroup { get; set; }
         public decimal HaltTime { get; set; }
         public decimal TrialTime { get; set; }
+        public bool IsAutoCreate { get; set; }
+        public bool IsShipScanHu { get; set; }
+        public bool IsReceiveScanHu { get; set; }
+        public bool IsManualCreateDetail { get; set; }
 
         // Not stored: the details the order code works with.
         public IList<FlowDetail> FlowDetails;
+
+        public void AddFlowDetail(FlowDetail flowDetail)
+        {
+            if (FlowDetails == null)
+            {
+                FlowDetails = new List<FlowDetail>();
+            }
+            FlowDetails.Add(flowDetail);
+        }
     }
 }
