@@ -15,7 +15,7 @@ namespace com.Daldezo.Service
 
         IList<T> FindAll<T>(string hql, object value);
 
-        IList<T> FindAll<T>(string hql, object[] values);
+        IList<T> FindAll<T>(string hql, params object[] values);
 
         IList<T> FindAll<T>(string hql, object[] values, IType[] types);
 
@@ -38,7 +38,7 @@ namespace com.Daldezo.Service
         /// <summary>
         /// Rows of native SQL: a scalar for one column, else object[].
         /// </summary>
-        IList<T> FindAllWithNativeSql<T>(string sql, object[] values);
+        IList<T> FindAllWithNativeSql<T>(string sql, params object[] values);
 
         IList<T> FindEntityWithNativeSql<T>(string sql, object[] values);
     }

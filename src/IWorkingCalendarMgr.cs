@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using com.Daldezo.Entity.MRP.MD;
+using com.Daldezo.Entity.VIEW;
 
 namespace com.Daldezo.Service
 {
@@ -10,5 +12,22 @@ namespace com.Daldezo.Service
         /// replaces the special times of the wider levels that overlap it.
         /// </summary>
         IList<SpecialTime> GetSpecialTime(List<SpecialTime> companySpecialTimes, List<SpecialTime> regionSpecialTimes, List<SpecialTime> lineSpecialTimes);
+
+        /// <summary>
+        /// The start and end of a shift on a date.
+        /// </summary>
+        void GetStartTimeAndWindowTime(string shiftCode, DateTime date, out DateTime startTime, out DateTime windowTime);
+
+        /// <summary>
+        /// The working periods of a line from dateFrom to dateTo, in time order: its shifts of
+        /// every day.
+        /// </summary>
+        IList<WorkingCalendarView> GetWorkingCalendarViewList(string region, string flow, DateTime dateFrom, DateTime dateTo);
+
+        /// <summary>
+        /// The date itself when it falls in a working period of the calendar, else the start of
+        /// the next one.
+        /// </summary>
+        DateTime GetStartTimeAtWorkingDate(DateTime date, string region, string flow, IList<WorkingCalendarView> workingCalendarViewList);
     }
 }

@@ -2,7 +2,11 @@ namespace com.Daldezo.CodeMaster
 {
     public enum ApsPriorityType
     {
-        Min = 1,
-        Stock = 2
+        Stock = 1,
+        Min = 5,
+        /// <summary>
+        /// The lines of priority 5 are the Min lines: they share the demand first.
+        /// </summary>
+        Priority5 = Min
     }
 }

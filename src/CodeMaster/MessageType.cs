@@ -4,6 +4,7 @@ namespace com.Daldezo.CodeMaster
     {
         Info = 0,
         Warning = 1,
-        Error = 2
+        Error = 2,
+        Success = 3
     }
 }

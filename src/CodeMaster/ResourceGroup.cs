@@ -6,6 +6,14 @@ namespace com.Daldezo.CodeMaster
         MA = 1,
         PP = 2,
         EX = 3,
-        ML = 4
+        ML = 4,
+        FI = 5,
+        Route = 6,
+        SEQ = 7,
+        M = 8,
+        MI = 9,
+        Order = 10,
+        MES = 11,
+        LC = 12
     }
 }

@@ -67,7 +67,7 @@ namespace com.Daldezo.Service.Impl
             return FindAll<T>(hql, new object[] { value });
         }
 
-        public IList<T> FindAll<T>(string hql, object[] values)
+        public IList<T> FindAll<T>(string hql, params object[] values)
         {
             return FindAll<T>(hql, values, (IType[])null);
         }
@@ -116,7 +116,7 @@ namespace com.Daldezo.Service.Impl
             return SetParameters(Session.GetNamedQuery(queryName), values, types).List<T>();
         }
 
-        public IList<T> FindAllWithNativeSql<T>(string sql, object[] values)
+        public IList<T> FindAllWithNativeSql<T>(string sql, params object[] values)
         {
             Session.Flush();
             return SetParameters(Session.CreateSQLQuery(TSqlRewriter.Rewrite(sql)), values).List<T>();

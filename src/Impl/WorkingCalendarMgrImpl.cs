@@ -1,11 +1,18 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using com.Daldezo.CodeMaster;
+using com.Daldezo.Entity.Exception;
 using com.Daldezo.Entity.MRP.MD;
+using com.Daldezo.Entity.PRD;
+using com.Daldezo.Entity.VIEW;
 
 namespace com.Daldezo.Service.Impl
 {
     public class WorkingCalendarMgrImpl : BaseMgr, IWorkingCalendarMgr
     {
+        public IGenericMgr genericMgr { get; set; }
+
         public IList<SpecialTime> GetSpecialTime(List<SpecialTime> companySpecialTimes, List<SpecialTime> regionSpecialTimes, List<SpecialTime> lineSpecialTimes)
         {
             List<SpecialTime> specialTimes = new List<SpecialTime>(lineSpecialTimes);
@@ -14,6 +21,52 @@ namespace com.Daldezo.Service.Impl
                 specialTimes.AddRange(widerSpecialTimes.Where(s => !specialTimes.Any(t => t.StartTime < s.EndTime && s.StartTime < t.EndTime)).ToList());
             }
             return specialTimes;
+        }
+
+        public void GetStartTimeAndWindowTime(string shiftCode, DateTime date, out DateTime startTime, out DateTime windowTime)
+        {
+            ShiftDetail shiftDetail = genericMgr.FindAll<ShiftDetail>("from ShiftDetail where Shift = ?", shiftCode).FirstOrDefault();
+            if (shiftDetail == null)
+            {
+                throw new BusinessException("没有找到班次{0}", shiftCode);
+            }
+            GetShiftTime(shiftDetail, date, out startTime, out windowTime);
+        }
+
+        public IList<WorkingCalendarView> GetWorkingCalendarViewList(string region, string flow, DateTime dateFrom, DateTime dateTo)
+        {
+            IList<ShiftDetail> shiftDetailList = genericMgr.FindAll<ShiftDetail>("from ShiftDetail where IsActive = ? and (Flow = ? or Flow is null)", new object[] { true, flow });
+            List<WorkingCalendarView> workingCalendarViewList = new List<WorkingCalendarView>();
+            // A shift of the day before may still run into dateFrom.
+            for (DateTime date = dateFrom.Date.AddDays(-1); date <= dateTo; date = date.AddDays(1))
+            {
+                foreach (ShiftDetail shiftDetail in shiftDetailList)
+                {
+                    DateTime startTime, windowTime;
+                    GetShiftTime(shiftDetail, date, out startTime, out windowTime);
+                    if (windowTime > dateFrom && startTime < dateTo)
+                    {
+                        workingCalendarViewList.Add(new WorkingCalendarView { Type = WorkingCalendarType.Work, ShiftCode = shiftDetail.Shift, DateFrom = startTime, DateTo = windowTime });
+                    }
+                }
+            }
+            return workingCalendarViewList.OrderBy(w => w.DateFrom).ToList();
+        }
+
+        public DateTime GetStartTimeAtWorkingDate(DateTime date, string region, string flow, IList<WorkingCalendarView> workingCalendarViewList)
+        {
+            WorkingCalendarView workingCalendarView = workingCalendarViewList.Where(w => w.Type == WorkingCalendarType.Work && w.DateTo > date).OrderBy(w => w.DateFrom).FirstOrDefault();
+            return workingCalendarView == null || workingCalendarView.DateFrom <= date ? date : workingCalendarView.DateFrom;
+        }
+
+        private static void GetShiftTime(ShiftDetail shiftDetail, DateTime date, out DateTime startTime, out DateTime windowTime)
+        {
+            startTime = date.Date.Add(TimeSpan.Parse(shiftDetail.StartTime));
+            windowTime = date.Date.Add(TimeSpan.Parse(shiftDetail.EndTime));
+            if (windowTime <= startTime)
+            {
+                windowTime = windowTime.AddDays(1);
+            }
         }
     }
 }

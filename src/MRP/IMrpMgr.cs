@@ -14,5 +14,23 @@ namespace com.Daldezo.Service.MRP
         void GenMachineInstance(DateTime snapTime, IList<MrpFlowDetail> mrpFlowDetails);
 
         IList<InventoryBalance> SnapLocationDetail(DateTime snapTime);
+
+        void RunMrp(DateTime newPlanVersion, DateTime sourcePlanVersion, ResourceGroup resourceGroup, string dateIndex, User user);
+
+        void RunMrpPurchasePlan(User user);
+
+        string GetExPlanNo(MrpExSectionPlan exSectionPlan, object sequence);
+
+        void AdjustMrpExSectionPlanList(IList<MrpExSectionPlan> mrpExSectionPlanList);
+
+        void AdjustMrpExItemPlanList(IList<MrpExItemPlan> mrpExItemPlanList);
+
+        void AdjustMrpExShiftPlanWorkingCalendar(string dateIndex, string flow);
+
+        double AdjustMrpMiPlan(IList<MrpMiPlan> mrpMiPlanList);
+
+        double ReleaseMiPlan(IList<MrpMiPlan> mrpMiPlanList);
+
+        double AdjustMrpMiShiftPlan(IList<MrpMiShiftPlan> mrpMiShiftPlanList);
     }
 }

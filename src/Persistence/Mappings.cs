@@ -83,6 +83,7 @@ namespace com.Daldezo.Persistence
         private static void MapPrd(ConventionModelMapper mapper)
         {
             mapper.Class<RoutingDetail>(c => { });
+            mapper.Class<ShiftDetail>(c => { });
         }
     }
 }

@@ -25,6 +25,14 @@ namespace com.Daldezo.Utility
         }
 
         /// <summary>
+        /// The Monday after the week index "yyyy-ww", where the week ends.
+        /// </summary>
+        public static DateTime GetWeekIndexDateTo(string weekIndex)
+        {
+            return GetWeekIndexDateFrom(weekIndex).AddDays(7);
+        }
+
+        /// <summary>
         /// The start of the day, week or month that holds the date.
         /// </summary>
         public static DateTime GetStartTime(TimeUnit dateType, DateTime date)

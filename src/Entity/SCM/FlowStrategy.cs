@@ -4,5 +4,6 @@ namespace com.Daldezo.Entity.SCM
     {
         public string Flow { get; set; }
         public decimal LeadTime { get; set; }
+        public bool IsCheckMrpDailyPlan { get; set; }
     }
 }

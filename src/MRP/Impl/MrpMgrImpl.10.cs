@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.Daldezo.Entity.MRP.PRD;
-using com.Daldezo.Entity.MRP.SYS;
 using com.Daldezo.Entity.MRP.TRANS;
 using com.Daldezo.Persistence;
 using com.Daldezo.Utility;
@@ -10,15 +8,12 @@ using Castle.Services.Transaction;
 using NHibernate;
 using NHibernate.Criterion;
 using System.Collections;
-using com.Daldezo.Service.MRP.Criteria;
 using com.Daldezo.Entity.MRP.MD;
 using com.Daldezo.CodeMaster;
 using log4net;
 using com.Daldezo.Entity.Exception;
 using com.Daldezo.Entity;
 using System.IO;
-using com.Daldezo.Entity.MRP.Interface;
-using com.Daldezo.Service.Ext.MRP.Impl;
 
 namespace com.Daldezo.Service.MRP.Impl
 {
@@ -57,10 +52,12 @@ namespace com.Daldezo.Service.MRP.Impl
             var planInDic = mrpShipPlanlist.Where(p => p.WindowTime <= planDateFrom.AddDays(13))
                                             .GroupBy(p => p.Item).ToDictionary(d => d.Key, d => d.Sum(q => q.Qty));
 
-            var planOutDic = groupShipPlans.Where(p => p.WindowTime <= planDateFrom.AddDays(13))
+            // Planned out is what ships before the planning week, as planned in is what comes in
+            // before it.
+            var planOutDic = groupShipPlans.Where(p => p.WindowTime < planDateFrom)
                                             .GroupBy(p => p.Item).ToDictionary(d => d.Key, d => d.Sum(q => q.Qty));
 
-            var groupShipPlanDic = groupShipPlans.Where(p => p.WindowTime > planDateFrom.AddDays(13))
+            var groupShipPlanDic = groupShipPlans.Where(p => p.WindowTime >= planDateFrom)
                                             .GroupBy(p => p.Item).ToDictionary(d => d.Key, d => d.ToList());
 
             foreach (MrpExPlan mrpExPlan in mrpExPlanList)

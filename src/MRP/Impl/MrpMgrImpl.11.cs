@@ -11,16 +11,11 @@ using com.Daldezo.Entity.VIEW;
 using AutoMapper;
 using com.Daldezo.Entity;
 using Castle.Services.Transaction;
-using com.Daldezo.Entity.MasterData;
-using com.Daldezo.Service.MasterData;
-using NPOI.HSSF.Util;
 
 namespace com.Daldezo.Service.MRP.Impl
 {
     public partial class MrpMgrImpl : BaseMgr, IMrpMgr
     {
-        public IWorkingCalendarMgr workingCalendarMgr { get; set; }
-
         private List<MrpExPlanTime> GetMrpPlanTime(DateTime snapTime, IList<MrpExSectionPlan> mrpExSectionPlanList)
         {
             List<MrpExPlanTime> mrpPlanTimeList = (from p in mrpExSectionPlanList
@@ -40,9 +35,9 @@ namespace com.Daldezo.Service.MRP.Impl
                     (null, mrpPlanTime.ProductLine, snapTime.Date, DateTimeHelper.GetWeekIndexDateTo(mrpPlanTime.DateIndex));
                 foreach (var workingCalendarView in workingCalendarViewList)
                 {
-                    if (workingCalendarView.Type == WorkingCalendarType.Production)
+                    if (workingCalendarView.Type == WorkingCalendarType.Work)
                     {
-                        // A production window that starts after the snapshot counts in full; one
+                        // A working window that starts after the snapshot counts in full; one
                         // that straddles it counts only the minutes after the snapshot.
                         if (workingCalendarView.DateFrom > snapTime)
                         {

@@ -14,8 +14,6 @@ using com.Daldezo.Entity.SCM;
 using com.Daldezo.Entity.VIEW;
 using com.Daldezo.Persistence;
 using com.Daldezo.Utility;
-using com.Daldezo.Utility.Report;
-using EmitMapper;
 using NHibernate.Transform;
 
 namespace com.Daldezo.Service.MRP.Impl
@@ -131,14 +129,14 @@ namespace com.Daldezo.Service.MRP.Impl
 
                 string partyFrom = genericMgr.FindById<FlowMaster>(group.k.ProductLine).PartyFrom;
                 // The calendar window reaches 4 days back, so a shift already running at dateFrom
-                // is found, and 30 days forward, so runs can spill over. Only Normal periods are
-                // used to place runs. If the start period is not Normal, the index is -1 and the
+                // is found, and 30 days forward, so runs can spill over. Only Work periods are
+                // used to place runs. If the start period is not Work, the index is -1 and the
                 // indexing below fails.
                 var workingCalendarViewList = workingCalendarMgr.GetWorkingCalendarViewList(partyFrom, group.k.ProductLine, dateFrom.AddDays(-4), dateFrom.AddDays(30));
                 dateFrom = workingCalendarMgr.GetStartTimeAtWorkingDate(dateFrom, partyFrom, group.k.ProductLine, workingCalendarViewList);
 
                 var firstWorkingCalendarView = workingCalendarViewList.FirstOrDefault(d => dateFrom >= d.DateFrom && dateFrom <= d.DateTo);//开始日期的工作中日历
-                var workingCalendarViewArray = workingCalendarViewList.Where(p => p.Type == CodeMaster.WorkingCalendarType.Normal).ToArray();
+                var workingCalendarViewArray = workingCalendarViewList.Where(p => p.Type == CodeMaster.WorkingCalendarType.Work).ToArray();
                 int workingCalendarViewIndex = Array.IndexOf(workingCalendarViewArray, firstWorkingCalendarView);
 
 

@@ -2,13 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using com.Daldezo.Entity.MRP.TEMP;
 using com.Daldezo.Service.MRP;
 using com.Daldezo.Utility;
 using com.Daldezo.Entity.Exception;
 using System.Data;
 using com.Daldezo.Entity.VIEW;
-using com.Daldezo.Entity.Distribution;
 using com.Daldezo.Entity;
 using com.Daldezo.Entity.MRP.TRANS;
 using com.Daldezo.Entity.SCM;
@@ -16,11 +14,8 @@ using com.Daldezo.Entity.SYS;
 using Castle.Services.Transaction;
 using com.Daldezo.CodeMaster;
 using System.IO;
-using NHibernate.Expression;
 using NHibernate.Engine.Query;
 using com.Daldezo.Entity.ACC;
-using com.Daldezo.Entity.ISS;
-using System.Web;
 using AutoMapper;
 
 namespace com.Daldezo.Service.MRP.Impl

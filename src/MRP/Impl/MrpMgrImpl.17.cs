@@ -2,36 +2,23 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.Daldezo.Entity.MRP.MD;
-using com.Daldezo.Service.EMail;
-using System.Web.Services;
 using com.Daldezo.Utility;
 using AutoMapper;
 using com.Daldezo.Entity.MRP.TRANS;
 using com.Daldezo.Service.MRP;
-using com.Daldezo.Service.MD;
-using com.Daldezo.Service.Ext.MRP;
 using com.Daldezo.Entity.MRP;
 using System.Collections;
 using com.Daldezo.Entity;
 using com.Daldezo.Entity.Exception;
 using com.Daldezo.Entity.ACC;
 using System.Net.Mail;
-using System.DirectoryServices;
-using com.Daldezo.Service.Criteria;
 using Castle.Services.Transaction;
 using com.Daldezo.Entity.MD;
-using com.Daldezo.QuartzJob;
 using log4net;
 using System.Data.SqlClient;
 using System.Data;
 using com.Daldezo.CodeMaster;
-using com.Daldezo.Service.SYS;
 using com.Daldezo.Entity.SYS;
-using com.Daldezo.Service.Ext.Report;
-using com.Daldezo.HttpWS;
-using com.Daldezo.Service.Ext.MasterData;
-using com.Daldezo.Service.ACC;
-using com.Daldezo.Component;
 
 
 namespace com.Daldezo.Service.MRP.Impl

@@ -4,9 +4,7 @@ using System.Linq;
 using com.Daldezo.Entity;
 using com.Daldezo.Entity.MRP.TRANS;
 using com.Daldezo.Utility;
-using System.Web.Services;
 using NHibernate.Transform;
-using System.Web.Services.Protocols;
 using com.Daldezo.Service.MRP.Impl;
 using Castle.Services.Transaction;
 using com.Daldezo.CodeMaster;
@@ -293,9 +291,10 @@ namespace com.Daldezo.Service.MRP.Impl
         public void RunMrpPurchasePlan(User user)
         {
             // Uses the newest released MES plan as source; First throws if none has been released.
+            // The Order run makes the purchase and transfer plans.
             MrpPlanMaster lastMrpPlanMaster = genericMgr.FindAll<MrpPlanMaster>("from MrpPlanMaster where IsRelease = ? and ResourceGroup=? order by PlanVersion desc", new object[] { true, ResourceGroup.MES }, 0, 1).First();
             DateTime snapTime = DateTime.Now;
-            this.RunMrp(snapTime, lastMrpPlanMaster.PlanVersion, ResourceGroup.None, null, user);
+            this.RunMrp(snapTime, lastMrpPlanMaster.PlanVersion, ResourceGroup.Order, null, user);
         }
 
         private void SchedulePurchasePlan(IList<MrpShipPlanGroup> groupShipPlanList, DateTime newPlanVersion, DateTime snapTime, DateTime sourcePlanVersion, User user)
@@ -328,7 +327,7 @@ namespace com.Daldezo.Service.MRP.Impl
             IEnumerable<string> flowList = purchasePlanList.Select(p => p.Flow).Distinct();
             // Plan masters are made only for flows whose strategy turns on the daily-plan check,
             // while the detail rows below are inserted for every flow.
-            var flowStategys = genericMgr.FindAllIn<FlowStrategy>("from FlowStrategy where IsCheckMrpDailyPlan =? and Flow in(?", flowList, new object[] { true });
+            var flowStategys = genericMgr.FindAllIn<com.Daldezo.Entity.SCM.FlowStrategy>("from FlowStrategy where IsCheckMrpDailyPlan =? and Flow in(?", flowList, new object[] { true });
             var flowDescDic = genericMgr.FindAllIn<FlowMaster>("from FlowMaster where Code in(?", flowList).GroupBy(p => p.Code, (k, g) => new { k, Description = g.First().Description }).ToDictionary(d => d.k, d => d.Description);
             foreach (var flowStategy in flowStategys)
             {

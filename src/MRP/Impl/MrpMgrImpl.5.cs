@@ -203,6 +203,7 @@ namespace com.Daldezo.Service.MRP.Impl
                                     LocationFrom = p.Key.LocationFrom,
                                     LocationTo = p.Key.LocationTo,
                                     OrderType = p.Key.OrderType,
+                                    PlanVersion = newPlanVersion,
                                     Qty = p.Sum(o => o.Qty),
                                     IsMes = p.Where(o => o.IsMes == true).Count() == p.Count()
                                 }).ToList();

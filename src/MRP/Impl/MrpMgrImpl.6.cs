@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using com.Daldezo.CodeMaster;
 using com.Daldezo.Entity;
+using com.Daldezo.Entity.Exception;
 using com.Daldezo.Entity.MRP.MD;
 using com.Daldezo.Entity.MRP.TRANS;
 using com.Daldezo.Utility;

@@ -5,12 +5,10 @@ using com.Daldezo.Entity.MRP.MD;
 using System.Collections;
 using com.Daldezo.Entity.MRP.ORD;
 using com.Daldezo.Persistence;
-using System.Data.OleDb;
 using com.Daldezo.Service.MRP;
 using com.Daldezo.Entity.MRP.TRANS;
 using com.Daldezo.CodeMaster;
 using com.Daldezo.Utility;
-using com.Daldezo.Exception;
 using com.Daldezo.Entity;
 using com.Daldezo.Entity.Exception;
 using log4net;
@@ -19,7 +17,7 @@ using Castle.Services.Transaction;
 namespace com.Daldezo.Service.MRP.Impl
 {
     [Transactional]
-    public class MrpMgrImpl : BaseMgr, IMrpMgr
+    public partial class MrpMgrImpl : BaseMgr, IMrpMgr
     {
         private static ILog logRunMrp = LogManager.GetLogger("MrpLog");
 

@@ -3,25 +3,19 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Web.Services.Protocols;
 using com.Daldezo.CodeMaster;
 using com.Daldezo.Entity.Exception;
 using com.Daldezo.Entity.MRP;
 using com.Daldezo.Entity.MRP.MD;
-using com.Daldezo.Entity.MRP.SI;
 using com.Daldezo.Entity.MRP.TRANS;
 using com.Daldezo.Service.MRP;
 using com.Daldezo.Service.MRP.Impl;
-using com.Daldezo.Service.Ext.MRP;
 using com.Daldezo.Utility;
 using Castle.Services.Transaction;
 using NHibernate.Linq;
 using NHibernate.Stat;
 using NHibernate.Criterion;
 using com.Daldezo.Entity;
-using System.Web;
-using System.Web.SessionState;
-using com.Daldezo.Service.Emails;
 
 namespace com.Daldezo.Service.MRP.Impl
 {
@@ -42,9 +36,9 @@ namespace com.Daldezo.Service.MRP.Impl
         private double ScheduleMrpExSectionPlan(BusinessException businessException, List<MrpExPlanTime> exPlanTimes,
             double currentQty, IEnumerable<MrpExSectionPlan> mrpExSectionPlans, MrpExSectionPlan plan)
         {
-            // Only the first time entry for the plan's line is used. No entry at all leaves the
-            // plan unchanged and only records a message.
-            var currExPlanTime = exPlanTimes.FirstOrDefault(e => e.ProdLine == plan.ProductLine);
+            // The time entry of the plan's line and week is used. No entry at all leaves the plan
+            // unchanged and only records a message.
+            var currExPlanTime = exPlanTimes.FirstOrDefault(e => e.ProductLine == plan.ProductLine && e.DateIndex == plan.DateIndex);
 
             if (currExPlanTime != null)
             {
@@ -215,7 +209,7 @@ namespace com.Daldezo.Service.MRP.Impl
             //获取生产线日历
             IList<ProdLineExInstance> prodLineExInstanceList = genericMgr.FindAll<ProdLineExInstance>
                      ("from ProdLineExInstance where DateType = ? and DateIndex between ? and ? ",
-                     new object[] { TimeUnit.Month, exPlanList.Min(p => p.DateIndex), exPlanList.Max(p => p.DateIndex) });
+                     new object[] { TimeUnit.Week, exPlanList.Min(p => p.DateIndex), exPlanList.Max(p => p.DateIndex) });
             // Anonymous types with the same member names and order compare by value, so the lookup
             // below with a new anonymous key finds the group.
             var prodLineExInstanceDictionary = prodLineExInstanceList.GroupBy(p =>
@@ -260,7 +254,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 else
                 {
                     //没有找到断面:{0} 对应的挤出资源.
-                    businessException.AddMessage(new Message(MessageType.ErrorMessage, "没有找到断面:{0} 对应的挤出资源.", new string[] { itemMgr.GetCacheItem(minExPlan.Section).CodeDescription }));
+                    businessException.AddMessage(new Message(MessageType.Error, "没有找到断面:{0} 对应的挤出资源.", new string[] { itemMgr.GetCacheItem(minExPlan.Section).CodeDescription }));
                 }
             }
             return sectionExPlanList;

@@ -10,16 +10,18 @@ namespace com.Daldezo.Service.MRP.Impl
         #region 变量定义
 
         /// <summary>
-        /// Data access of the planning runs. The collaborators for working calendar, flow, order,
-        /// system settings and customization data are the properties of MrpMgrImpl.2.cs; the
-        /// container fills them all.
+        /// Data access and items of the planning runs. The collaborators for working calendar,
+        /// flow, order, system settings and customization data are the properties of
+        /// MrpMgrImpl.2.cs; the container fills them all.
         /// </summary>
         public IGenericMgr genericMgr { get; set; }
+        public IItemMgr itemMgr { get; set; }
 
         /// <summary>
-        /// One snapshot at a time within this process.
+        /// One snapshot and one planning run at a time within this process.
         /// </summary>
         private static readonly object GetMrpSnapShotLock = new object();
+        private static readonly object RunMrpLock = new object();
         private static ILog logGenMrpSnapShot = LogManager.GetLogger("MrpSnapShotLog");
 
         #endregion

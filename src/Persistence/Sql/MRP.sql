@@ -41,3 +41,11 @@ BEGIN
     END IF;
 END
 $$ LANGUAGE plpgsql;
+
+-- Ends the extrusion schedule of a week: the item plans of the version take the time window of
+-- their section plan, within which they are in effect.
+CREATE FUNCTION USP_Busi_MRP_ScheduleEx(p_DateIndex text, p_SnapTime timestamp, p_PlanVersion timestamp) RETURNS void AS $$
+    UPDATE MRP_MrpExItemPlan i SET DateTimeFrom = s.StartTime, DateTimeTo = s.WindowTime, EffectiveDate = s.WindowTime
+    FROM MRP_MrpExSectionPlan s
+    WHERE s.Id = i.SectionId AND i.PlanVersion = p_PlanVersion AND i.DateIndex = p_DateIndex;
+$$ LANGUAGE sql;

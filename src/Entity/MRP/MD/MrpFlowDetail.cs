@@ -27,5 +27,7 @@ namespace com.Daldezo.Entity.MRP.MD
         public double SafeStock { get; set; }
         public double MaxStock { get; set; }
         public int Sequence { get; set; }
+        public int MrpPriority { get; set; }
+        public double BatchSize { get; set; }
     }
 }

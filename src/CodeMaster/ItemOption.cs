@@ -1,0 +1,7 @@
+namespace com.Daldezo.CodeMaster
+{
+    public enum ItemOption
+    {
+        IOC = 1
+    }
+}

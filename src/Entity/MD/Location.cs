@@ -1,0 +1,7 @@
+namespace com.Daldezo.Entity.MD
+{
+    public class Location
+    {
+        public string Code { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace com.Daldezo.Entity.MRP.MD
+{
+    public class HuToMapping
+    {
+    }
+}

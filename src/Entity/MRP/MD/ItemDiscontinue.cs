@@ -1,0 +1,11 @@
+namespace com.Daldezo.Entity.MRP.MD
+{
+    public class ItemDiscontinue
+    {
+        /// <summary>
+        /// The item that replaces the discontinued OldItem.
+        /// </summary>
+        public string Item { get; set; }
+        public string OldItem { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using com.Daldezo.CodeMaster;
+
+namespace com.Daldezo.Entity.MRP.TRANS
+{
+    public class PurchasePlanMaster
+    {
+        public int Id { get; set; }
+        public string Flow { get; set; }
+        public string FlowDescription { get; set; }
+        public TimeUnit DateType { get; set; }
+        public DateTime PlanVersion { get; set; }
+        public DateTime SnapTime { get; set; }
+        public DateTime SourcePlanVersion { get; set; }
+        public bool IsRelease { get; set; }
+        public int CreateUserId { get; set; }
+        public string CreateUserName { get; set; }
+        public DateTime CreateDate { get; set; }
+        public int LastModifyUserId { get; set; }
+        public string LastModifyUserName { get; set; }
+        public DateTime LastModifyDate { get; set; }
+    }
+}
