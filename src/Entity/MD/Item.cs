@@ -9,10 +9,12 @@ namespace com.Daldezo.Entity.MD
         public string Uom { get; set; }
         public decimal UnitCount { get; set; }
         public ItemOption ItemOption { get; set; }
+
         /// <summary>
         /// Minutes of work per unit count.
         /// </summary>
         public double WorkHour { get; set; }
+
         public string CodeDescription
         {
             get { return Code + "[" + Description + "]"; }

@@ -16,6 +16,7 @@ namespace com.Daldezo.Entity.MRP.MD
         public ApsPriorityType ApsPriority { get; set; }
         public ShiftType ShiftType { get; set; }
         public double Correction { get; set; }
+
         /// <summary>
         /// Always 0 here; the section plans mapped from the instance compute their own. It keeps
         /// AutoMapper from flattening Correction.Qty into them, which fails on this runtime.

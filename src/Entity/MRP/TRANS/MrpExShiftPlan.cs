@@ -38,6 +38,7 @@ namespace com.Daldezo.Entity.MRP.TRANS
         public bool IsNew { get; set; }
         public bool IsFreeze { get; set; }
         public MrpShiftPlanStatus Status { get; set; }
+
         /// <summary>
         /// The order of the plan, found by PlanNo; not stored with it.
         /// </summary>

@@ -29,10 +29,12 @@ namespace com.Daldezo.Entity.MRP.TRANS
         public string SourceFlow { get; set; }
         public string SourceParty { get; set; }
         public string Logs { get; set; }
+
         public double TotalQty
         {
             get { return Qty + AdjustQty; }
         }
+
         /// <summary>
         /// The details of the plan; not stored with it.
         /// </summary>

@@ -24,6 +24,7 @@ namespace com.Daldezo.Entity.MRP.TRANS
         public double CurrentCheQty { get; set; }
         public double UnitCount { get; set; }
         public double WorkHour { get; set; }
+
         public double TotalQty
         {
             get { return Qty + AdjustQty; }

@@ -23,6 +23,7 @@ namespace com.Daldezo.Entity.MRP.TRANS
         public string ParentItem { get; set; }
         public string Bom { get; set; }
         public bool IsMes { get; set; }
+
         /// <summary>
         /// The route of the plan while the run computes it; not stored.
         /// </summary>
