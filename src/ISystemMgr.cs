@@ -8,6 +8,6 @@ namespace com.Daldezo.Service
 
         string GetCodeDetailDescription(com.Daldezo.CodeMaster.CodeMaster code, string value);
 
-        string GetEntityPreferenceValue(EntityPreference.CodeEnum code, bool isCache);
+        string GetEntityPreferenceValue(EntityPreference.CodeEnum code, bool isThrowIfMissing);
     }
 }

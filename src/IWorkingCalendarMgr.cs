@@ -8,8 +8,6 @@ namespace com.Daldezo.Service
 {
     public interface IWorkingCalendarMgr
     {
-        IList<WorkingCalendarView> GetWorkingCalendarViewList(string partyFrom, string flow, DateTime dateFrom, DateTime dateTo);
-
         DateTime GetStartTimeAtWorkingDate(DateTime windowTime, double leadTime, TimeUnit timeUnit, string partyFrom, string flow, IList<WorkingCalendarView> workingCalendarViewList);
 
         /// <summary>
@@ -17,5 +15,22 @@ namespace com.Daldezo.Service
         /// replaces the special times of the wider levels that overlap it.
         /// </summary>
         IList<SpecialTime> GetSpecialTime(List<SpecialTime> companySpecialTimes, List<SpecialTime> regionSpecialTimes, List<SpecialTime> lineSpecialTimes);
+
+        /// <summary>
+        /// The start and end of a shift on a date.
+        /// </summary>
+        void GetStartTimeAndWindowTime(string shiftCode, DateTime date, out DateTime startTime, out DateTime windowTime);
+
+        /// <summary>
+        /// The calendar from dateFrom to dateTo: the periods stored for the region and the flow,
+        /// and the working shifts of every day, in time order.
+        /// </summary>
+        IList<WorkingCalendarView> GetWorkingCalendarViewList(string region, string flow, DateTime dateFrom, DateTime dateTo);
+
+        /// <summary>
+        /// The date itself when it falls in a working period of the calendar, else the start of
+        /// the next one.
+        /// </summary>
+        DateTime GetStartTimeAtWorkingDate(DateTime date, string region, string flow, IList<WorkingCalendarView> workingCalendarViewList);
     }
 }

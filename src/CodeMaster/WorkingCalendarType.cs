@@ -2,7 +2,7 @@ namespace com.Daldezo.CodeMaster
 {
     public enum WorkingCalendarType
     {
-        Work = 0,
-        Rest = 1
+        Work = 1,
+        Rest = 2
     }
 }

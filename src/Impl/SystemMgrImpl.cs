@@ -1,4 +1,5 @@
 using System.Linq;
+using com.Daldezo.Entity.Exception;
 using com.Daldezo.Entity.SYS;
 
 namespace com.Daldezo.Service.Impl
@@ -21,12 +22,14 @@ namespace com.Daldezo.Service.Impl
             return codeDetail != null ? codeDetail.Description : value;
         }
 
-        /// <summary>
-        /// The value is read from the database each time, whether or not isCache is set.
-        /// </summary>
-        public string GetEntityPreferenceValue(EntityPreference.CodeEnum code, bool isCache)
+        public string GetEntityPreferenceValue(EntityPreference.CodeEnum code, bool isThrowIfMissing)
         {
-            return genericMgr.FindById<EntityPreference>((int)code).Value;
+            EntityPreference entityPreference = genericMgr.FindById<EntityPreference>((int)code);
+            if (entityPreference == null && isThrowIfMissing)
+            {
+                throw new BusinessException("没有找到系统参数{0}", code);
+            }
+            return entityPreference == null ? null : entityPreference.Value;
         }
     }
 }

@@ -86,6 +86,7 @@ namespace com.Daldezo.Persistence
             mapper.Class<RoutingMaster>(c => c.Id(x => x.Code, m => m.Generator(Generators.Assigned)));
             mapper.Class<PlanBackflush>(c => { });
             mapper.Class<ProductLineLocationDetail>(c => { });
+            mapper.Class<ShiftDetail>(c => { });
         }
     }
 }

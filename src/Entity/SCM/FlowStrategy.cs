@@ -9,5 +9,6 @@ namespace com.Daldezo.Entity.SCM
         public com.Daldezo.CodeMaster.FlowStrategy Strategy { get; set; }
         public decimal LeadTime { get; set; }
         public decimal EmergencyLeadTime { get; set; }
+        public bool IsCheckMrpDailyPlan { get; set; }
     }
 }

@@ -10,7 +10,9 @@ namespace com.Daldezo.Entity.SYS
 
         public enum CodeEnum
         {
-            DecimalLength = 1
+            DecimalLength = 1,
+            LastShiftTime = 2,
+            MrpTaktTime = 3
         }
     }
 }

@@ -14,5 +14,6 @@ namespace com.Daldezo.Entity.VIEW
         public DateTime DateFrom { get; set; }
         public DateTime DateTo { get; set; }
         public WorkingCalendarType Type { get; set; }
+        public string ShiftCode { get; set; }
     }
 }
