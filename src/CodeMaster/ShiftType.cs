@@ -4,6 +4,7 @@ namespace com.Daldezo.CodeMaster
     {
         _1 = 1,
         _2 = 2,
-        _3 = 3
+        _3 = 3,
+        Three = _3
     }
 }

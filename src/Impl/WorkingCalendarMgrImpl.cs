@@ -74,7 +74,7 @@ namespace com.Daldezo.Service.Impl
                     GetShiftTime(shiftDetail, date, out startTime, out windowTime);
                     if (windowTime > dateFrom && startTime < dateTo)
                     {
-                        workingCalendarViewList.Add(new WorkingCalendarView { Type = WorkingCalendarType.Work, ShiftCode = shiftDetail.Shift, DateFrom = startTime, DateTo = windowTime });
+                        workingCalendarViewList.Add(new WorkingCalendarView { Type = WorkingCalendarType.Work, ShiftCode = shiftDetail.Shift, Date = date, DateFrom = startTime, DateTo = windowTime });
                     }
                 }
             }

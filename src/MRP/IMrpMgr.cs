@@ -27,6 +27,18 @@ namespace com.Daldezo.Service.MRP
 
         void AdjustMrpExShiftPlanWorkingCalendar(string dateIndex, string flow);
 
+        void AdjustMrpExShiftPlan(IList<MrpExShiftPlan> mrpExShiftPlanList);
+
+        ProdLineExInstance LoadVirtualProdLineExInstance(Double qty = 1);
+
+        void AdjustMrpExShiftPlanWorkingCalendar(DateTime planDate, string flow);
+
+        void AdjustMrpExShiftPlanWorkingCalendar(List<MrpExShiftPlan> mrpExShiftPlanList);
+
+        List<MrpExShiftPlan> GetMrpExShiftPlanList(DateTime planDate, string flow, string shift = null);
+
+        void ReleaseExPlan(string flow, DateTime planVersion, DateTime planDate);
+
         double AdjustMrpMiPlan(IList<MrpMiPlan> mrpMiPlanList);
 
         double ReleaseMiPlan(IList<MrpMiPlan> mrpMiPlanList);

@@ -39,6 +39,7 @@ namespace com.Daldezo.Persistence
             mapper.Class<MrpExDateIndex>(c => { });
             mapper.Class<MrpExShiftPlan>(c => { });
             mapper.Class<MrpExOrder>(c => { });
+            mapper.Class<MrpExPlanMaster>(c => { });
             mapper.Class<MrpFiPlan>(c => c.Property(x => x.Logs, m => m.Type(NHibernateUtil.StringClob)));
             mapper.Class<MrpFiShiftPlan>(c => { });
             // Ids of the MI plans are given by the code, from the highest one stored.

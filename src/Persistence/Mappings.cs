@@ -87,6 +87,7 @@ namespace com.Daldezo.Persistence
             mapper.Class<PlanBackflush>(c => { });
             mapper.Class<ProductLineLocationDetail>(c => { });
             mapper.Class<ShiftDetail>(c => { });
+            mapper.Class<ShiftMaster>(c => c.Id(x => x.Code, m => m.Generator(Generators.Assigned)));
         }
     }
 }

@@ -13,6 +13,11 @@ namespace com.Daldezo.Entity.VIEW
         public string Flow { get; set; }
         public DateTime DateFrom { get; set; }
         public DateTime DateTo { get; set; }
+
+        /// <summary>
+        /// The working day the period belongs to; a night shift's is the day it starts.
+        /// </summary>
+        public DateTime Date { get; set; }
         public WorkingCalendarType Type { get; set; }
         public string ShiftCode { get; set; }
     }

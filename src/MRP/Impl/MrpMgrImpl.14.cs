@@ -1,33 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.Daldezo.Service.Ext.MasterData;
 using Castle.Services.Transaction;
 using com.Daldezo.Entity.ORD;
 using com.Daldezo.Entity.MRP.TRANS;
 using com.Daldezo.CodeMaster;
 using com.Daldezo.Entity;
 using com.Daldezo.Utility;
-using com.Daldezo.Service.Criteria;
-using com.Daldezo.Service.Exception;
 using com.Daldezo.Entity.INV;
-using com.Daldezo.Entity.WMS;
-using com.Daldezo.Service.Procurement;
-using com.Daldezo.Entity.Business;
-using com.Daldezo.Utility.SKU;
-using com.Daldezo.Service.Expression;
 using com.Daldezo.Entity.MRP;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.Util;
 using NPOI.SS.UserModel;
-using com.Daldezo.Entity.Procurement;
-using NHibernate.Expression;
-using com.Daldezo.Service.Async; 
 using com.Daldezo.Entity.BIL;
 using NHibernate.Transform;
 using com.Daldezo.Entity.PRD;
-using com.Daldezo.Entity.ISS;
-using com.Daldezo.Entity.WMS.EXT;
 
 namespace com.Daldezo.Service.MRP.Impl
 {
@@ -128,10 +115,10 @@ namespace com.Daldezo.Service.MRP.Impl
         private void SequenceMrpExShiftPlanList(ref List<MrpExShiftPlan> mrpExShiftPlanList, List<string> needTurns)
         {
             var afterMrpExShiftPlanList = new List<MrpExShiftPlan>();
-            // Shifts listed in needTurns keep their individual rows. All other rows are merged per
-            // shift and item.
-            afterMrpExShiftPlanList.AddRange(mrpExShiftPlanList.Where(p => needTurns.Contains(p.Shift)));
-            afterMrpExShiftPlanList.AddRange(mrpExShiftPlanList.Where(p => !needTurns.Contains(p.Shift)).GroupBy(p => new { p.Shift, p.Item, p.ItemDescription }).Select(p =>
+            // Rows of the product types listed in needTurns keep their individual rows. All other
+            // rows are merged per shift and item.
+            afterMrpExShiftPlanList.AddRange(mrpExShiftPlanList.Where(p => needTurns.Contains(p.ProductType)));
+            afterMrpExShiftPlanList.AddRange(mrpExShiftPlanList.Where(p => !needTurns.Contains(p.ProductType)).GroupBy(p => new { p.Shift, p.Item, p.ItemDescription }).Select(p =>
             {
                 // The first row of the group is reused and changed in place. Quantities are
                 // summed, and the time window is widened to the earliest start and the latest

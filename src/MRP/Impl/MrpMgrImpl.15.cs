@@ -8,31 +8,20 @@ using com.Daldezo.Entity.Exception;
 using com.Daldezo.Entity.INV;
 using com.Daldezo.Entity.SYS;
 using com.Daldezo.Entity.ORD;
-using com.Daldezo.Service.Ext.MasterData;
-using com.Daldezo.Entity.MasterData;
 using com.Daldezo.Entity.VIEW;
-using com.Daldezo.Service.Ext.Hql;
 
 using com.Daldezo.CodeMaster;
 using System.Data;
-using com.Daldezo.Service.Hql.Impl;
 using com.Daldezo.Entity.MRP.TRANS;
-using com.Daldezo.Entity.MRP.VIEW;
 using com.Daldezo.Entity.MRP.MD;
-using com.Daldezo.Entity.Procurement;
 using AutoMapper;
-using com.Daldezo.Exceptions;
 using com.Daldezo.Service.MRP;
-using com.Daldezo.Service.Ext.MRP;
-using com.Daldezo.Utility.License;
 using System.Xml.Serialization;
-using com.Daldezo.Utility.License.Schema;
 namespace com.Daldezo.Service.MRP.Impl
 {
     [Transactional]
-    public class MrpMgrImpl : BaseMgr, IMrpMgr
+    public partial class MrpMgrImpl : BaseMgr, IMrpMgr
     {
-        public IWorkingCalendarMgr workingCalendarMgr { get; set; }
         #region Customzied Public Methods
         [Transaction(TransactionMode.Requires)]
         public void AdjustMrpExShiftPlan(IList<MrpExShiftPlan> mrpExShiftPlanList)
@@ -69,7 +58,7 @@ namespace com.Daldezo.Service.MRP.Impl
                             .LastOrDefault();
 
                         var prodLineExInstance = ((IQueryMgr)genericMgr).FindAll<ProdLineExInstance>(" from ProdLineExInstance where ProductLine =? and Item =? and DateIndex=? and DateType=? ",
-                         new object[] { shiftPlan.ProductLine, shiftPlan.Section, shiftPlan.DateIndex, TimeUnit.Month }).FirstOrDefault();
+                         new object[] { shiftPlan.ProductLine, shiftPlan.Section, shiftPlan.DateIndex, TimeUnit.Week }).FirstOrDefault();
 
                         // A virtual section never uses the looked-up resource. It uses a synthetic
                         // one with both speed factors at 1 and no switch time, so no resource row
@@ -109,8 +98,8 @@ namespace com.Daldezo.Service.MRP.Impl
                             shiftPlan.PlanStartTime = shiftPlan.StartTime;
                             shiftPlan.PlanWindowTime = shiftPlan.WindowTime;
                         }
-                        previousPlan.Speed = prodLineExInstance.MrpSpeed * prodLineExInstance.SpeedTimes;
-                        previousPlan.SwitchTime = prodLineExInstance.SwitchTime;
+                        shiftPlan.Speed = prodLineExInstance.MrpSpeed * prodLineExInstance.SpeedTimes;
+                        shiftPlan.SwitchTime = prodLineExInstance.SwitchTime;
 
                         genericMgr.Create(shiftPlan);
 

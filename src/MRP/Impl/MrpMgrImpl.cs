@@ -18,10 +18,12 @@ namespace com.Daldezo.Service.MRP.Impl
         public IItemMgr itemMgr { get; set; }
 
         /// <summary>
-        /// One snapshot and one planning run at a time within this process.
+        /// One snapshot, one planning run and one release of extrusion plans at a time within this
+        /// process.
         /// </summary>
         private static readonly object GetMrpSnapShotLock = new object();
         private static readonly object RunMrpLock = new object();
+        private static readonly object ReleaseExPlanLock = new object();
         private static ILog logGenMrpSnapShot = LogManager.GetLogger("MrpSnapShotLog");
 
         #endregion

@@ -6,15 +6,12 @@ namespace com.Daldezo.Service.MRP.Impl
     using com.Daldezo.Entity;
     using com.Daldezo.Entity.BIL;
     using com.Daldezo.Entity.MD;
-    using com.Daldezo.Entity.MRP.BIL;
     using com.Daldezo.Entity.MRP.MD;
     using com.Daldezo.Entity.MRP.TRANS;
-    using com.Daldezo.Entity.MRP.VIEW;
     using com.Daldezo.Entity.ORD;
     using com.Daldezo.Entity.SCM;
     using com.Daldezo.Utility;
     using Castle.Services.Transaction;
-    using NHibernate.Expression;
     using AutoMapper;
     using System.Data.SqlClient;
 
@@ -102,10 +99,8 @@ namespace com.Daldezo.Service.MRP.Impl
                 {
                     foreach (MrpExPlanMaster mrpExMestPlanMaster in lastExMestPlanMasterList)
                     {
-                        // The previous release is queried with the flow argument. When flow is
-                        // null or empty, the equality check on ProductLine will not match ordinary
-                        // rows.
-                        parm = new List<object> { flow, mrpExMestPlanMaster.ReleaseVersion, currentShift };
+                        // The previous release of each line is queried with the line of its master.
+                        parm = new List<object> { mrpExMestPlanMaster.ProductLine, mrpExMestPlanMaster.ReleaseVersion, currentShift };
                         hql = @"from MrpExShiftPlan s where s.ProductLine = ? and s.ReleaseVersion =? and s.Shift =? and s.Qty>0
                                 order by s.Shift desc,s.Sequence desc ";
                         // Only the last row (the highest shift and sequence, with Qty > 0) of each

@@ -21,5 +21,10 @@ namespace com.Daldezo.Entity.MRP.TRANS
         public double NetQty { get; set; }
         public double SectionQty { get; set; }
         public double CurrentQty { get; set; }
+
+        /// <summary>
+        /// What the released shift plans already make of the item; not stored.
+        /// </summary>
+        public double UsedQty;
     }
 }

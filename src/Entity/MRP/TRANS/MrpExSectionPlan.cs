@@ -74,6 +74,17 @@ namespace com.Daldezo.Entity.MRP.TRANS
         /// </summary>
         public IList<MrpExItemPlan> MrpExItemPlanList;
 
+        /// <summary>
+        /// A release cuts the run into pieces per shift: the Id of the run a piece is cut from,
+        /// the run's shifts and switch minutes not yet dealt, and the shift of the piece. Not
+        /// stored.
+        /// </summary>
+        public int NewId;
+        public double LeftShiftQty;
+        public double LeftSwitchTime;
+        public DateTime ShiftDateFrom;
+        public DateTime ShiftDateTo;
+
         public void AddMrpExPlanItem(MrpExItemPlan mrpExItemPlan)
         {
             if (MrpExItemPlanList == null)

@@ -22,6 +22,7 @@ namespace com.Daldezo.Entity.MRP.TRANS
         public string Remark { get; set; }
         public int Sequence { get; set; }
         public DateTime PlanDate { get; set; }
+        public DateTime ReleaseVersion { get; set; }
         public string Shift { get; set; }
         public int ShiftType { get; set; }
         public double ShiftQty { get; set; }
@@ -30,6 +31,8 @@ namespace com.Daldezo.Entity.MRP.TRANS
         public DateTime PlanStartTime { get; set; }
         public DateTime PlanWindowTime { get; set; }
         public double Qty { get; set; }
+        public double ReceivedQty { get; set; }
+        public double OpQty { get; set; }
         public double RateQty { get; set; }
         public double UnitCount { get; set; }
         public double TurnQty { get; set; }
@@ -37,11 +40,17 @@ namespace com.Daldezo.Entity.MRP.TRANS
         public double SwitchTime { get; set; }
         public bool IsNew { get; set; }
         public bool IsFreeze { get; set; }
+        public bool IsCorrection { get; set; }
         public MrpShiftPlanStatus Status { get; set; }
 
         /// <summary>
         /// The order of the plan, found by PlanNo; not stored with it.
         /// </summary>
         public MrpExOrder MrpExOrder;
+
+        /// <summary>
+        /// The shifts that the quantity needs with its switch time; computed, not stored.
+        /// </summary>
+        public double CalShiftQty;
     }
 }
