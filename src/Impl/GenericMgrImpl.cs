@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
+using com.Daldezo.Persistence;
 using com.Daldezo.Stubs;
 using NHibernate;
 using NHibernate.Criterion;
@@ -11,15 +11,18 @@ namespace com.Daldezo.Service.Impl
 {
     /// <summary>
     /// IGenericMgr and IQueryMgr over the current NHibernate session. Outside a transaction each
-    /// write is flushed at once. Native SQL runs through the T-SQL rewrite of stubs/.
+    /// write is flushed at once. Native SQL runs through the T-SQL rewrite of stubs/; stored
+    /// procedures run through ISqlDao.
     /// </summary>
     public class GenericMgrImpl : BaseMgr, IGenericMgr
     {
         private readonly ISessionFactory sessionFactory;
+        private readonly ISqlDao sqlDao;
 
-        public GenericMgrImpl(ISessionFactory sessionFactory)
+        public GenericMgrImpl(ISessionFactory sessionFactory, ISqlDao sqlDao)
         {
             this.sessionFactory = sessionFactory;
+            this.sqlDao = sqlDao;
         }
 
         private ISession Session
@@ -181,27 +184,7 @@ namespace com.Daldezo.Service.Impl
 
         public void ExecuteStoredProcedure(string procedureName, SqlParameter[] parameters)
         {
-            Session.Flush();
-            string sql = "select " + procedureName + "(" + string.Join(", ", parameters.Select(p => "?")) + ")";
-            SetParameters(Session.CreateSQLQuery(sql), parameters.Select(p => p.Value == System.DBNull.Value ? null : p.Value).ToArray(), parameters.Select(p => TypeOf(p.SqlDbType)).ToArray()).ExecuteUpdate();
-        }
-
-        /// <summary>
-        /// The NHibernate type of a SQL Server parameter type, so that null values bind typed.
-        /// </summary>
-        internal static IType TypeOf(SqlDbType type)
-        {
-            switch (type)
-            {
-                case SqlDbType.Int: return NHibernateUtil.Int32;
-                case SqlDbType.SmallInt: return NHibernateUtil.Int16;
-                case SqlDbType.BigInt: return NHibernateUtil.Int64;
-                case SqlDbType.Bit: return NHibernateUtil.Boolean;
-                case SqlDbType.Decimal: return NHibernateUtil.Decimal;
-                case SqlDbType.Float: return NHibernateUtil.Double;
-                case SqlDbType.DateTime: return NHibernateUtil.DateTime;
-                default: return NHibernateUtil.String;
-            }
+            sqlDao.GetDatasetByStoredProcedure(procedureName, parameters);
         }
     }
 }

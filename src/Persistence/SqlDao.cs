@@ -51,7 +51,9 @@ namespace com.Daldezo.Persistence
                     parameter.ParameterName = "p" + i;
                     // SQL Server's datetime has no time zone: a PostgreSQL timestamp, which Npgsql calls DateTime2.
                     parameter.DbType = parameters[i].DbType == DbType.DateTime ? DbType.DateTime2 : parameters[i].DbType;
-                    parameter.Value = parameters[i].Value ?? DBNull.Value;
+                    object value = parameters[i].Value;
+                    // An enum goes as its number, as SQL Server takes it.
+                    parameter.Value = value is Enum ? Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType())) : value ?? DBNull.Value;
                     command.Parameters.Add(parameter);
                 }
                 DataTable table = new DataTable();
