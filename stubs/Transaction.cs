@@ -1,7 +1,8 @@
 // Stand-in for Castle.Services.Transaction, which no registry here serves: the attributes that the
 // managers carry and the interceptor that the container puts on every manager. A method marked
 // [Transaction] runs in one database transaction of the current NHibernate session: commit on
-// return, rollback on an exception; a call made while a transaction is open joins it.
+// return, rollback on an exception; a call made while a transaction is open joins it. When the
+// outermost intercepted call ends, the session is cleared, so the next call starts from the database.
 using System;
 using System.Reflection;
 using Castle.DynamicProxy;
@@ -32,6 +33,9 @@ namespace Castle.Services.Transaction
 
     public class TransactionInterceptor : Castle.DynamicProxy.IInterceptor
     {
+        [ThreadStatic]
+        private static int depth;
+
         private readonly ISessionFactory sessionFactory;
 
         public TransactionInterceptor(ISessionFactory sessionFactory)
@@ -40,6 +44,19 @@ namespace Castle.Services.Transaction
         }
 
         public void Intercept(IInvocation invocation)
+        {
+            depth++;
+            try
+            {
+                InterceptCall(invocation);
+            }
+            finally
+            {
+                if (--depth == 0) sessionFactory.GetCurrentSession().Clear();
+            }
+        }
+
+        private void InterceptCall(IInvocation invocation)
         {
             MethodInfo method = invocation.MethodInvocationTarget ?? invocation.Method;
             if (method.GetCustomAttribute<TransactionAttribute>() == null)
@@ -64,7 +81,6 @@ namespace Castle.Services.Transaction
                 catch
                 {
                     transaction.Rollback();
-                    session.Clear();
                     throw;
                 }
             }

@@ -5,6 +5,8 @@ using com.Daldezo.Persistence;
 using com.Daldezo.Stubs;
 using NHibernate;
 using NHibernate.Criterion;
+using NHibernate.Engine;
+using NHibernate.Persister.Entity;
 using NHibernate.Type;
 
 namespace com.Daldezo.Service.Impl
@@ -144,6 +146,11 @@ namespace com.Daldezo.Service.Impl
 
         public void Update(object instance)
         {
+            // An object handed in from outside replaces the copy of the same row that the job loaded.
+            ISessionImplementor session = Session.GetSessionImplementation();
+            IEntityPersister persister = session.GetEntityPersister(null, instance);
+            object loaded = session.PersistenceContext.GetEntity(session.GenerateEntityKey(persister.GetIdentifier(instance), persister));
+            if (loaded != null && loaded != instance) Session.Evict(loaded);
             Session.Update(instance);
             FlushOutsideTransaction();
         }

@@ -261,7 +261,7 @@ namespace com.Daldezo.Service.Tests
             IList<InventoryTransaction> result = mgr.InventoryInspect(Inspect(4));
 
             Assert.Equal(new decimal[] { -4, 4 }, result.Select(t => t.Qty));
-            Assert.Equal(new[] { "6 Qualified None ", "4 Inspect Inspect INS1" }, Stock("L1").Select(l => l.Qty + " " + l.QualityType + " " + l.OccupyType + " " + l.OccupyReferenceNo));
+            Assert.Equal(new[] { "6 Qualified None ", "4 Inspect Inspect INS1" }, Stock("L1").Select(l => l.Qty.ToString("0.##") + " " + l.QualityType + " " + l.OccupyType + " " + l.OccupyReferenceNo));
             Assert.Equal(new[] { TransactionType.INP_QC_Issue, TransactionType.INP_QC_Receive }, LocationTransactions().Select(t => t.TransactionType));
             Assert.Null(mgr.InventoryInspect(new InspectMaster { InspectDetails = new List<InspectDetail>() }));
         }
@@ -277,7 +277,7 @@ namespace com.Daldezo.Service.Tests
                 new InspectResult { InspectDetailId = 5, JudgeResult = JudgeResult.Qualified, JudgeQty = 3 },
                 new InspectResult { InspectDetailId = 5, JudgeResult = JudgeResult.Rejected, JudgeQty = 1 } });
 
-            Assert.Equal(new[] { "6 Qualified", "3 Qualified", "1 Reject" }, Stock("L1").Select(l => l.Qty + " " + l.QualityType));
+            Assert.Equal(new[] { "6 Qualified", "3 Qualified", "1 Reject" }, Stock("L1").Select(l => l.Qty.ToString("0.##") + " " + l.QualityType));
             Assert.All(Stock("L1"), l => Assert.Equal(OccupyType.None, l.OccupyType));
             Assert.Equal(new[] { "INP_QUALIFY Out Inspect", "INP_QUALIFY In Qualified", "INP_REJECT Out Inspect", "INP_REJECT In Reject" },
                 LocationTransactions().Skip(2).Select(t => t.TransactionType + " " + t.IOType + " " + t.QualityType));
@@ -314,7 +314,7 @@ namespace com.Daldezo.Service.Tests
             Assert.Equal("- 3,H1 6", StockOf("L1"));
             Assert.Equal("H1L", mgr.GetHuLocationLotDetail("H1").LotNo);
             Assert.Equal(com.Daldezo.CodeMaster.HuStatus.InLocation, container.Resolve<IHuMgr>().GetHuStatus("H1").Status);
-            Assert.Equal(new[] { "PACK_ISS Out -3 ", "PACK_RCT In 3 H1" }, LocationTransactions().Select(t => t.TransactionType + " " + t.IOType + " " + t.Qty + " " + t.HuId));
+            Assert.Equal(new[] { "PACK_ISS Out -3 ", "PACK_RCT In 3 H1" }, LocationTransactions().Select(t => t.TransactionType + " " + t.IOType + " " + t.Qty.ToString("0.##") + " " + t.HuId));
         }
 
         [Fact]

@@ -49,12 +49,15 @@ namespace com.Daldezo.Service.Tests
         [Fact]
         public void AdjustMrpMiPlan_StoresThePlansAndReturnsTheMinutesLeftInTheDay()
         {
-            MrpMiPlan stored = Plan("A", 10, 90, 5, 20, 2);
+            MrpMiPlan stored = Plan("A", 10, 90, 0, 20, 2);
             stored.Id = 5;
             genericMgr.Create(stored);
+            // The planner's edit comes back as a copy of the stored row, as a client sends it.
+            MrpMiPlan edited = Plan("A", 10, 90, 5, 20, 2);
+            edited.Id = 5;
             MrpMiPlan added = Plan("B", 20, 40, 4, 10, 3);
 
-            double left = mrpMgr.AdjustMrpMiPlan(new List<MrpMiPlan> { stored, added });
+            double left = mrpMgr.AdjustMrpMiPlan(new List<MrpMiPlan> { edited, added });
 
             // 1440 - 3 * 30, less 100 / 20 * 2 for A and 40 / 10 * 3 for B.
             Assert.Equal(1328, left, 6);

@@ -27,9 +27,10 @@ namespace com.Daldezo.Service.Tests
             genericMgr.Create(new CodeDetail { Code = CodeMaster.CodeMaster.OrderStatus, Value = "1", Description = "Released" });
         }
 
-        private OrderMaster Order(string orderNo, OrderStatus status, OrderType type = OrderType.Transfer, string flow = "F1", DateTime? windowTime = null)
+        private OrderMaster Order(string orderNo, OrderStatus status, OrderType type = OrderType.Transfer, string flow = "F1", DateTime? windowTime = null, Action<OrderMaster> set = null)
         {
             var orderMaster = new OrderMaster { OrderNo = orderNo, Status = status, Type = type, Flow = flow, PartyFrom = "P1", PartyTo = "P2", StartTime = DateTime.Now, WindowTime = windowTime ?? DateTime.Now };
+            set?.Invoke(orderMaster);
             genericMgr.Create(orderMaster);
             return orderMaster;
         }
@@ -192,7 +193,7 @@ namespace com.Daldezo.Service.Tests
         {
             DateTime windowTime = DateTime.Today.AddDays(10);
             SeedBindFlow(windowTime);
-            Order("O1", OrderStatus.Submit, OrderType.Distribution, "F1", windowTime).TraceCode = "T1";
+            Order("O1", OrderStatus.Submit, OrderType.Distribution, "F1", windowTime, set: o => o.TraceCode = "T1");
             Line("O1", "A", 5);
             Line("O1", "B", 2, "BOX");
             Line("O1", "C", 0);
@@ -240,7 +241,7 @@ namespace com.Daldezo.Service.Tests
             Order("C1", OrderStatus.Create, windowTime: yesterday);
             Line("C1", "A", 1);
             Order("C2", OrderStatus.Submit, windowTime: yesterday);
-            Order("C3", OrderStatus.Create, windowTime: yesterday).SubType = OrderSubType.Return;
+            Order("C3", OrderStatus.Create, windowTime: yesterday, set: o => o.SubType = OrderSubType.Return);
             Order("C4", OrderStatus.Create, windowTime: DateTime.Today.AddDays(1));
             Order("C5", OrderStatus.Create, flow: "F2", windowTime: yesterday);
             Order("C6", OrderStatus.Complete, windowTime: yesterday);
@@ -288,11 +289,11 @@ namespace com.Daldezo.Service.Tests
         public void PauseProductOrder_PausesTheBoundKitAndSequenceOrdersAndCancelsTheSequencesLeftEmpty()
         {
             ProductOrder(OrderStatus.Submit);
-            Order("K1", OrderStatus.Submit).OrderStrategy = FlowStrategy.KIT;
-            Order("S1", OrderStatus.Submit).OrderStrategy = FlowStrategy.SEQ;
-            Order("S2", OrderStatus.InProcess).OrderStrategy = FlowStrategy.SEQ;
-            Order("K2", OrderStatus.InProcess).OrderStrategy = FlowStrategy.KIT;
-            Order("X1", OrderStatus.Submit).OrderStrategy = FlowStrategy.SEQ;
+            Order("K1", OrderStatus.Submit, set: o => o.OrderStrategy = FlowStrategy.KIT);
+            Order("S1", OrderStatus.Submit, set: o => o.OrderStrategy = FlowStrategy.SEQ);
+            Order("S2", OrderStatus.InProcess, set: o => o.OrderStrategy = FlowStrategy.SEQ);
+            Order("K2", OrderStatus.InProcess, set: o => o.OrderStrategy = FlowStrategy.KIT);
+            Order("X1", OrderStatus.Submit, set: o => o.OrderStrategy = FlowStrategy.SEQ);
             Binding("PO1", "K1");
             Binding("PO1", "S1");
             Binding("S1", "S2");

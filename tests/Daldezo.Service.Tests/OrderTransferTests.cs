@@ -211,6 +211,17 @@ namespace com.Daldezo.Service.Tests
         }
 
         [Fact]
+        public void CreateProcurementOrderFromXls_ASecondImportOrdersOnlyItsOwnRows()
+        {
+            Flow("PF1", OrderType.Procurement, null, "L2", "A", f => f.IsManualCreateDetail = true);
+            orderMgr.CreateProcurementOrderFromXls(Sheet(1, new object[] { 0, "A", null, 4 }, new object[] { 0, "C", null, 2, "EA", 6, "L2" }), "PF1", null, null, now, now, OrderPriority.Normal);
+
+            string orderNo = orderMgr.CreateProcurementOrderFromXls(Sheet(1, new object[] { 0, "C", null, 3, "EA", 6, "L2" }), "PF1", null, null, now, now, OrderPriority.Normal);
+
+            Assert.Equal("C 3", Lines(orderNo));
+        }
+
+        [Fact]
         public void CreateHuTransferOrder_MovesTheHandlingUnitsOnTheFlow()
         {
             genericMgr.Create(new Hu { HuId = "H1", Item = "A", LotNo = "LOT1", Uom = "EA", BaseUom = "EA", UnitQty = 1, Qty = 5 });
