@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using com.Daldezo.Entity.INV;
 using com.Daldezo.Entity.MD;
+using com.Daldezo.Entity.ORD;
 using com.Daldezo.Entity.VIEW;
 
 namespace com.Daldezo.Service.Impl
@@ -12,13 +13,16 @@ namespace com.Daldezo.Service.Impl
 
         /// <summary>
         /// Reads each handling unit and the stock that holds it: in a location while a lot of
-        /// that unit has stock, otherwise in none.
+        /// that unit has stock, in transit while an open location line of a notice carries it,
+        /// otherwise in none.
         /// </summary>
         public IList<HuStatus> GetHuStatus(IList<string> huIdList)
         {
             IList<Hu> huList = genericMgr.FindAllIn<Hu>("from Hu where HuId in (?", huIdList);
             IList<LocationLotDetail> lotList = genericMgr.FindAllIn<LocationLotDetail>("from LocationLotDetail where HuId in (?", huIdList);
             IList<Location> locationList = genericMgr.FindAllIn<Location>("from Location where Code in (?", lotList.Select(l => l.Location).Distinct());
+            IList<IpLocationDetail> transitList = genericMgr.FindAllIn<IpLocationDetail>("from IpLocationDetail where IsClose = ? and HuId in (?", huIdList, new object[] { false });
+            IList<IpDetail> transitIpDetailList = genericMgr.FindAllIn<IpDetail>("from IpDetail where Id in (?", transitList.Select(t => (object)t.IpDetailId).Distinct());
             IList<HuStatus> huStatusList = new List<HuStatus>();
             foreach (Hu hu in huList)
             {
@@ -44,6 +48,14 @@ namespace com.Daldezo.Service.Impl
                     huStatus.IsFreeze = lot.IsFreeze;
                     huStatus.OccupyType = lot.OccupyType;
                     huStatus.OccupyReferenceNo = lot.OccupyReferenceNo;
+                }
+                IpLocationDetail transit = transitList.FirstOrDefault(t => t.HuId == hu.HuId);
+                if (lot == null && transit != null)
+                {
+                    IpDetail ipDetail = transitIpDetailList.Single(d => d.Id == transit.IpDetailId);
+                    huStatus.Status = com.Daldezo.CodeMaster.HuStatus.InTransit;
+                    huStatus.LocationFrom = ipDetail.LocationFrom;
+                    huStatus.LocationTo = ipDetail.LocationTo;
                 }
                 huStatusList.Add(huStatus);
             }

@@ -20,8 +20,8 @@ namespace com.Daldezo.Service.Impl
         /// <summary>
         /// Numbers the order, drops the lines without quantity, stores the master and the lines
         /// under its number (a line without UnitQty gets it from its Uom and BaseUom, by default
-        /// the same; a line with a routing, its operations), and releases the order when
-        /// IsAutoRelease is set. A quick order (IsQuick) is released, shipped and received at once:
+        /// the same; a line with a routing, its operations; a line's tracers, with its id), and
+        /// releases the order when IsAutoRelease is set. A quick order (IsQuick) is released, shipped and received at once:
         /// a notice made from its lines issues their inputs from stock and ReceiveIp receives it.
         /// </summary>
         [Transaction(TransactionMode.Requires)]
@@ -54,6 +54,11 @@ namespace com.Daldezo.Service.Impl
                     orderOperation.OrderNo = orderMaster.OrderNo;
                     orderOperation.OrderDetailId = orderDetail.Id;
                     genericMgr.Create(orderOperation);
+                }
+                foreach (OrderTracer orderTracer in orderDetail.OrderTracerList ?? new List<OrderTracer>())
+                {
+                    orderTracer.OrderDetailId = orderDetail.Id;
+                    genericMgr.Create(orderTracer);
                 }
             }
             if (orderMaster.IsQuick)

@@ -55,8 +55,8 @@ namespace com.Daldezo.Service.Impl
                     BaseUom = orderDetail.BaseUom,
                     UnitQty = orderDetail.UnitQty,
                     ReceivedQty = orderDetail.OrderDetailInputs.Sum(i => i.ReceiveQty),
-                    LocationFrom = orderDetail.LocationFrom,
-                    LocationTo = orderDetail.LocationTo,
+                    LocationFrom = orderDetail.LocationFrom ?? orderMaster.LocationFrom,
+                    LocationTo = orderDetail.LocationTo ?? orderMaster.LocationTo,
                     CurrentPartyFrom = orderMaster.PartyFrom,
                     CurrentPartyTo = orderMaster.PartyTo,
                     ReceiptDetailInputs = orderDetail.OrderDetailInputs.Select(i => new ReceiptDetailInput

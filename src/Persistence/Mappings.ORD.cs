@@ -20,6 +20,7 @@ namespace com.Daldezo.Persistence
             });
             mapper.Class<OrderBomDetail>(c => c.Property(x => x.OrderedQty, m => m.Column("OrderQty")));
             mapper.Class<OrderOperation>(c => { });
+            mapper.Class<OrderTracer>(c => { });
             mapper.Class<OrderBinding>(c => { });
             mapper.Class<SequenceMaster>(c => c.Id(x => x.SequenceNo, m => m.Generator(Generators.Assigned)));
             mapper.Class<SequenceDetail>(c => { });

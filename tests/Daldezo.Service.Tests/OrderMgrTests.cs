@@ -211,6 +211,10 @@ namespace com.Daldezo.Service.Tests
             Assert.Equal(windowTime.AddDays(-3), bound.StartTime);
             var lines = Rows<OrderDetail>("from OrderDetail where OrderNo = ? order by Sequence", "O200000001");
             Assert.Equal(new[] { ("A", 5m, 1m, "L1"), ("B", 2m, 12m, "L1") }, lines.Select(d => (d.Item, d.OrderedQty, d.UnitQty, d.LocationTo)));
+            // Each line is traced to the demand it came from.
+            var demandLines = Rows<OrderDetail>("from OrderDetail where OrderNo = ? order by Item", "O1");
+            Assert.Equal(new[] { (lines[0].Id, "O1", "A", 5m, demandLines[0].Id, windowTime), (lines[1].Id, "O1", "B", 2m, demandLines[1].Id, windowTime) },
+                Rows<OrderTracer>("from OrderTracer order by Item").Select(t => (t.OrderDetailId, t.Code, t.Item, t.Qty, t.RefId, t.ReqTime)));
         }
 
         [Fact]

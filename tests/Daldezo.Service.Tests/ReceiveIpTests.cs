@@ -186,5 +186,36 @@ namespace com.Daldezo.Service.Tests
             Assert.Equal(5, Rows<OrderDetail>("from OrderDetail").Single().ReceivedQty);
             Assert.Equal(new[] { TransactionType.RCT_WO, TransactionType.ISS_WO }, Rows<LocationTransaction>("from LocationTransaction order by Id").Select(t => t.TransactionType));
         }
+
+        [Fact]
+        public void AHandlingUnitInTransitIsReceivedOnlyAtTheEndOfItsNotice()
+        {
+            IpDetail ipDetail = Notice(5, set: m => m.IsReceiveScanHu = true);
+            genericMgr.Create(new Hu { HuId = "H1", Item = "I1", LotNo = "LOT1", Uom = "EA", BaseUom = "EA", UnitQty = 1, Qty = 5 });
+            IpLocationDetail shipped = Rows<IpLocationDetail>("from IpLocationDetail").Single();
+            shipped.HuId = "H1";
+            shipped.LotNo = "LOT1";
+            genericMgr.Update(shipped);
+            var elsewhere = new ReceiptDetail { ReceiptNo = "RC1", OrderNo = "O9", OrderType = OrderType.Procurement, Item = "I1", Uom = "EA", BaseUom = "EA", UnitQty = 1, LocationTo = "L1", ReceiptDetailInputs = new List<ReceiptDetailInput> { new ReceiptDetailInput { ReceiveQty = 5, HuId = "H1" } } };
+
+            Assert.Equal("条码H1是从库位L1到库位L2的在途库存，不能重复入库。", Assert.Throws<BusinessException>(() => container.Resolve<ILocationDetailMgr>().InventoryIn(elsewhere)).Message);
+
+            ipDetail.AddIpDetailInput(new IpDetailInput { ReceiveQty = 5, HuId = "H1", LotNo = "LOT1" });
+            orderMgr.ReceiveIp(new List<IpDetail> { ipDetail });
+            Assert.Equal("H1 5", string.Join(",", Rows<LocationLotDetail>("from LocationLotDetail where Location = ?", "L2").Select(l => l.HuId + " " + l.Qty.ToString("0.##"))));
+        }
+
+        [Fact]
+        public void AQuickProductionOrderWithItsLocationsOnTheHeaderIsReceivedIntoItsLocationTo()
+        {
+            genericMgr.Create(new FlowMaster { Code = "PL1", Type = OrderType.Production, PartyFrom = "R1", PartyTo = "R1" });
+            var orderMaster = new OrderMaster { Flow = "PL1", Type = OrderType.Production, IsQuick = true, PartyFrom = "R1", PartyTo = "R1", LocationFrom = "L1", LocationTo = "L2", StartTime = DateTime.Now, WindowTime = DateTime.Now,
+                OrderDetails = new List<OrderDetail> { new OrderDetail { Item = "I1", Uom = "EA", OrderedQty = 5 } } };
+
+            orderMgr.CreateOrder(orderMaster);
+
+            Assert.Equal("I1 5", Stock("L2"));
+            Assert.Equal("L2", Rows<ReceiptDetail>("from ReceiptDetail").Single().LocationTo);
+        }
     }
 }
