@@ -58,13 +58,15 @@ namespace com.Daldezo.Service.Impl
 
         /// <summary>
         /// The calendar between the dates: the periods stored for the region's and the flow's
-        /// calendar (null ones apply to all), and the working shifts of the shift records.
+        /// calendar (null ones apply to all), and the working shifts of the shift records less
+        /// the stored rest periods.
         /// </summary>
         public IList<WorkingCalendarView> GetWorkingCalendarViewList(string region, string flow, DateTime dateFrom, DateTime dateTo)
         {
             List<WorkingCalendarView> workingCalendarViewList = genericMgr.FindAll<WorkingCalendarView>("from WorkingCalendarView where (Region = ? or Region is null) and (Flow = ? or Flow is null) and DateTo > ? and DateFrom < ?",
                 new object[] { region, flow, dateFrom, dateTo }).ToList();
             IList<ShiftDetail> shiftDetailList = genericMgr.FindAll<ShiftDetail>("from ShiftDetail where IsActive = ? and (Flow = ? or Flow is null)", new object[] { true, flow });
+            List<WorkingCalendarView> restList = workingCalendarViewList.Where(w => w.Type != WorkingCalendarType.Work).ToList();
             // A shift of the day before may still run into dateFrom.
             for (DateTime date = dateFrom.Date.AddDays(-1); date <= dateTo; date = date.AddDays(1))
             {
@@ -74,7 +76,13 @@ namespace com.Daldezo.Service.Impl
                     GetShiftTime(shiftDetail, date, out startTime, out windowTime);
                     if (windowTime > dateFrom && startTime < dateTo)
                     {
-                        workingCalendarViewList.Add(new WorkingCalendarView { Type = WorkingCalendarType.Work, ShiftCode = shiftDetail.Shift, Date = date, DateFrom = startTime, DateTo = windowTime });
+                        // Only the parts of the shift that no stored rest period covers are worked.
+                        IEnumerable<DateTime[]> parts = new[] { new[] { startTime, windowTime } };
+                        foreach (WorkingCalendarView rest in restList)
+                        {
+                            parts = parts.SelectMany(p => rest.DateTo <= p[0] || rest.DateFrom >= p[1] ? new[] { p } : new[] { new[] { p[0], rest.DateFrom }, new[] { rest.DateTo, p[1] } }.Where(q => q[0] < q[1])).ToList();
+                        }
+                        workingCalendarViewList.AddRange(parts.Select(p => new WorkingCalendarView { Type = WorkingCalendarType.Work, ShiftCode = shiftDetail.Shift, Date = date, DateFrom = p[0], DateTo = p[1] }));
                     }
                 }
             }

@@ -9,6 +9,7 @@ using com.Daldezo.Entity.MRP.ORD;
 using com.Daldezo.Entity.MRP.TRANS;
 using com.Daldezo.Entity.PRD;
 using com.Daldezo.Entity.SCM;
+using com.Daldezo.Entity.VIEW;
 using com.Daldezo.Service.MRP;
 using com.Daldezo.Utility;
 using Xunit;
@@ -193,6 +194,19 @@ namespace com.Daldezo.Service.Tests
         }
 
         [Fact]
+        public void RunMrp_Ex_SkipsTheRestPeriodsOfTheLine()
+        {
+            SeedExtrusion();
+            genericMgr.Create(new WorkingCalendarView { Region = "P1", DateFrom = monday, DateTo = monday.AddDays(1), Type = WorkingCalendarType.Rest });
+
+            mrpMgr.RunMrp(newPlanVersion, sourcePlanVersion, ResourceGroup.EX, week, user);
+
+            // Monday is a day of rest: the run waits for Tuesday's first shift.
+            MrpExSectionPlan section = OfNewVersion<MrpExSectionPlan>().Single();
+            Assert.Equal((monday.AddDays(1), monday.AddDays(1).AddHours(2)), (section.StartTime, section.WindowTime));
+        }
+
+        [Fact]
         public void RunMrp_Ex_NetsDemandAgainstStockAndTransitAndRoundsToQuarterShifts()
         {
             SeedExtrusion();
@@ -208,11 +222,12 @@ namespace com.Daldezo.Service.Tests
             Assert.Equal((35.0, 55.0, 90.0), (section.Qty, section.AdjustQty, section.TotalQty));
         }
 
-        [Fact]
-        public void RunMrp_Seq_WritesFinishingPlans()
+        /// <summary>
+        /// B is finished on machine M1 (route R1 of the routing group) from C, which is bought,
+        /// and goes to the customer; 1000 B are in stock. 60 B are wanted next Tuesday.
+        /// </summary>
+        private DateTime SeedFinishing()
         {
-            // B is finished on machine M1 (route R1 of the routing group) from C, which is bought,
-            // and goes to the customer; 1000 B are in stock.
             Route("DS1", OrderType.Distribution, ResourceGroup.None, "B", "FG", "CUST");
             MrpFlowDetail r1 = Route("R1", OrderType.Production, ResourceGroup.Route, "B", "RM", "FG", "B");
             r1.Machine = "M1";
@@ -233,6 +248,13 @@ namespace com.Daldezo.Service.Tests
             {
                 genericMgr.Create(new ActiveOrder { SnapTime = snapTime, IsIndepentDemand = true, Flow = "DS1", OrderType = OrderType.Distribution, Item = "B", LocationFrom = "FG", LocationTo = "CUST", OrderDetId = order.Item1, StartTime = order.Item2, WindowTime = order.Item2, DemandQty = order.Item3 });
             }
+            return tuesday;
+        }
+
+        [Fact]
+        public void RunMrp_Seq_WritesFinishingPlans()
+        {
+            DateTime tuesday = SeedFinishing();
 
             mrpMgr.RunMrp(newPlanVersion, snapTime, ResourceGroup.SEQ, week, user);
 
@@ -246,6 +268,18 @@ namespace com.Daldezo.Service.Tests
             Assert.Equal(new[] { ("FI1", 10.0, 10, tuesday.Date.AddHours(6)), ("FI2", 10.0, 10, tuesday.Date.AddHours(14)) },
                 shifts.Select(s => (s.Shift, s.Qty, s.Sequence, s.StartTime)));
             Assert.Contains(OfNewVersion<MrpShipPlan>(), p => p.Flow == "PO1" && p.Qty == 60);
+        }
+
+        [Fact]
+        public void RunMrp_Seq_AnUnroutedItemIsLoggedAndTheRestIsStillFinished()
+        {
+            DateTime tuesday = SeedFinishing();
+            genericMgr.Create(new MrpPlan { Flow = "DS2", OrderType = OrderType.Distribution, Item = "Z", Location = "FG", PlanDate = tuesday.Date, LeftQty = 7 });
+
+            mrpMgr.RunMrp(newPlanVersion, snapTime, ResourceGroup.SEQ, week, user);
+
+            Assert.Contains(genericMgr.FindAll<MrpLog>("from MrpLog where PlanVersion = ?", newPlanVersion), l => l.Message == "没有找到物料Z在库位FG的后继路线,需求类型M");
+            Assert.Equal(60.0, OfNewVersion<MrpFiPlan>().Single(p => p.PlanDate == tuesday.Date).Qty);
         }
     }
 }

@@ -130,12 +130,11 @@ namespace com.Daldezo.Service.MRP.Impl
                 string partyFrom = genericMgr.FindById<FlowMaster>(group.k.ProductLine).PartyFrom;
                 // The calendar window reaches 4 days back, so a shift already running at dateFrom
                 // is found, and 30 days forward, so runs can spill over. Only Work periods are
-                // used to place runs. If the start period is not Work, the index is -1 and the
-                // indexing below fails.
+                // used to place runs, from the Work period that holds the start.
                 var workingCalendarViewList = workingCalendarMgr.GetWorkingCalendarViewList(partyFrom, group.k.ProductLine, dateFrom.AddDays(-4), dateFrom.AddDays(30));
                 dateFrom = workingCalendarMgr.GetStartTimeAtWorkingDate(dateFrom, partyFrom, group.k.ProductLine, workingCalendarViewList);
 
-                var firstWorkingCalendarView = workingCalendarViewList.FirstOrDefault(d => dateFrom >= d.DateFrom && dateFrom <= d.DateTo);//开始日期的工作中日历
+                var firstWorkingCalendarView = workingCalendarViewList.FirstOrDefault(d => d.Type == CodeMaster.WorkingCalendarType.Work && dateFrom >= d.DateFrom && dateFrom <= d.DateTo);//开始日期的工作中日历
                 var workingCalendarViewArray = workingCalendarViewList.Where(p => p.Type == CodeMaster.WorkingCalendarType.Work).ToArray();
                 int workingCalendarViewIndex = Array.IndexOf(workingCalendarViewArray, firstWorkingCalendarView);
 

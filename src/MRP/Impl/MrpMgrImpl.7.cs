@@ -83,7 +83,7 @@ namespace com.Daldezo.Service.MRP.Impl
             logRunMrp.Info(string.Format("-{0} - 后加工排产数据准备 - 对象转换 按物料,天汇总数量", newPlanVersion));
             var planList = from d in shipPlanList
                            orderby d.Flow, d.StartTime
-                           where fiFlowDetailDic.ContainsKey(d.Flow) && d.StartTime >= dateFrom
+                           where d.Flow != null && fiFlowDetailDic.ContainsKey(d.Flow) && d.StartTime >= dateFrom
                            group d by new { d.Flow } into m
                            select new
                            {
