@@ -28,6 +28,8 @@ namespace com.Daldezo.Persistence
             // The stock rows already taken into a snapshot, by the Id of their VIEW_LocationDet row.
             mapper.Class<LocationDetail>(c => c.Id(x => x.Id, m => m.Generator(Generators.Assigned)));
             mapper.Class<MrpBom>(c => { });
+            mapper.Class<ItemDiscontinue>(c => { });
+            mapper.Class<HuToMapping>(c => { });
             mapper.Class<ProductType>(c => c.Id(x => x.Code, m => m.Generator(Generators.Assigned)));
             mapper.Class<MrpPlan>(c => { });
             mapper.Class<MrpPlanMaster>(c => c.Id(x => x.PlanVersion, m => m.Generator(Generators.Assigned)));

@@ -281,5 +281,28 @@ namespace com.Daldezo.Service.Tests
             Assert.Contains(genericMgr.FindAll<MrpLog>("from MrpLog where PlanVersion = ?", newPlanVersion), l => l.Message == "没有找到物料Z在库位FG的后继路线,需求类型M");
             Assert.Equal(60.0, OfNewVersion<MrpFiPlan>().Single(p => p.PlanDate == tuesday.Date).Qty);
         }
+
+        [Fact]
+        public void RunMrp_Mi_WritesTheMiPlansOfTheDemandInWholeBatches()
+        {
+            // Q, made on mixing line MI1, is discontinued for P: 10 P a batch, 2 minutes each.
+            ReleasedSnapshot();
+            MrpFlowDetail mi = Route("MI1", OrderType.Production, ResourceGroup.MI, "P", "RM", "FG", "P");
+            mi.UnitCount = 10;
+            mi.BatchSize = 1;
+            mi.Sequence = 10;
+            genericMgr.Update(mi);
+            genericMgr.Create(new ItemDiscontinue { OldItem = "Q", Item = "P" });
+            genericMgr.Create(new Item { Code = "P", Uom = "KG", WorkHour = 2 });
+            genericMgr.Create(new com.Daldezo.Entity.SYS.EntityPreference { Id = (int)com.Daldezo.Entity.SYS.EntityPreference.CodeEnum.MrpTaktTime, Value = "30" });
+            DateTime day = today.AddDays(2);
+            SourcePlan(ResourceGroup.M, new MrpShipPlan { Flow = "MI1", OrderType = OrderType.Production, Item = "Q", LocationFrom = "RM", LocationTo = "FG", StartTime = day, WindowTime = day, Qty = 95 });
+
+            mrpMgr.RunMrp(newPlanVersion, sourcePlanVersion, ResourceGroup.MI, week, user);
+
+            // The 95 Q wanted are made as P, rounded up to 10 batches of 10.
+            MrpMiPlan plan = genericMgr.FindAll<MrpMiPlan>("from MrpMiPlan").Single();
+            Assert.Equal(("MI1", "P", day, newPlanVersion, "KG", 95.0, 5.0, 10.0), (plan.ProductLine, plan.Item, plan.PlanDate, plan.PlanVersion, plan.Uom, plan.Qty, plan.AdjustQty, plan.CurrentCheQty));
+        }
     }
 }

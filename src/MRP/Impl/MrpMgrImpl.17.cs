@@ -159,6 +159,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 p.Bom,
             }).Select(g => new MrpMiPlan
             {
+                PlanVersion = newPlanVersion,
                 ProductLine = g.Key.ProductLine,
                 Item = g.Key.Item,
                 HuTo = g.Key.HuTo,

@@ -229,6 +229,10 @@ namespace com.Daldezo.Service.MRP.Impl
                         ScheduleTransferPlan(groupShipPlan, newPlanVersion, snapTime, sourcePlanVersion, user);
                         SchedulePurchasePlan(groupShipPlan, newPlanVersion, snapTime, sourcePlanVersion, user);
                     }
+                    if (resourceGroup == ResourceGroup.MI)
+                    {
+                        ScheduleMi(oNotCalShipPlanList, allMrpFlowDetailList, inventoryOfGoodDic, genericMgr.FindAll<ItemDiscontinue>(), snapTime, newPlanVersion, exceptions);
+                    }
 
 
                 }

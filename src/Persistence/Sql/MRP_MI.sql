@@ -40,3 +40,12 @@ CREATE FUNCTION USP_Busi_MRP_ReleaseMiPlan(p_MrpMiDateIndexId int) RETURNS void 
     WHERE s.RunTo > s.RunFrom AND h.HourFrom < s.RunTo AND h.HourFrom + interval '1 hour' > s.RunFrom
     ORDER BY s.Shift, h.HourFrom, s.Sequence;
 $$ LANGUAGE sql;
+
+-- Ends the MI schedule of a plan version: each plan of the version that the run has just stored
+-- gets the number of units of UnitCount it was scheduled for (CurrentCheQty units make its Qty
+-- plus AdjustQty), which the planner then adjusts. The snapshot the run was made from is not
+-- needed here.
+CREATE FUNCTION USP_Busi_MRP_ScheduleMi(p_SnapTime timestamp, p_PlanVersion timestamp) RETURNS void AS $$
+    UPDATE MRP_MrpMiPlan SET CurrentCheQty = (Qty + AdjustQty) / UnitCount
+    WHERE PlanVersion = p_PlanVersion AND UnitCount <> 0;
+$$ LANGUAGE sql;

@@ -38,6 +38,6 @@ namespace com.Daldezo.Entity.MRP.TRANS
         /// <summary>
         /// The details of the plan; not stored with it.
         /// </summary>
-        public IList<MrpMiPlanDetail> MrpMiPlanDetailList;
+        public IList<MrpMiPlanDetail> MrpMiPlanDetailList = new List<MrpMiPlanDetail>();
     }
 }
