@@ -81,6 +81,7 @@ namespace Castle.Services.Transaction
                 catch
                 {
                     transaction.Rollback();
+                    session.Clear();
                     throw;
                 }
             }

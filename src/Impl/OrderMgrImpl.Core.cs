@@ -21,8 +21,9 @@ namespace com.Daldezo.Service.Impl
         /// Numbers the order, drops the lines without quantity, stores the master and the lines
         /// under its number (a line without UnitQty gets it from its Uom and BaseUom, by default
         /// the same; a line with a routing, its operations; a line's tracers, with its id), and
-        /// releases the order when IsAutoRelease is set. A quick order (IsQuick) is released, shipped and received at once:
-        /// a notice made from its lines issues their inputs from stock and ReceiveIp receives it.
+        /// releases the order when IsAutoRelease is set. A quick order (IsQuick) is released,
+        /// shipped and received at once: a notice made from its lines issues their inputs from
+        /// stock and ReceiveIp receives it.
         /// </summary>
         [Transaction(TransactionMode.Requires)]
         public void CreateOrder(OrderMaster orderMaster)
