@@ -286,12 +286,9 @@ namespace com.Daldezo.Service.Tests
         public void RunMrp_Mi_WritesTheMiPlansOfTheDemandInWholeBatches()
         {
             // Q, made on mixing line MI1, is discontinued for P: 10 P a batch, 2 minutes each.
-            ReleasedSnapshot();
-            MrpFlowDetail mi = Route("MI1", OrderType.Production, ResourceGroup.MI, "P", "RM", "FG", "P");
-            mi.UnitCount = 10;
-            mi.BatchSize = 1;
-            mi.Sequence = 10;
-            genericMgr.Update(mi);
+            genericMgr.Create(new FlowMaster { Code = "MI1", Type = OrderType.Production, ResourceGroup = ResourceGroup.MI, IsActive = true, LocationFrom = "RM", LocationTo = "FG" });
+            genericMgr.Create(new FlowDetail { Flow = "MI1", Item = "P", Bom = "P", UnitCount = 10, BatchSize = 1, Sequence = 10, MrpWeight = 1, StartDate = today.AddDays(-10) });
+            mrpMgr.GenMrpSnapShot(snapTime, user, true, SnapType.MrpSnap);
             genericMgr.Create(new ItemDiscontinue { OldItem = "Q", Item = "P" });
             genericMgr.Create(new Item { Code = "P", Uom = "KG", WorkHour = 2 });
             genericMgr.Create(new com.Daldezo.Entity.SYS.EntityPreference { Id = (int)com.Daldezo.Entity.SYS.EntityPreference.CodeEnum.MrpTaktTime, Value = "30" });

@@ -27,6 +27,8 @@ namespace com.Daldezo.Entity.SCM
         public decimal SafeStock { get; set; }
         public decimal MaxStock { get; set; }
         public decimal MrpWeight { get; set; }
+        public int MrpPriority { get; set; }
+        public decimal BatchSize { get; set; }
         public string Bom { get; set; }
         public string Machine { get; set; }
 

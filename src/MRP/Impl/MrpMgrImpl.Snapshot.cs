@@ -41,6 +41,8 @@ namespace com.Daldezo.Service.MRP.Impl
                     Machine = d.Machine,
                     Bom = d.Bom,
                     MrpWeight = (double)d.MrpWeight,
+                    MrpPriority = d.MrpPriority,
+                    BatchSize = (double)d.BatchSize,
                     LeadTime = (double)leadTimeDic.ValueOrDefault(m.Code),
                     HaltTime = (double)m.HaltTime,
                     TrialTime = (double)m.TrialTime,
