@@ -41,12 +41,12 @@ namespace com.Daldezo.Service.Tests
             monday = DateTimeHelper.GetWeekIndexDateFrom(week);
         }
 
-        private MrpFlowDetail Route(string flow, OrderType type, ResourceGroup resourceGroup, string item, string locationFrom, string locationTo, string bom = null, double leadTime = 0)
+        private MrpFlowDetail Route(string flow, OrderType type, ResourceGroup resourceGroup, string item, string locationFrom, string locationTo, string bom = null, double leadTime = 0, double mrpWeight = 1)
         {
             var route = new MrpFlowDetail
             {
                 SnapTime = snapTime, Flow = flow, Type = type, ResourceGroup = resourceGroup, Item = item, LocationFrom = locationFrom, LocationTo = locationTo,
-                Bom = bom, LeadTime = leadTime, MrpWeight = 1, StartDate = today.AddDays(-10), EndDate = today.AddYears(1)
+                Bom = bom, LeadTime = leadTime, MrpWeight = mrpWeight, StartDate = today.AddDays(-10), EndDate = today.AddYears(1)
             };
             genericMgr.Create(route);
             return route;
@@ -132,15 +132,26 @@ namespace com.Daldezo.Service.Tests
         public void RunMrp_RecordsAMissingRouteOrAFailureOnThePlan()
         {
             ReleasedSnapshot();
-            Route("DS1", OrderType.Distribution, ResourceGroup.None, "P", "FG", "CUST");
             DateTime due = today.AddDays(3);
-            SourcePlan(ResourceGroup.M, new MrpShipPlan { Flow = "DS1", OrderType = OrderType.Distribution, Item = "P", LocationFrom = "FG", LocationTo = "CUST", StartTime = due, WindowTime = due, Qty = 10 });
+            // Routes that carry no MRP weight are no routes, nor is one into FG from no location,
+            // whether or not it has extra target locations.
+            foreach (string item in new[] { "P", "Q", "R", "S" })
+            {
+                Route("DS" + item, OrderType.Distribution, ResourceGroup.None, item, "FG", "CUST");
+            }
+            Route("TRQ", OrderType.Transfer, ResourceGroup.None, "Q", "WH", "FG", mrpWeight: 0);
+            Route("POR", OrderType.Procurement, ResourceGroup.None, "R", null, "FG", mrpWeight: 0);
+            MrpFlowDetail extraTo = Route("PLS1", OrderType.Production, ResourceGroup.None, "S", null, "FG", "S");
+            extraTo.ExtraLocationTo = "FG2";
+            genericMgr.Update(extraTo);
+            Route("PLS2", OrderType.Production, ResourceGroup.None, "S", null, "FG", "S");
+            SourcePlan(ResourceGroup.M, new[] { "P", "Q", "R", "S" }.Select(item => new MrpShipPlan { Flow = "DS" + item, OrderType = OrderType.Distribution, Item = item, LocationFrom = "FG", LocationTo = "CUST", StartTime = due, WindowTime = due, Qty = 10 }).ToArray());
 
             mrpMgr.RunMrp(newPlanVersion, sourcePlanVersion, ResourceGroup.Order, null, user);
 
             Assert.Equal(MessageType.Error, genericMgr.FindById<MrpPlanMaster>(newPlanVersion).Status);
-            MrpLog error = OfNewVersion<MrpLog>().Single(l => l.ErrorLevel == "Error");
-            Assert.StartsWith("没有找到物料P在库位FG的后继路线", error.Message);
+            Assert.Equal(new[] { "P", "Q", "R", "S" }.Select(item => "没有找到物料" + item + "在库位FG的后继路线"),
+                OfNewVersion<MrpLog>().Where(l => l.ErrorLevel == "Error").Select(l => l.Message.Split(',')[0]).OrderBy(m => m));
 
             // An EX run without a released plan of the week before fails; the failure is recorded too.
             DateTime exPlanVersion = newPlanVersion.AddSeconds(2);
@@ -300,6 +311,8 @@ namespace com.Daldezo.Service.Tests
             // The 95 Q wanted are made as P, rounded up to 10 batches of 10.
             MrpMiPlan plan = genericMgr.FindAll<MrpMiPlan>("from MrpMiPlan").Single();
             Assert.Equal(("MI1", "P", day, newPlanVersion, "KG", 95.0, 5.0, 10.0), (plan.ProductLine, plan.Item, plan.PlanDate, plan.PlanVersion, plan.Uom, plan.Qty, plan.AdjustQty, plan.CurrentCheQty));
+            // 20 of the 1350 minutes of the three days are used: no shortage.
+            Assert.DoesNotContain(OfNewVersion<MrpLog>(), l => l.Message.Contains("产能不足"));
         }
     }
 }

@@ -174,9 +174,9 @@ namespace com.Daldezo.Service.MRP.Impl
                 LocationTo = g.Key.LocationTo,
                 Bom = g.Key.Bom,
                 Qty = g.Sum(p => p.Qty),
-                ParentItem = g.Select(p => p.ParentItem).Count() == 1 ? g.FirstOrDefault().ParentItem : null,
-                SourceFlow = g.Select(p => p.SourceFlow).Count() == 1 ? g.FirstOrDefault().SourceFlow : null,
-                SourceParty = g.Select(p => p.SourceParty).Count() == 1 ? g.FirstOrDefault().SourceParty : null,
+                ParentItem = g.Select(p => p.ParentItem).Distinct().Count() == 1 ? g.FirstOrDefault().ParentItem : null,
+                SourceFlow = g.Select(p => p.SourceFlow).Distinct().Count() == 1 ? g.FirstOrDefault().SourceFlow : null,
+                SourceParty = g.Select(p => p.SourceParty).Distinct().Count() == 1 ? g.FirstOrDefault().SourceParty : null,
             }).OrderBy(p => p.PlanDate).ThenBy(p => p.ProductLine).ThenBy(p => p.Sequence)
             .ToList();
 
@@ -295,10 +295,13 @@ namespace com.Daldezo.Service.MRP.Impl
 
 
 
-                    businessException.AddMessage(new Message(com.Daldezo.CodeMaster.MessageType.Error, "生产线{0}在时间{1}产能不足:缺口:{2}分钟",
-                pl.ProductLine,
-                miPlanByPlanDate.PlanDate.ToString("yyyy-MM-dd"),
-                (totalHours - capcity).ToString("0")));
+                    if (totalHours > capcity)
+                    {
+                        businessException.AddMessage(new Message(com.Daldezo.CodeMaster.MessageType.Error, "生产线{0}在时间{1}产能不足:缺口:{2}分钟",
+                    pl.ProductLine,
+                    miPlanByPlanDate.PlanDate.ToString("yyyy-MM-dd"),
+                    (totalHours - capcity).ToString("0")));
+                    }
                     if (totalHours < capcity)
                     {
                         businessException.AddMessage(new Message(com.Daldezo.CodeMaster.MessageType.Error, "生产线{0}在时间{1}产能剩余:{2}分钟",

@@ -124,7 +124,7 @@ namespace com.Daldezo.Service.MRP.Impl
                         machineInstanceOfYear_v = machineInstanceOfYear_v ?? new WorkCalendar();
                         // A machine whose island isn't found gets the default quantity,
                         // description and region of an empty Island.
-                        var island = islands.FirstOrDefault(i => i.Code == machine_v.Island);
+                        var island = islands.FirstOrDefault(p => p.Code == machine_v.Island);
                         island = island ?? new Island();
                         var machineInstance = machineInstanceDicByDateIndex.ValueOrDefault(machine_v.Code);
                         // Shifts per day are capped at the numeric value of the shift type. For

@@ -50,7 +50,7 @@ namespace com.Daldezo.Service.MRP.Impl
                     foreach (var location in locationFromSBag)
                     {
                         // 路线采用扩展入库
-                        flowDetailsRight = flowDetails.Where(p => p.ExtraLocationTo.Contains(location) && p.LocationFrom == receivePlan.LocationFrom).ToList();
+                        flowDetailsRight = flowDetails.Where(p => !string.IsNullOrWhiteSpace(p.ExtraLocationTo) && p.ExtraLocationTo.Split('|').Contains(location) && p.LocationFrom == receivePlan.LocationFrom).ToList();
                         if (flowDetailsRight.Count() > 0)
                         {
                             break;
@@ -63,7 +63,8 @@ namespace com.Daldezo.Service.MRP.Impl
                 flowDetailsRight = flowDetailsRight.GroupBy(p => new { p.LocationFrom, p.LocationTo }).Select(p => p.First()).ToList();
 
 
-                if (flowDetailsRight.Count() > 0)
+                // Routes that carry no MRP weight are no MRP routes.
+                if (flowDetailsRight.Sum(p => p.MrpWeight) > 0)
                 {
                     var totalWeight = flowDetailsRight.Sum(p => p.MrpWeight);
                     for (int i = 0; i < flowDetailsRight.Count(); i++)
@@ -92,8 +93,7 @@ namespace com.Daldezo.Service.MRP.Impl
                         mrpShipPlan.SourceType = receivePlan.SourceType;
                         mrpShipPlan.SourceId = receivePlan.SourceId;
                         // Quantity is split by weight share: with weights 3 and 1 and a receipt of
-                        // 100, the ship plans get 75 and 25. A total weight of zero leaves nothing
-                        // meaningful to divide by.
+                        // 100, the ship plans get 75 and 25.
                         mrpShipPlan.Qty = receivePlan.Qty * flowDetail.MrpWeight / totalWeight;
                         mrpShipPlan.Bom = receivePlan.Bom;
                         mrpShipPlan.SourceParty = receivePlan.SourceParty;

@@ -130,7 +130,7 @@ namespace com.Daldezo.Service.MRP.Impl
 
                 List<MrpFlowDetail> procurementFlowDetails = (mrpInContainer.ProcurementFlowDetailDic.ValueOrDefault(need.Key) ?? new List<MrpFlowDetail>())
                     .Where(p => p.LocationTo == location).ToList();
-                if (procurementFlowDetails.Count > 0)
+                if (procurementFlowDetails.Sum(p => p.MrpWeight) > 0)
                 {
                     // Bought over the procurement routes by their weights, ordered their lead time
                     // (hours) before it is needed.
