@@ -83,7 +83,7 @@ namespace com.Daldezo.Service.Impl
                 IList<OrderDetail> orderDetails = genericMgr.FindAll<OrderDetail>(hql, new object[] { (int)OrderType.Transfer, orderMaster.OrderNo });
                 // Sums in the item's base UOM via OrderedQty * UnitQty. Example: 2 boxes with
                 // UnitQty 12 give 24.
-                List<OrderBomDetail> requisitionOrderDetails = orderDetails.GroupBy(det => new { Item = det.Item, Location = det.LocationTo, Uom = det.Uom })
+                List<OrderBomDetail> requisitionOrderDetails = orderDetails.GroupBy(det => new { Item = det.Item, Location = det.LocationTo })
                     .Select(result => new OrderBomDetail
                     {
                         Item = result.Key.Item,
@@ -226,8 +226,9 @@ namespace com.Daldezo.Service.Impl
                                 {
                                     transferFlow = transferFlows[0];
                                     // The shipping scan flag comes from the procurement flow's
-                                    // receive-scan setting.
+                                    // receive-scan setting; the receiving one from the transfer flow.
                                     isShipScanHu = (bool)transferLoc[1];
+                                    isReceiveScanHu = transferFlow.IsReceiveScanHu;
                                     transferOrderMaster = transferOrderMasters.Where(o => o.Flow == transferFlow.Code).ToList().SingleOrDefault();
                                     if (transferOrderMaster == null)
                                     {

@@ -391,16 +391,8 @@ namespace com.Daldezo.Service.Impl
                         if (startTime < DateTime.Now)
                         {
                             DateTime emergencyStartTime = this.workingCalendarMgr.GetStartTimeAtWorkingDate(order.WindowTime, (double)flowStrategy.EmergencyLeadTime, CodeMaster.TimeUnit.Day, order.PartyFrom, order.Flow, holidayWorkingCalendarViews);
-                            if (emergencyStartTime < DateTime.Now)
-                            {
-                                order.StartTime = emergencyStartTime;
-                                order.Priority = OrderPriority.Emergency;
-                            }
-                            else
-                            {
-                                order.StartTime = startTime;
-                                order.Priority = OrderPriority.Normal;
-                            }
+                            order.StartTime = emergencyStartTime;
+                            order.Priority = OrderPriority.Emergency;
                         }
                         else
                         {

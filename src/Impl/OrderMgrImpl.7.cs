@@ -379,8 +379,8 @@ namespace com.Daldezo.Service.Impl
                 Item item = this.genericMgr.FindById<Item>(orderDetail.Item);
                 Location location = this.genericMgr.FindById<Location>(orderDetail.LocationFrom);
                 Location locationTemp = this.genericMgr.FindById<Location>(orderDetail.LocationTo);
-                // The sheet unit is replaced by the item's base unit; quantities are not
-                // converted.
+                // The sheet unit is replaced by the item's base unit, the quantity converted to it.
+                orderDetail.OrderedQty = itemMgr.ConvertItemUomQty(orderDetail.Item, orderDetail.Uom, orderDetail.OrderedQty, item.Uom);
                 orderDetail.Uom = item.Uom;
                 orderDetail.ItemDescription = item.Description;
                 orderDetail.ReferenceItemCode = item.ReferenceCode;
@@ -544,6 +544,9 @@ namespace com.Daldezo.Service.Impl
                 }
                 else
                 {
+                    // Each row takes its own copy of the existing flow line, so a repeated item
+                    // keeps each row's quantity.
+                    flowDetail = AutoMapper.Mapper.Map<FlowDetail, FlowDetail>(flowDetail);
                     if (sequece > 0)
                     {
                         flowDetail.ExternalSequence = sequece;

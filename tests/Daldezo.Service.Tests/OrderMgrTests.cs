@@ -218,6 +218,21 @@ namespace com.Daldezo.Service.Tests
         }
 
         [Fact]
+        public void ReCreateBindOrder_StartsAnOrderWhoseNormalStartIsPastAtTheEmergencyLeadTime()
+        {
+            DateTime windowTime = DateTime.Today.AddHours(DateTime.Now.Hour + 60);
+            SeedBindFlow(windowTime);
+            Order("O1", OrderStatus.Submit, OrderType.Distribution, "F1", windowTime);
+            Line("O1", "A", 5);
+            OrderBinding orderBinding = Binding("O1", null);
+
+            orderMgr.ReCreateBindOrder(orderBinding);
+
+            OrderMaster bound = genericMgr.FindById<OrderMaster>(orderBinding.BindOrderNo);
+            Assert.Equal((OrderPriority.Emergency, windowTime.AddDays(-2)), (bound.Priority, bound.StartTime));
+        }
+
+        [Fact]
         public void ReCreateBindOrder_CancelsASubmittedBoundOrderAndRefusesAProductionOrAStartedOne()
         {
             SeedBindFlow(DateTime.Today.AddDays(10));

@@ -126,6 +126,24 @@ namespace com.Daldezo.Service.Tests
         }
 
         [Fact]
+        public void CreateRequisitionList_CountsEarlierOrdersInAnyUnitAndTakesTheReceiveScanOfTheFlowChosen()
+        {
+            genericMgr.Create(new OrderMaster { OrderNo = "WO1", Type = OrderType.Production, Status = OrderStatus.Submit, StartTime = now, WindowTime = now });
+            genericMgr.Create(new OrderBomDetail { OrderNo = "WO1", Item = "A", Location = "L2", Uom = "EA", OrderedQty = 10 });
+            genericMgr.Create(new OrderBomDetail { OrderNo = "WO1", Item = "C", Location = "L2", Uom = "EA", OrderedQty = 4 });
+            Flow("PF1", OrderType.Procurement, null, "L9", "C");
+            Flow("TF2", OrderType.Transfer, "L9", "L2", set: f => f.IsReceiveScanHu = true);
+            genericMgr.Create(new OrderMaster { OrderNo = "T9", Type = OrderType.Transfer, ReferenceOrderNo = "WO1", StartTime = now, WindowTime = now });
+            genericMgr.Create(new OrderDetail { OrderNo = "T9", Item = "A", Uom = "EA", UnitQty = 1, LocationTo = "L2", OrderedQty = 3 });
+            genericMgr.Create(new OrderDetail { OrderNo = "T9", Item = "A", Uom = "BOX", UnitQty = 2, LocationTo = "L2", OrderedQty = 1 });
+
+            orderMgr.CreateRequisitionList("WO1");
+
+            Assert.Equal("A 5", Lines("O200000001"));
+            Assert.True(genericMgr.FindById<OrderMaster>("O200000002").IsReceiveScanHu);
+        }
+
+        [Fact]
         public void CreateInspectTransfer_MovesTheInspectionStockAndSetsItsCurrentLocation()
         {
             genericMgr.Create(new InspectMaster { InspectNo = "INS1", Region = "R1" });
@@ -184,13 +202,14 @@ namespace com.Daldezo.Service.Tests
         [Fact]
         public void CreateFreeTransferOrderMaster_FillsTheLinesFromTheItemAndMovesTheStock()
         {
+            genericMgr.Create(new UomConversion { Item = "A", BaseUom = "EA", AlterUom = "BOX", BaseQty = 5, AlterQty = 1 });
             var line = new OrderDetail { Item = "A", Uom = "BOX", LocationFrom = "L1", LocationTo = "L2", OrderedQty = 3 };
 
             string orderNo = orderMgr.CreateFreeTransferOrderMaster("R1", "R2", new List<OrderDetail> { line }, now);
 
             OrderDetail stored = Rows<OrderDetail>("from OrderDetail where OrderNo = ?", orderNo).Single();
-            Assert.Equal(new object[] { "EA", 1m, "Item A", 10m, "Loc 1", 3m }, new object[] { stored.Uom, stored.UnitQty, stored.ItemDescription, stored.UnitCount, stored.LocationFromName, stored.ReceivedQty });
-            Assert.Equal("A 3", Stock("L2"));
+            Assert.Equal(new object[] { "EA", 1m, "Item A", 10m, "Loc 1", 15m }, new object[] { stored.Uom, stored.UnitQty, stored.ItemDescription, stored.UnitCount, stored.LocationFromName, stored.ReceivedQty });
+            Assert.Equal("A 15", Stock("L2"));
             Assert.Equal("移库明细不能为空", Assert.Throws<BusinessException>(() => orderMgr.CreateFreeTransferOrderMaster("R1", "R2", new List<OrderDetail>(), now)).Message);
         }
 
@@ -219,6 +238,16 @@ namespace com.Daldezo.Service.Tests
             string orderNo = orderMgr.CreateProcurementOrderFromXls(Sheet(1, new object[] { 0, "C", null, 3, "EA", 6, "L2" }), "PF1", null, null, now, now, OrderPriority.Normal);
 
             Assert.Equal("C 3", Lines(orderNo));
+        }
+
+        [Fact]
+        public void CreateProcurementOrderFromXls_OrdersEachRowOfARepeatedFlowItemWithItsOwnQty()
+        {
+            Flow("PF1", OrderType.Procurement, null, "L2", "A");
+
+            string orderNo = orderMgr.CreateProcurementOrderFromXls(Sheet(1, new object[] { 0, "A", null, 4 }, new object[] { 0, "A", null, 6 }), "PF1", null, null, now, now, OrderPriority.Normal);
+
+            Assert.Equal("A 4,A 6", Lines(orderNo));
         }
 
         [Fact]
