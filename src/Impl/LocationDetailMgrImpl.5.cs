@@ -25,9 +25,9 @@ namespace com.Daldezo.Service.Impl
         {
             //检查日期
             FinanceCalendar financeCalendar = financeCalendarMgr.GetNowEffectiveFinanceCalendar();
-            // Dates on or before the start of the open finance period are rejected. Equal to the
-            // start also fails.
-            if (financeCalendar.StartDate >= inventoryIO.EffectiveDate)
+            // Dates before the start of the open finance period are rejected; the start itself
+            // is valid.
+            if (financeCalendar.StartDate > inventoryIO.EffectiveDate)
             {
                 throw new BusinessException(string.Format("库存的生效日期{0}小于当前财政月的开始日期{1}，不能进行库存操作。", inventoryIO.EffectiveDate, financeCalendar.StartDate));
             }

@@ -209,7 +209,7 @@ namespace com.Daldezo.Service.Impl
             parm[1].Value = item;
             parm[2] = new SqlParameter("@HistoryDate", SD.SqlDbType.DateTime);
             parm[2].Value = historyDate;
-            IDataReader dataReader = sqlDao.GetDataReaderByStoredProcedure("USP_Busi_GetHuHistoryInv", parm);
+            using IDataReader dataReader = sqlDao.GetDataReaderByStoredProcedure("USP_Busi_GetHuHistoryInv", parm);
             if (dataReader != null)
             {
                 IList<HuHistoryInventory> huHistoryInventoryList = new List<HuHistoryInventory>();

@@ -13,21 +13,21 @@ namespace com.Daldezo.Service.Impl
     {
         #region 私有方法
         /// <summary>
-        /// Backflushes a line's cab and chassis production orders and then the given order lines,
+        /// Backflushes the van's cab and chassis production orders and then the given order lines,
         /// but only when the order belongs to the mapped line; otherwise nothing happens.
         /// </summary>
         private void BackflushVan(ProductLineMap productLineMap, IList<OrderDetail> nonZeroOrderDetailList, ReceiptMaster receiptMaster, OrderMaster orderMaster)
         {
             if (productLineMap.ProductLine == orderMaster.Flow)
             {
-                // Only closed cab or chassis production orders are picked up, so open ones are not
-                // backflushed here.
+                // Only closed cab or chassis production orders of this van (same trace code) are
+                // picked up, so open ones and those of other vans are not backflushed here.
                 IList<string> orderNoList = genericMgr.FindAll<string>(
-                    "select OrderNo from OrderMaster where Type = ? and Flow in (?,?) and Status = ?",
+                    "select OrderNo from OrderMaster where Type = ? and Flow in (?,?) and Status = ? and TraceCode = ?",
                     new object[] { com.Daldezo.CodeMaster.OrderType.Production,
                         productLineMap.CabFlow,
                         productLineMap.ChassisFlow, 
-                        com.Daldezo.CodeMaster.OrderStatus.Close });
+                        com.Daldezo.CodeMaster.OrderStatus.Close, orderMaster.TraceCode });
                 // With no matching orders, the HQL below is never built; an empty "in ()" clause
                 // would not be valid.
                 if (orderNoList != null && orderNoList.Count > 0)

@@ -165,8 +165,8 @@ namespace com.Daldezo.Service.Impl
                             {
                                 orderDetail.ReceivedQty += qtyToClose;
                                 qtyToClose = 0;
-                                // The break leaves the loop before the Update call, so the line
-                                // that absorbs the last part is not passed to Update here.
+                                // The line that absorbs the last part is saved before the break.
+                                this.genericMgr.Update(orderDetail);
                                 break;
                             }
                             this.genericMgr.Update(orderDetail);
@@ -234,9 +234,8 @@ namespace com.Daldezo.Service.Impl
                             IpDetail gapIpDetail = AutoMapper.Mapper.Map<IpDetail, IpDetail>(targetIpDetail);
                             gapIpDetail.Type = IpDetailType.Gap;
                             gapIpDetail.GapReceiptNo = string.Empty;
-                            // Gap Qty is in the detail's unit, while the location lines below
-                            // carry the same negated input quantities. The two only agree when one
-                            // input unit equals one location unit.
+                            // Gap Qty is in the detail's unit; the location lines below carry the
+                            // negated inputs in the base unit, times UnitQty.
                             gapIpDetail.Qty = gapIpDetailInputs.Sum(gap => -gap.ReceiveQty);
                             gapIpDetail.ReceivedQty = 0;
                             gapIpDetail.IsClose = false;
@@ -259,7 +258,7 @@ namespace com.Daldezo.Service.Impl
                                 QualityType = gap.QualityType,
                                 OccupyType = gap.OccupyType,
                                 OccupyReferenceNo = gap.OccupyReferenceNo,
-                                Qty = -gap.ReceiveQty,
+                                Qty = -gap.ReceiveQty * targetIpDetail.UnitQty,
                                 ReceivedQty = 0,
                                 IsClose = false
                             }).ToList();
@@ -411,9 +410,9 @@ namespace com.Daldezo.Service.Impl
             }
             else
             {
-                // Without unique receipt the status is set here, then set again below for every
-                // notice.
-                ipMaster.Status = IpStatus.Closed;
+                // Without unique receipt the notice stays submitted; TryCloseIp below closes it
+                // once all of its lines are closed.
+                ipMaster.Status = IpStatus.Submit;
             }
 
             #region 生成收货单
@@ -514,7 +513,10 @@ namespace com.Daldezo.Service.Impl
             }
             #endregion
             #region 单据是否全部生成 Defect-11-10
-            ipMaster.Status = IpStatus.Closed;
+            if (ipMaster.IsAsnUniqueReceive)
+            {
+                ipMaster.Status = IpStatus.Closed;
+            }
             this.genericMgr.Update(ipMaster);
             this.ipMgr.TryCloseIp(ipMaster);
             #endregion

@@ -189,11 +189,11 @@ namespace com.Daldezo.Service.Impl
             User user = SecurityContextHolder.Get();
 
             //修改生产和生产子单的状态为关闭
-            IList<OrderMaster> productAndProductSubOrderList = genericMgr.FindAll<OrderMaster>("from OrderMaster where Type = ? and Flow in (?,?) and Status <> ?",
-                new object[] { OrderType.Production, productLineMap.CabFlow, productLineMap.ChassisFlow, OrderStatus.Close });
-            // Every production order on the cab or chassis flow that is not yet closed must
-            // already be Complete. The first one that is not Complete throws, after earlier ones
-            // in the list have already been set to Close in this session.
+            IList<OrderMaster> productAndProductSubOrderList = genericMgr.FindAll<OrderMaster>("from OrderMaster where Type = ? and Flow in (?,?) and Status <> ? and TraceCode = ?",
+                new object[] { OrderType.Production, productLineMap.CabFlow, productLineMap.ChassisFlow, OrderStatus.Close, vanOrder.TraceCode });
+            // Every production order of this van (same trace code) on the cab or chassis flow
+            // that is not yet closed must already be Complete. The first one that is not Complete
+            // throws, after earlier ones in the list have already been set to Close in this session.
             if (productAndProductSubOrderList != null && productAndProductSubOrderList.Count > 0)
             {
                 foreach (OrderMaster productOrder in productAndProductSubOrderList)

@@ -163,6 +163,19 @@ namespace com.Daldezo.Service.Tests
         }
 
         [Fact]
+        public void AMovementOnTheStartOfTheOpenFinancePeriodIsBookedAndAnEarlierOneRefused()
+        {
+            DateTime start = DateTime.Today.AddDays(-60);
+            genericMgr.Create(new FinanceCalendar { StartDate = start, EndDate = start.AddDays(29) });
+            Lot("L1", 10);
+
+            mgr.InventoryOut(Ip(OrderType.Transfer, "L1", new IpDetailInput { ShipQty = 2 }), start);
+
+            Assert.Equal(6, Stock("L1").Single().Qty);
+            Assert.Contains("小于当前财政月的开始日期", Assert.Throws<BusinessException>(() => mgr.InventoryOut(Ip(OrderType.Transfer, "L1", new IpDetailInput { ShipQty = 1 }), start.AddDays(-1))).Message);
+        }
+
+        [Fact]
         public void AShortfallIsRefusedAndLeavesNoRowsUnlessTheLocationAllowsNegativeStock()
         {
             Lot("L1", 2);

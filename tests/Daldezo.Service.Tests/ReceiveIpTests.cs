@@ -98,11 +98,13 @@ namespace com.Daldezo.Service.Tests
             Assert.False(open.IsClose);
             Assert.Equal(4, Rows<IpLocationDetail>("from IpLocationDetail").Single().RemainReceiveQty);
             Assert.Equal(OrderStatus.InProcess, genericMgr.FindById<OrderMaster>("O1").Status);
+            Assert.Equal(IpStatus.Submit, genericMgr.FindById<IpMaster>("IP1").Status);
 
             orderMgr.ReceiveIp(Receive(open, 4));
             Assert.Equal("I1 6,I1 4", Stock("L2"));
             Assert.True(Rows<IpDetail>("from IpDetail").Single().IsClose);
             Assert.Equal(OrderStatus.Close, genericMgr.FindById<OrderMaster>("O1").Status);
+            Assert.Equal(IpStatus.Closed, genericMgr.FindById<IpMaster>("IP1").Status);
         }
 
         [Fact]
@@ -203,6 +205,30 @@ namespace com.Daldezo.Service.Tests
             ipDetail.AddIpDetailInput(new IpDetailInput { ReceiveQty = 5, HuId = "H1", LotNo = "LOT1" });
             orderMgr.ReceiveIp(new List<IpDetail> { ipDetail });
             Assert.Equal("H1 5", string.Join(",", Rows<LocationLotDetail>("from LocationLotDetail where Location = ?", "L2").Select(l => l.HuId + " " + l.Qty.ToString("0.##"))));
+        }
+
+        [Fact]
+        public void AScannedHandlingUnitThatWasNotShippedGivesAGapLineInTheBaseUnit()
+        {
+            IpDetail ipDetail = Notice(10, set: m => { m.IsReceiveScanHu = true; m.IsReceiveExceed = true; });
+            ipDetail.Uom = "BOX";
+            ipDetail.UnitQty = 2;
+            ipDetail.Qty = 5;
+            genericMgr.Update(ipDetail);
+            IpLocationDetail shipped = Rows<IpLocationDetail>("from IpLocationDetail").Single();
+            shipped.HuId = "H1";
+            shipped.LotNo = "LOT1";
+            genericMgr.Update(shipped);
+            genericMgr.Create(new Hu { HuId = "H1", Item = "I1", LotNo = "LOT1", Uom = "BOX", BaseUom = "EA", UnitQty = 2, Qty = 5 });
+            genericMgr.Create(new Hu { HuId = "H2", Item = "I1", LotNo = "LOT2", Uom = "BOX", BaseUom = "EA", UnitQty = 2, Qty = 3 });
+            ipDetail.AddIpDetailInput(new IpDetailInput { ReceiveQty = 5, HuId = "H1", LotNo = "LOT1" });
+            ipDetail.AddIpDetailInput(new IpDetailInput { ReceiveQty = 3, HuId = "H2", LotNo = "LOT2" });
+
+            orderMgr.ReceiveIp(new List<IpDetail> { ipDetail });
+
+            IpDetail gap = Rows<IpDetail>("from IpDetail where Type = ?", IpDetailType.Gap).Single();
+            Assert.Equal(-3, gap.Qty);
+            Assert.Equal(-6, Rows<IpLocationDetail>("from IpLocationDetail where IpDetailId = ?", gap.Id).Single().Qty);
         }
 
         [Fact]
