@@ -222,6 +222,60 @@ namespace com.Daldezo.Service.Tests
             Assert.Equal((35.0, 55.0, 90.0), (section.Qty, section.AdjustQty, section.TotalQty));
         }
 
+        [Fact]
+        public void RunMrp_Ex_WorkTheMinLineCannotTakeGoesToTheStockLinesByQuota()
+        {
+            SeedExtrusion();
+            // EX2 and EX3 stand by for S at quotas 3 and 1; EX1 and EX3 have no hours left up to the week's end.
+            foreach (var line in new[] { ("EX2", 3.0), ("EX3", 1.0) })
+            {
+                genericMgr.Create(new FlowMaster { Code = line.Item1, PartyFrom = "P1" });
+                genericMgr.Create(new ProdLineExInstance { ProductLine = line.Item1, Item = "S", DateType = TimeUnit.Week, DateIndex = week, ApsPriority = ApsPriorityType.Stock, Quota = line.Item2, Correction = 1, MrpSpeed = 1, SpeedTimes = 1, SwitchTime = 30, MaxLotSize = 10, ShiftType = ShiftType._3, ProductType = "C" });
+            }
+            foreach (string line in new[] { "EX1", "EX3" })
+            {
+                genericMgr.Create(new WorkingCalendarView { Flow = line, DateFrom = today.AddDays(-1), DateTo = monday.AddDays(7), Type = WorkingCalendarType.Rest });
+            }
+
+            mrpMgr.RunMrp(newPlanVersion, sourcePlanVersion, ResourceGroup.EX, week, user);
+
+            // The 35 S go 3:1 to EX2 and EX3, and what EX3 cannot make goes to EX2 too: a quarter shift there.
+            Assert.Equal(new[] { ("EX1", 35.0, 0.0, 0.0), ("EX2", 26.25, 0.0, 90.0), ("EX3", 8.75, 0.0, 0.0) },
+                OfNewVersion<MrpExSectionPlan>().Select(p => (p.ProductLine, p.Qty, p.CorrectionQty, p.TotalQty)).OrderBy(p => p.Item1));
+        }
+
+        [Fact]
+        public void RunMrp_Ex_TheSectionLastOnTheLineInTheReleasedPlanGoesFirstWithoutSwitch()
+        {
+            SeedExtrusion();
+            // The released plan of this week ends with S on EX1 before Monday; T runs past Monday
+            // and U is of a later plan version.
+            DateTime released = sourcePlanVersion.AddHours(-1);
+            foreach (var old in new[] { (released, "S", monday.AddDays(-2)), (released, "T", monday.AddHours(1)), (sourcePlanVersion, "U", monday.AddHours(-1)) })
+            {
+                genericMgr.Create(new MrpExSectionPlan { PlanVersion = old.Item1, DateIndex = DateTimeHelper.GetWeekOfYear(monday.AddDays(-7)), ProductLine = "EX1", Section = old.Item2, WindowTime = old.Item3 });
+            }
+
+            mrpMgr.RunMrp(newPlanVersion, sourcePlanVersion, ResourceGroup.EX, week, user);
+
+            // No switch: the 35 S round up to a quarter shift of 120.
+            MrpExSectionPlan section = OfNewVersion<MrpExSectionPlan>().Single();
+            Assert.Equal((true, 0.0, 120.0), (section.IsEconomic, section.CurrentSwitchTime, section.TotalQty));
+        }
+
+        [Fact]
+        public void RunMrp_Ex_LaysTheRunOnPastACalendarWithNoWorkLeft()
+        {
+            SeedExtrusion();
+            genericMgr.Create(new WorkingCalendarView { Region = "P1", DateFrom = monday.AddDays(-5), DateTo = monday.AddDays(31), Type = WorkingCalendarType.Rest });
+
+            mrpMgr.RunMrp(newPlanVersion, sourcePlanVersion, ResourceGroup.EX, week, user);
+
+            // The line rests through the month read: the run is laid out from Monday 07:45 all the same.
+            MrpExSectionPlan section = OfNewVersion<MrpExSectionPlan>().Single();
+            Assert.Equal((monday.AddHours(7.75), monday.AddHours(9.75), 0.25), (section.StartTime, section.WindowTime, section.ShiftQty));
+        }
+
         /// <summary>
         /// B is finished on machine M1 (route R1 of the routing group) from C, which is bought,
         /// and goes to the customer; 1000 B are in stock. 60 B are wanted next Tuesday.

@@ -37,9 +37,9 @@ namespace com.Daldezo.Service.MRP.Impl
                 {
                     if (workingCalendarView.Type == WorkingCalendarType.Work)
                     {
-                        // A working window that starts after the snapshot counts in full; one
-                        // that straddles it counts only the minutes after the snapshot.
-                        if (workingCalendarView.DateFrom > snapTime)
+                        // A working window that starts at or after the snapshot counts in full;
+                        // one that straddles it counts only the minutes after the snapshot.
+                        if (workingCalendarView.DateFrom >= snapTime)
                         {
                             var timeDiff = workingCalendarView.DateTo - workingCalendarView.DateFrom;
                             mrpPlanTime.UpTime += timeDiff.TotalMinutes;

@@ -54,12 +54,12 @@ namespace com.Daldezo.Service.MRP.Impl
                 throw new TechnicalException("不能排过期的计划");
             }
             // For each product line that has plans in the queried week ending by dateFrom, takes
-            // its latest row by WindowTime. That row gives the line and section still running on
-            // the line.
+            // its latest of those rows by WindowTime. That row gives the line and section still
+            // running on the line.
             IList<object[]> oldList = genericMgr.FindAllWithNativeSql<object[]>(@"SELECT T.ProductLine,T.Section FROM
                 (select distinct ProductLine from MRP_MrpExSectionPlan where PlanVersion =? and DateIndex =? and WindowTime<=?) AS E
-                CROSS APPLY (SELECT TOP(1)* FROM MRP_MrpExSectionPlan AS T1 WHERE E.ProductLine = T1.ProductLine ORDER BY T1.WindowTime DESC) AS T ",
-                mrpPlanMaster.PlanVersion, queryWeekIndex, dateFrom);
+                CROSS APPLY (SELECT TOP(1)* FROM MRP_MrpExSectionPlan AS T1 WHERE E.ProductLine = T1.ProductLine AND T1.PlanVersion =? AND T1.DateIndex =? AND T1.WindowTime<=? ORDER BY T1.WindowTime DESC) AS T ",
+                mrpPlanMaster.PlanVersion, queryWeekIndex, dateFrom, mrpPlanMaster.PlanVersion, queryWeekIndex, dateFrom);
             foreach (object[] oldPlan in oldList)
             {
                 // The section still running on a line is moved first (Sequence -1) and gets no
@@ -79,10 +79,11 @@ namespace com.Daldezo.Service.MRP.Impl
             foreach (MrpExSectionPlan mrpExSectionPlan in mrpExSectionPlanList)
             {
                 mrpExSectionPlan.Remark = this.genericMgr.FindById<ProductType>(mrpExSectionPlan.ProductType).Description;
-                // Rounds the demand plus correction up to the lot size. AdjustQty then holds only
-                // the rounding excess. For example, with Qty 100, CorrectionQty 5 and a ceiling of
-                // 120, AdjustQty is 15.
-                double ceilingQty = MrpExPlanCeilingLotSize(mrpExSectionPlan, 0, mrpExSectionPlan.Qty + mrpExSectionPlan.CorrectionQty);//调整数量
+                // Rounds the scheduled total (demand, correction and the adjustment of the
+                // scheduling) up to the lot size. AdjustQty then holds what lies beyond demand plus
+                // correction. For example, with Qty 100, CorrectionQty 5 and a ceiling of 120,
+                // AdjustQty is 15.
+                double ceilingQty = MrpExPlanCeilingLotSize(mrpExSectionPlan, 0, mrpExSectionPlan.TotalQty);//调整数量
                 mrpExSectionPlan.AdjustQty = ceilingQty - mrpExSectionPlan.Qty - mrpExSectionPlan.CorrectionQty;//修正数量+ 调整数量
 
             }
@@ -160,9 +161,10 @@ namespace com.Daldezo.Service.MRP.Impl
                         // Run minutes are quantity divided by effective speed, plus switch time.
                         // Economic plans add no switch time.
                         double mins = p.TotalQty / p.Speed / p.SpeedTimes + p.CurrentSwitchTime;
-                        // When the calendar is used up, the run is laid out continuously past the
-                        // calendar, and ShiftQty is estimated from the shift quota instead.
-                        if (workingCalendarViewIndex < workingCalendarViewArray.Length)
+                        // When the calendar is used up, or holds no Work period from the start on,
+                        // the run is laid out continuously past the calendar, and ShiftQty is
+                        // estimated from the shift quota instead.
+                        if (workingCalendarViewIndex >= 0 && workingCalendarViewIndex < workingCalendarViewArray.Length)
                         {
                             #region 后面的循环
                             WorkingCalendarView workingCalendar = workingCalendarViewArray[workingCalendarViewIndex];

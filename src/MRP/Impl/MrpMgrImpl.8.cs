@@ -251,10 +251,11 @@ namespace com.Daldezo.Service.MRP.Impl
                         foreach (var stockExSectionPlan in stockExSectionPlans)
                         {
                             // Stock-priority plans split the remaining work by their share of the
-                            // total stock quota, divided by their Correction factor. Example:
-                            // quotas 3 and 1 with workQty 800 and Correction 1 give 600 and 200.
+                            // total stock quota, divided by their Correction factor, which the
+                            // correction quantity makes up again. Example: quotas 3 and 1 with
+                            // workQty 800 and Correction 1 give 600 and 200.
                             stockExSectionPlan.Qty = (stockExSectionPlan.Quota / totalStockQuota) * workQty / stockExSectionPlan.Correction;
-                            stockExSectionPlan.CorrectionQty = workQty - stockExSectionPlan.Qty;
+                            stockExSectionPlan.CorrectionQty = stockExSectionPlan.Qty * (stockExSectionPlan.Correction - 1);
                         }
 
                         foreach (var stockExSectionPlan in stockExSectionPlans)
@@ -265,9 +266,9 @@ namespace com.Daldezo.Service.MRP.Impl
                     // Any quantity still unplaced after the Min and Stock passes lands here.
                     if (workQty > 0)
                     {
-                        // Leftover work is added to the first Min-priority plan. First throws if
-                        // the section has no Min-priority plans.
-                        var lastStockExSectionPlan = apsMinExSectionPlans.OrderByDescending(p => p.ApsPriority).First();
+                        // Leftover work is added to the first Stock-priority plan, or to the first
+                        // Min-priority plan when the section has no Stock-priority plans.
+                        var lastStockExSectionPlan = stockExSectionPlans.Concat(apsMinExSectionPlans).First();
                         var totalQty = lastStockExSectionPlan.TotalQty + workQty;
                         lastStockExSectionPlan.AdjustQty = totalQty - (lastStockExSectionPlan.Qty + lastStockExSectionPlan.CorrectionQty);
                         lastStockExSectionPlan.Logs += " 常备都溢出调整" + (totalQty - lastStockExSectionPlan.Qty - lastStockExSectionPlan.CorrectionQty);
