@@ -8,6 +8,7 @@ using com.Daldezo.Entity.MRP.MD;
 using com.Daldezo.Entity.MRP.TRANS;
 using com.Daldezo.Entity.PRD;
 using com.Daldezo.Entity.SCM;
+using com.Daldezo.Entity.VIEW;
 using com.Daldezo.Service.MRP;
 using com.Daldezo.Utility;
 using Xunit;
@@ -45,10 +46,10 @@ namespace com.Daldezo.Service.Tests
                 genericMgr.Create(new ShiftDetail { Shift = shift.Item1, StartTime = shift.Item2, EndTime = shift.Item3, IsActive = true });
                 genericMgr.Create(new ShiftMaster { Code = shift.Item1 });
             }
-            genericMgr.Create(new FlowMaster { Code = "EX1", PartyFrom = "P1" });
+            genericMgr.Create(new FlowMaster { Code = "EX1", PartyFrom = "P1", LocationFrom = "RM", LocationTo = "FG" });
         }
 
-        private MrpExSectionPlan SectionPlan(string section, int sequence, double shiftQty, double qty, double switchTime, DateTime startTime)
+        private MrpExSectionPlan SectionPlan(string section, int sequence, double shiftQty, double qty, double switchTime, DateTime startTime, bool save = true)
         {
             var plan = new MrpExSectionPlan
             {
@@ -56,7 +57,7 @@ namespace com.Daldezo.Service.Tests
                 PlanDate = startTime.Date, StartTime = startTime, WindowTime = startTime, ShiftType = ShiftType._3, MrpSpeed = 1, SpeedTimes = 1,
                 Correction = 1, TurnQty = 1, ShiftQty = shiftQty, Qty = qty, SwitchTime = switchTime, CurrentSwitchTime = switchTime, ProductType = "C"
             };
-            genericMgr.Create(plan);
+            if (save) genericMgr.Create(plan);
             return plan;
         }
 
@@ -100,6 +101,39 @@ namespace com.Daldezo.Service.Tests
             Assert.Equal(new object[] { 20, monday.AddHours(8), monday.AddHours(12), 210.0 },
                 Row("select Sequence, StartTime, WindowTime, Qty from MRP_MrpExSectionPlan where Id = ?", s1.Id));
             Assert.Equal(new object[] { 210.0, 10 }, Row("select Qty, Sequence from MRP_MrpExItemPlan where Id = ?", itemPlan.Id));
+        }
+
+        [Fact]
+        public void AdjustMrpExSectionPlanList_GivesEachRunOfASectionItsOwnItemPlans()
+        {
+            SeedLine();
+            MrpExSectionPlan first = SectionPlan("S1", 10, 0.5, 100, 0, monday.AddHours(6));
+            MrpExSectionPlan merged = SectionPlan("S1", 10, 0.25, 50, 0, monday.AddHours(10));
+            MrpExSectionPlan second = SectionPlan("S1", 20, 0.25, 50, 0, monday.AddHours(12));
+            MrpExSectionPlan added = SectionPlan("S1", 30, 0.25, 0, 0, monday.AddHours(14), false);
+            ItemPlan(first, "A", 100);
+            ItemPlan(merged, "A", 50);
+            ItemPlan(second, "A", 50);
+
+            mrpMgr.AdjustMrpExSectionPlanList(new List<MrpExSectionPlan> { first, merged, second, added });
+
+            // The 200 A of S1 are dealt over its runs by their length: 6, 2 and 2 hours. The run
+            // merged into the first goes with its own item plan.
+            Assert.Equal(new[] { (first.Id, 360.0), (second.Id, 120.0), (added.Id, 120.0) },
+                genericMgr.FindAll<MrpExItemPlan>().OrderBy(p => p.SectionId).Select(p => (p.SectionId, p.Qty)));
+        }
+
+        [Fact]
+        public void AdjustMrpExSectionPlanList_GoesOnAfterABreakFromItsEnd()
+        {
+            SeedLine();
+            genericMgr.Create(new WorkingCalendarView { Region = "P1", DateFrom = monday.AddHours(12), DateTo = monday.AddHours(13), Type = WorkingCalendarType.Rest });
+            MrpExSectionPlan plan = SectionPlan("S1", 10, 0.875, 100, 0, monday.AddHours(6));
+
+            mrpMgr.AdjustMrpExSectionPlanList(new List<MrpExSectionPlan> { plan });
+
+            // 420 minutes: 360 up to the break at noon, the last 60 after it.
+            Assert.Equal(new object[] { monday.AddHours(6), monday.AddHours(14) }, Row("select StartTime, WindowTime from MRP_MrpExSectionPlan"));
         }
 
         [Fact]
@@ -189,6 +223,22 @@ namespace com.Daldezo.Service.Tests
         }
 
         [Fact]
+        public void ReleaseExPlan_WithoutFlowDetailsInTheSnapshot_TakesTheLocationsOfTheLine()
+        {
+            SeedLine();
+            genericMgr.Create(new MrpSnapMaster { SnapTime = snapTime, Type = SnapType.Order, IsRelease = true });
+            genericMgr.Create(new Item { Code = "A", Description = "Part A", Uom = "PC", UnitCount = 10 });
+            genericMgr.Create(new Item { Code = BusinessConstants.VIRTUALSECTION, Uom = "PC", UnitCount = 1 });
+            ItemPlan(SectionPlan("S", 10, 0.25, 90, 30, planDate), "A", 90);
+            SectionPlan(BusinessConstants.VIRTUALSECTION, 20, 0.25, 0, 0, planDate);
+
+            mrpMgr.ReleaseExPlan("EX1", planVersion, planDate);
+
+            Assert.Equal(new[] { ("A", "RM", "FG"), (BusinessConstants.VIRTUALSECTION, "RM", "FG") },
+                genericMgr.FindAll<MrpExShiftPlan>().OrderBy(p => p.StartTime).Select(p => (p.Item, p.LocationFrom, p.LocationTo)));
+        }
+
+        [Fact]
         public void GetMrpExShiftPlanList_AndAdjustMrpExShiftPlanWorkingCalendar_FillTheReleasedShift()
         {
             Release();
@@ -214,6 +264,62 @@ namespace com.Daldezo.Service.Tests
 
             // Monday 00:00 falls in the night shift of Sunday; the run takes 120 minutes.
             Assert.Equal(new object[] { 10, "EX3", monday, monday.AddHours(2) }, Row("select Sequence, Shift, StartTime, WindowTime from MRP_MrpExShiftPlan"));
+        }
+
+        [Fact]
+        public void AdjustMrpExShiftPlanWorkingCalendar_OfTheWeek_StartsAfterTheOtherRunsInProcess()
+        {
+            SeedLine();
+            genericMgr.Create(new MrpExDateIndex { DateIndex = week, PlanVersion = planVersion, IsActive = true });
+            MrpExShiftPlan running = ShiftPlan("EX1", "S1", "A", 10, 60, monday.AddHours(6), 60);
+            running.Status = MrpShiftPlanStatus.INP;
+            genericMgr.Create(running);
+            MrpExShiftPlan next = ShiftPlan("EX1", "S2", "B", 20, 60, monday.AddHours(7), 60);
+            genericMgr.Create(next);
+            genericMgr.Create(new MrpExOrder { PlanNo = "PS1", Status = OrderStatus.InProcess, DateIndex = week, PlanVersion = planVersion, ProductLine = "EX1" });
+            genericMgr.Create(new MrpExOrder { PlanNo = "PS2", Status = OrderStatus.Create, DateIndex = week, PlanVersion = planVersion, ProductLine = "EX1" });
+            DateTime before = DateTime.Now;
+
+            mrpMgr.AdjustMrpExShiftPlanWorkingCalendar(week, "EX1");
+
+            // The only run in process is that of the running order, so the next one starts now.
+            Assert.InRange(genericMgr.FindAllWithNativeSql<DateTime>("select StartTime from MRP_MrpExShiftPlan where Id = ?", next.Id).Single(), before, DateTime.Now);
+        }
+
+        [Fact]
+        public void Adjustments_OnALineWithoutWorkingPeriods_KeepToThePlannedTimes()
+        {
+            genericMgr.Create(new FlowMaster { Code = "EX1", PartyFrom = "P1" });
+            MrpExSectionPlan plan = SectionPlan("S1", 10, 0.5, 100, 0, monday.AddHours(6));
+
+            mrpMgr.AdjustMrpExSectionPlanList(new List<MrpExSectionPlan> { plan });
+
+            // The run is laid from its start without breaks: half a shift, 4 hours.
+            Assert.Equal(new object[] { monday.AddHours(6), monday.AddHours(10) }, Row("select StartTime, WindowTime from MRP_MrpExSectionPlan"));
+
+            genericMgr.Create(new MrpExDateIndex { DateIndex = week, PlanVersion = planVersion, IsActive = true });
+            MrpExShiftPlan shiftPlan = ShiftPlan("EX1", "S1", "A", 30, 60, monday.AddHours(6), 60);
+            genericMgr.Create(shiftPlan);
+            genericMgr.Create(new MrpExOrder { PlanNo = "PS1", Status = OrderStatus.Create, DateIndex = week, PlanVersion = planVersion, ProductLine = "EX1" });
+
+            mrpMgr.AdjustMrpExShiftPlanWorkingCalendar(week, "EX1");
+
+            // The shift plans keep their times and are numbered again.
+            Assert.Equal(new object[] { 10, monday.AddHours(6), monday.AddHours(7) }, Row("select Sequence, StartTime, WindowTime from MRP_MrpExShiftPlan"));
+        }
+
+        [Fact]
+        public void AdjustMrpExShiftPlanWorkingCalendar_LeavesTheRestOfAnIdleShiftAndRefusesADateWithoutRelease()
+        {
+            SeedLine();
+            MrpExShiftPlan idle = ShiftPlan("EX1", "S1", "A", 10, 0, planDate.AddHours(9), 120);
+            genericMgr.Create(idle);
+
+            mrpMgr.AdjustMrpExShiftPlanWorkingCalendar(new List<MrpExShiftPlan> { idle });
+
+            // Laid from the shift start; with no quantity in the shift nothing fills the rest of it.
+            Assert.Equal(new object[] { planDate.AddHours(6), planDate.AddHours(8) }, Row("select StartTime, WindowTime from MRP_MrpExShiftPlan"));
+            Assert.Equal("没有找到释放的生产单", Assert.Throws<BusinessException>(() => mrpMgr.AdjustMrpExShiftPlanWorkingCalendar(planDate, "EX1")).Message);
         }
 
         [Fact]

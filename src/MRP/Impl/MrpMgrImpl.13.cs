@@ -48,14 +48,14 @@ namespace com.Daldezo.Service.MRP.Impl
                 //计算漏的折扣时间
                 newExPlan.CurrentSwitchTime = (newExPlan.SwitchTime < totalWorkMinutes) ? leftSwitchTime : totalWorkMinutes;
 
-                // If the remaining minutes fit into this period, the plan ends here and takes all
-                // of the remaining quantities. The Left* amounts are then cleared so that nothing
-                // carries further.
+                // If the remaining minutes fit into this period, the plan ends here, counted from
+                // the period's start, and takes all of the remaining quantities. The Left* amounts
+                // are then cleared so that nothing carries further.
                 if (totalWorkMinutes >= workMinites)
                 {
                     //当天工作时间大于等于漏的工作时间
                     //初始本月结束时间= 本月开始时间+ 漏的工作时间(分钟数)
-                    dateFrom = dateFrom.AddMinutes(workMinites);
+                    dateFrom = workCalender.DateFrom.AddMinutes(workMinites);
                     //漏计划的结束时间
                     newExPlan.WindowTime = dateFrom;
 
@@ -142,7 +142,8 @@ namespace com.Daldezo.Service.MRP.Impl
                 }
 
                 //换班设置的变更 
-                newExPlan.ShiftQty = (newExPlan.WindowTime - newExPlan.StartTime).TotalHours / (24 / (int)newExPlan.ShiftType);
+                // A ShiftType of 0 means no shift setting, so 3 shifts are assumed.
+                newExPlan.ShiftQty = (newExPlan.WindowTime - newExPlan.StartTime).TotalHours / (24 / (newExPlan.ShiftType == 0 ? 3 : (int)newExPlan.ShiftType));
 
             }
             else
@@ -152,7 +153,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 plan.WindowTime = dateFrom;
 
                 //换班设置的变更 
-                plan.ShiftQty = Math.Round(plan.TotalQty / plan.ShiftQuota + plan.SwitchTime / (24 / (int)plan.ShiftType * 60), 2);
+                plan.ShiftQty = Math.Round(plan.TotalQty / plan.ShiftQuota + plan.SwitchTime / (24 / (plan.ShiftType == 0 ? 3 : (int)plan.ShiftType) * 60), 2);
             }
         }
 
@@ -316,11 +317,13 @@ namespace com.Daldezo.Service.MRP.Impl
                         //按比例
                         if (sectionExPlan.Section != BusinessConstants.VIRTUALSECTION)
                         {
-                            var itemPlanListTemp = itemExPlanList.Where(p => p.Section == sectionExPlan.Section).Where(p => p.EffectiveDate <= p.DateTimeTo && p.EffectiveDate > p.DateTimeFrom);
+                            // One item plan per item of the section is copied for the new row.
+                            var itemPlanListTemp = itemExPlanList.Where(p => p.Section == sectionExPlan.Section).Where(p => p.EffectiveDate <= p.DateTimeTo && p.EffectiveDate > p.DateTimeFrom).GroupBy(p => p.Item, (k, g) => g.First());
                             foreach (var itemPlanTemp in itemPlanListTemp)
                             {
                                 MrpExItemPlan itemPlan = itemPlanTemp as MrpExItemPlan;
                                 var newMrpExItemPlan = Mapper.Map<MrpExItemPlan, MrpExItemPlan>(itemPlan);
+                                newMrpExItemPlan.SectionId = sectionExPlan.Id;
                                 // Item quantities use the same ratio as their section, based on
                                 // the item's summed Qty across the whole section. Items that are
                                 // missing from the map fall back to the default value.
@@ -360,7 +363,7 @@ namespace com.Daldezo.Service.MRP.Impl
                     else
                     {
                         //修改的情况
-                        var itemPlanListTemp = itemExPlanList.Where(p => p.Section == sectionExPlan.Section).Where(p => p.EffectiveDate <= p.DateTimeTo && p.EffectiveDate > p.DateTimeFrom);
+                        var itemPlanListTemp = itemExPlanList.Where(p => p.SectionId == sectionExPlan.Id).Where(p => p.EffectiveDate <= p.DateTimeTo && p.EffectiveDate > p.DateTimeFrom);
                         foreach (var itemPlanTemp in itemPlanListTemp)
                         {
                             MrpExItemPlan itemPlan = itemPlanTemp as MrpExItemPlan;
@@ -391,7 +394,7 @@ namespace com.Daldezo.Service.MRP.Impl
             var workCalendars = workingCalendarMgr.GetWorkingCalendarViewList(plantFrom, firstSectionPlan.ProductLine, dateFrom.AddDays(-4), dateTo.AddDays(14));
             // The start time is first moved onto a working period. The index of the matching
             // Work-type period then drives the scheduling. If no period matches, IndexOf returns
-            // -1 and the first step of the loop reads index -1.
+            // -1 and the plans are laid out without the calendar.
             dateFrom = workingCalendarMgr.GetStartTimeAtWorkingDate(dateFrom, plantFrom, firstSectionPlan.ProductLine, workCalendars);
             var firstPlanWorkCalendar = workCalendars.FirstOrDefault(d => d.DateFrom <= dateFrom && d.DateTo > dateFrom);
             var workCalendarArray = workCalendars.Where(p => p.Type == WorkingCalendarType.Work).ToArray();
@@ -409,7 +412,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 newMrpExSectionPlan.StartTime = dateFrom;
                 var workMinites = newMrpExSectionPlan.ShiftQty * shiftMinutes;//当前计划的工作分钟数
 
-                if (workIndex < workCalendarArray.Length)
+                if (workIndex >= 0 && workIndex < workCalendarArray.Length)
                 {
                     //有工厂日历的
                     firstPlanWorkCalendar = workCalendarArray[workIndex];
@@ -462,10 +465,9 @@ namespace com.Daldezo.Service.MRP.Impl
             foreach (var deleteSectionPlan in deleteMrpExSectionPlanList)
             {
                 genericMgr.Delete(deleteSectionPlan);
-                // Item plans are removed by section, not by the deleted row. Because of this,
-                // every matching item plan of that section is deleted, including items just
-                // updated for the surviving merged row.
-                var itemPlanListTemp = itemExPlanList.Where(p => p.Section == deleteSectionPlan.Section).Where(p => p.EffectiveDate <= p.DateTimeTo && p.EffectiveDate > p.DateTimeFrom);
+                // Only the deleted row's own item plans go; the surviving merged row keeps its
+                // item plans, which now carry the merged quantities.
+                var itemPlanListTemp = itemExPlanList.Where(p => p.SectionId == deleteSectionPlan.Id);
                 foreach (var itemPlanTemp in itemPlanListTemp)
                 {
                     MrpExItemPlan itemPlan = itemPlanTemp as MrpExItemPlan;

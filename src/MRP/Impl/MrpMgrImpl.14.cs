@@ -269,7 +269,7 @@ namespace com.Daldezo.Service.MRP.Impl
             var dateTimeNow = DateTime.Now;
             var mrpExPlanMasterList = genericMgr.FindAll<MrpExPlanMaster>("from MrpExPlanMaster where DateIndex =? and IsActive=? and PlanDate<=? ", new object[] { dateIndex, true, dateTimeNow.Date });
             List<object> param = new List<object>();
-            var mrpExShiftHql = "from MrpExShiftPlan where 1=1  ";
+            var mrpExShiftHql = "from MrpExShiftPlan where 1=0  ";
             string inprocessShift = string.Empty;
             foreach (var temp in mrpExPlanMasterList)
             {
@@ -289,9 +289,9 @@ namespace com.Daldezo.Service.MRP.Impl
                         inprocessShift = temp.Shift;
                     }
                 }
-                // Each master appends its own condition joined by "and". With two or more masters
-                // the conditions are combined with and, not or.
-                mrpExShiftHql += " and  ProductLine = ? and ReleaseVersion =? and Shift=? ";
+                // Each master appends its own condition joined by "or", so the shift plans of
+                // every master counted are read, and none when no master is counted.
+                mrpExShiftHql += " or (ProductLine = ? and ReleaseVersion =? and Shift=?) ";
                 param.Add(temp.ProductLine);
                 param.Add(temp.ReleaseVersion);
                 param.Add(temp.Shift);

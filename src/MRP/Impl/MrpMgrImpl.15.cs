@@ -166,6 +166,10 @@ namespace com.Daldezo.Service.MRP.Impl
             }
 
             var mrpExShiftPlanList = this.GetMrpExShiftPlanList(planDate, flow);
+            if (mrpExShiftPlanList == null)
+            {
+                throw new BusinessException("没有找到释放的生产单");
+            }
 
             var mrpExShiftPlanShifts = mrpExShiftPlanList.GroupBy(p => p.Shift, (k, g) => new { Shift = k, List = g.ToList() }).ToList();
 
@@ -261,7 +265,8 @@ namespace com.Daldezo.Service.MRP.Impl
             // Time left before the shift's end is filled in two stages. First the last plan with
             // quantity is stretched, up to what it still needs. Any remainder becomes an extra
             // plan.
-            if (startTime < planWindowTime)
+            // With no plan of quantity in the shift there is nothing to stretch or copy.
+            if (startTime < planWindowTime && mrpExShiftPlanList.Any(p => p.Qty > 0))
             {
                 var beyondSum = (planWindowTime - startTime).TotalHours;
                 var spreadablePlan = mrpExShiftPlanList.Where(p => p.Qty > 0).Last();

@@ -75,7 +75,7 @@ namespace com.Daldezo.Service.MRP.Impl
                         // this line's in-process plans outside the running order.
                         var inProcessSum = mrpExShiftPlanList.Where(p => p.ProductLine == mrpExShiftPlanGroupFlow.Flow
                             && p.Status == CodeMaster.MrpShiftPlanStatus.INP
-                            && p.PlanNo != inProcessMrpExOrder.ExOrderNo).Sum(p => (p.WindowTime - p.StartTime).TotalMinutes);
+                            && p.PlanNo != inProcessMrpExOrder.PlanNo).Sum(p => (p.WindowTime - p.StartTime).TotalMinutes);
                         dateFrom = DateTime.Now.AddMinutes(inProcessSum);
 
                         var lastInProcessMrpExShiftPlan = mrpExShiftPlanList.Where(p => p.ProductLine == mrpExShiftPlanGroupFlow.Flow
@@ -107,9 +107,9 @@ namespace com.Daldezo.Service.MRP.Impl
                         var mrpExShiftPlanEntity = det;
                         mrpExShiftPlanEntity.Sequence = sequence;
 
-                        // Plans beyond the last work period keep their old times but still get a
-                        // new sequence.
-                        if (startIndex < workingCalendarViewList.Length)
+                        // Plans beyond the last work period, or on a line without work periods,
+                        // keep their old times but still get a new sequence.
+                        if (startIndex >= 0 && startIndex < workingCalendarViewList.Length)
                         {
                             var workingCalendarViewEntity = workingCalendarViewList[startIndex];
 
@@ -177,9 +177,9 @@ namespace com.Daldezo.Service.MRP.Impl
                 if (windowTime >= workMinites)
                 {
 
-                    // Within a fully used period dateFrom equals the previous period's end, so
-                    // adding minutes here ignores any gap before this period's DateFrom.
-                    dateFrom = dateFrom.AddMinutes(workMinites);
+                    // The run ends inside this period, counted from its start, so a gap before
+                    // the period's DateFrom is not worked.
+                    dateFrom = workingCalendarViewEntity.DateFrom.AddMinutes(workMinites);
                 }
                 else
                 {
@@ -232,9 +232,10 @@ namespace com.Daldezo.Service.MRP.Impl
             {
 
                 logRunMrp.Warn(string.Format("在物流路线中{0}没有找到物料{1},CreaterExShiftPlanDetail", mrpExSectionPlan.ProductLine, mrpExPlan.Item));
-                // When the item is not on the route, the first route detail supplies the locations
-                // and the item itself is used as the BOM.
-                mrpFlowDetail = mrpFlowDetailDic.First().Value;
+                // When the item is not on the route, the first route detail supplies the locations,
+                // or the flow master when the route has no details, and the item itself is used as
+                // the BOM.
+                mrpFlowDetail = mrpFlowDetailDic.Values.FirstOrDefault();
                 mrpExShiftPlanDetail.Bom = mrpExPlan.Item;
             }
             else

@@ -235,7 +235,8 @@ namespace com.Daldezo.Service.MRP.Impl
                             {
                                 // The virtual section has no item plans. It becomes a single
                                 // placeholder row of Qty 1 spanning the section window, and it
-                                // takes its locations from the line's first flow detail.
+                                // takes its locations from the line's first flow detail, or from
+                                // the line itself when the snapshot holds no flow details for it.
                                 if (mrpSectionPlan.Section == BusinessConstants.VIRTUALSECTION)
                                 {
                                     mrpSectionPlan.PlanNo = this.GetExPlanNo(mrpSectionPlan, 1);
@@ -267,9 +268,18 @@ namespace com.Daldezo.Service.MRP.Impl
                                     mrpShiftPlan.SwitchTime = 0;
                                     mrpShiftPlan.Bom = mrpSectionPlan.Section;
 
-                                    MrpFlowDetail flowDetail = curFlowList.First();
-                                    mrpShiftPlan.LocationFrom = flowDetail.LocationFrom;
-                                    mrpShiftPlan.LocationTo = flowDetail.LocationTo;
+                                    MrpFlowDetail flowDetail = curFlowList.FirstOrDefault();
+                                    if (flowDetail != null)
+                                    {
+                                        mrpShiftPlan.LocationFrom = flowDetail.LocationFrom;
+                                        mrpShiftPlan.LocationTo = flowDetail.LocationTo;
+                                    }
+                                    else
+                                    {
+                                        FlowMaster flowMaster = genericMgr.FindById<FlowMaster>(mrpSectionPlan.ProductLine);
+                                        mrpShiftPlan.LocationFrom = flowMaster.LocationFrom;
+                                        mrpShiftPlan.LocationTo = flowMaster.LocationTo;
+                                    }
 
                                     mrpShiftPlan.Shift = mrpSectionPlan.Shift;
                                     mrpShiftPlan.ShiftType = (int)mrpSectionPlan.ShiftType;
