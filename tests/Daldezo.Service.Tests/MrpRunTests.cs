@@ -205,6 +205,20 @@ namespace com.Daldezo.Service.Tests
         }
 
         [Fact]
+        public void RunMrp_Ex_TakesALineWithoutShiftSettingAsThreeShifts()
+        {
+            SeedExtrusion();
+            ProdLineExInstance instance = genericMgr.FindAll<ProdLineExInstance>().Single();
+            instance.ShiftType = 0;
+            genericMgr.Update(instance);
+
+            mrpMgr.RunMrp(newPlanVersion, sourcePlanVersion, ResourceGroup.EX, week, user);
+
+            MrpExSectionPlan section = OfNewVersion<MrpExSectionPlan>().Single();
+            Assert.Equal((monday.AddHours(7.75), monday.AddHours(9.75), 0.25), (section.StartTime, section.WindowTime, section.ShiftQty));
+        }
+
+        [Fact]
         public void RunMrp_Ex_SkipsTheRestPeriodsOfTheLine()
         {
             SeedExtrusion();

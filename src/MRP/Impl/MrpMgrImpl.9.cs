@@ -231,6 +231,11 @@ namespace com.Daldezo.Service.MRP.Impl
                     foreach (var subPlan in detailList)
                     {
                         var sectionExPlan = AutoMapper.Mapper.Map<ProdLineExInstance, MrpExSectionPlan>(subPlan);
+                        // A shift type of 0 means no shift setting, so 3 shifts are assumed.
+                        if (sectionExPlan.ShiftType == 0)
+                        {
+                            sectionExPlan.ShiftType = ShiftType._3;
+                        }
                         sectionExPlan.Section = minExPlan.Section;
                         if (subPlan.ApsPriority == ApsPriorityType.Priority5)
                         {
