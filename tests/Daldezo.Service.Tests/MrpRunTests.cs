@@ -232,6 +232,19 @@ namespace com.Daldezo.Service.Tests
         }
 
         [Fact]
+        public void RunMrp_Ex_GoesOnAfterABreakFromItsStart()
+        {
+            SeedExtrusion();
+            genericMgr.Create(new WorkingCalendarView { Region = "P1", DateFrom = monday.AddHours(8), DateTo = monday.AddHours(9), Type = WorkingCalendarType.Rest });
+
+            mrpMgr.RunMrp(newPlanVersion, sourcePlanVersion, ResourceGroup.EX, week, user);
+
+            // 15 of the 120 minutes before the break at 08:00, the other 105 after it.
+            MrpExSectionPlan section = OfNewVersion<MrpExSectionPlan>().Single();
+            Assert.Equal((monday.AddHours(7.75), monday.AddHours(10.75)), (section.StartTime, section.WindowTime));
+        }
+
+        [Fact]
         public void RunMrp_Ex_NetsDemandAgainstStockAndTransitAndRoundsToQuarterShifts()
         {
             SeedExtrusion();
