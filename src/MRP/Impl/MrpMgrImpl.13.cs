@@ -142,8 +142,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 }
 
                 //换班设置的变更 
-                // A ShiftType of 0 means no shift setting, so 3 shifts are assumed.
-                newExPlan.ShiftQty = (newExPlan.WindowTime - newExPlan.StartTime).TotalHours / (24 / (newExPlan.ShiftType == 0 ? 3 : (int)newExPlan.ShiftType));
+                newExPlan.ShiftQty = (newExPlan.WindowTime - newExPlan.StartTime).TotalHours / (24 / (int)newExPlan.ShiftType);
 
             }
             else
@@ -153,7 +152,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 plan.WindowTime = dateFrom;
 
                 //换班设置的变更 
-                plan.ShiftQty = Math.Round(plan.TotalQty / plan.ShiftQuota + plan.SwitchTime / (24 / (plan.ShiftType == 0 ? 3 : (int)plan.ShiftType) * 60), 2);
+                plan.ShiftQty = Math.Round(plan.TotalQty / plan.ShiftQuota + plan.SwitchTime / (24 / (int)plan.ShiftType * 60), 2);
             }
         }
 

@@ -64,9 +64,9 @@ namespace com.Daldezo.Service.MRP.Impl
 
 
                 // Routes that carry no MRP weight are no MRP routes.
-                if (flowDetailsRight.Sum(p => p.MrpWeight) > 0)
+                var totalWeight = flowDetailsRight.Sum(p => p.MrpWeight);
+                if (totalWeight > 0)
                 {
-                    var totalWeight = flowDetailsRight.Sum(p => p.MrpWeight);
                     for (int i = 0; i < flowDetailsRight.Count(); i++)
                     {
                         var flowDetail = flowDetailsRight.ElementAt(i);

@@ -130,11 +130,11 @@ namespace com.Daldezo.Service.MRP.Impl
 
                 List<MrpFlowDetail> procurementFlowDetails = (mrpInContainer.ProcurementFlowDetailDic.ValueOrDefault(need.Key) ?? new List<MrpFlowDetail>())
                     .Where(p => p.LocationTo == location).ToList();
-                if (procurementFlowDetails.Sum(p => p.MrpWeight) > 0)
+                double totalWeight = procurementFlowDetails.Sum(p => p.MrpWeight);
+                if (totalWeight > 0)
                 {
                     // Bought over the procurement routes by their weights, ordered their lead time
                     // (hours) before it is needed.
-                    double totalWeight = procurementFlowDetails.Sum(p => p.MrpWeight);
                     foreach (MrpFlowDetail flowDetail in procurementFlowDetails)
                     {
                         mrpShipPlanBag.Add(new MrpShipPlan
