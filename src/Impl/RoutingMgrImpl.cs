@@ -10,7 +10,7 @@ namespace com.Daldezo.Service.Impl
     {
         private IQueryMgr queryMgr;
 
-        public IQueryMgr gueryMgr
+        public IQueryMgr QueryMgr
         {
             get { return queryMgr; }
             set { queryMgr = value; }
@@ -28,7 +28,7 @@ namespace com.Daldezo.Service.Impl
                 .Add(Expression.Le("StartDate", effectiveDate))
                 .Add(Expression.Or(Expression.Ge("EndDate", effectiveDate), Expression.IsNull("EndDate")));
 
-            return gueryMgr.FindAll<RoutingDetail>(criteria);
+            return QueryMgr.FindAll<RoutingDetail>(criteria);
         }
     }
 }
