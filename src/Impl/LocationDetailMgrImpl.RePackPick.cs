@@ -196,9 +196,8 @@ namespace com.Daldezo.Service.Impl
             IList<InventoryTransaction> unPackDetailInventoryTransactionList = new List<InventoryTransaction>();
 
             #region 减少原条码库存
-            foreach (var det in unPackDetails)
+            foreach (var inventoryRePack in unPackDetails)
             {
-                var inventoryRePack = det;
                 inventoryRePack.CurrentLocation = location;
                 InventoryIO inventoryIO = new InventoryIO();
                 inventoryIO.Location = inventoryRePack.CurrentHu.Location;
@@ -233,9 +232,8 @@ namespace com.Daldezo.Service.Impl
             #endregion
 
             #region 增加目标条码库存
-            foreach (var det in packDetails)
+            foreach (var inventoryRePack in packDetails)
             {
-                var inventoryRePack = det;
                 inventoryRePack.CurrentLocation = location;
                 InventoryIO inventoryIO = new InventoryIO();
                 // Target units are received into the location of the source units, not the

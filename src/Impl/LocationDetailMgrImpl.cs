@@ -256,10 +256,9 @@ namespace com.Daldezo.Service.Impl
             com.Daldezo.CodeMaster.TransactionType? transType = GetTransactionType(ipDetail);
             if (transType != null)
             {
-                foreach (IpDetailInput ipDetailInput in ipDetail.IpDetailInputs)
+                foreach (IpDetailInput inputDetail in ipDetail.IpDetailInputs)
                 {
                     #region 库存记录
-                    IpDetailInput inputDetail = ipDetailInput;
                     InventoryIO inventoryIO = new InventoryIO();
                     inventoryIO.Location = ipDetail.LocationFrom;
                     inventoryIO.Item = ipDetail.Item;
@@ -308,9 +307,8 @@ namespace com.Daldezo.Service.Impl
                 // list, e.g. for the receiving side to book against; consignment and occupation
                 // are cleared because no stock is touched here.
                 inventoryTransactionList = new List<InventoryTransaction>();
-                foreach (IpDetailInput ipDetailInput in ipDetail.IpDetailInputs)
+                foreach (IpDetailInput inputDetail in ipDetail.IpDetailInputs)
                 {
-                    IpDetailInput inputDetail = ipDetailInput;
                     InventoryTransaction inventoryTransaction = new InventoryTransaction();
                     inventoryTransaction.Item = ipDetail.Item;
                     inventoryTransaction.HuId = inputDetail.HuId;

@@ -76,9 +76,8 @@ namespace com.Daldezo.Service.Impl
                 orderDetail.LocationTo = location.Code;
                 orderDetail.LocationToName = location.Name;
                 orderDetail.Sequence = i++;
-                foreach (InspectDetail inspect in inspectDetails)
+                foreach (InspectDetail inspectDetailEntity in inspectDetails)
                 {
-                    var inspectDetailEntity = inspect;
                     OrderDetailInput orderDetailInput = new OrderDetailInput();
                     // Handling-unit and lot numbers are copied only for QM inspections, matching
                     // IsShipScanHu and IsReceiveScanHu being set only for that type.
@@ -105,9 +104,8 @@ namespace com.Daldezo.Service.Impl
             // The order is created before any inspect detail is moved, so if CreateOrder throws,
             // the shared transaction leaves every CurrentLocation unchanged.
             CreateOrder(orderMaster);
-            foreach (InspectDetail item in inspectDetailList)
+            foreach (InspectDetail inspectDetailEntity in inspectDetailList)
             {
-                var inspectDetailEntity = item;
                 inspectDetailEntity.CurrentLocation = location.Code;
                 genericMgr.Update(inspectDetailEntity);
             }
