@@ -38,7 +38,7 @@ namespace com.Daldezo.Service.Impl
             BusinessException businessException = new BusinessException();
             foreach (InventoryPack inventoryPack in inventoryPackList)
             {
-                HuStatus currentHu = huStatusList.Where(idt => idt.HuId == inventoryPack.HuId).SingleOrDefault();
+                HuStatus currentHu = huStatusList.Where(hs => hs.HuId == inventoryPack.HuId).SingleOrDefault();
                 if (currentHu == null)
                 {
                     businessException.AddMessage("条码{0}不存在。", inventoryPack.HuId);
@@ -259,7 +259,7 @@ namespace com.Daldezo.Service.Impl
             foreach (InventoryUnPack inventoryUnPack in inventoryUnPackList)
             {
                 // SingleOrDefault throws if the status list holds the same HU id twice.
-                HuStatus currentHu = huStatusList.Where(idv => idv.HuId == inventoryUnPack.HuId).SingleOrDefault();
+                HuStatus currentHu = huStatusList.Where(hs => hs.HuId == inventoryUnPack.HuId).SingleOrDefault();
 
                 if (currentHu == null)
                 {
