@@ -51,7 +51,7 @@ namespace com.Daldezo.Service.Impl
             //定义单元格右边Index
             int itemCodeIndex = 1;
             //定义单元格右边Index
-            int locationFromIndex = 3;
+            int uomIndex = 3;
             //定义单元格右边Index
             int locationToIndex = 4;
             //定义单元格右边Index
@@ -87,10 +87,10 @@ namespace com.Daldezo.Service.Impl
                 }
                 #endregion
                 #region 单位
-                uom = row.GetCell(locationFromIndex) != null ? row.GetCell(locationFromIndex).StringCellValue : string.Empty;
+                uom = row.GetCell(uomIndex) != null ? row.GetCell(uomIndex).StringCellValue : string.Empty;
                 if (uom == null || uom.Trim() == string.Empty)
                 {
-                    throw new BusinessException("Import.Read.Error.Empty", (row.RowNum + 1).ToString(), locationFromIndex.ToString());
+                    throw new BusinessException("Import.Read.Error.Empty", (row.RowNum + 1).ToString(), uomIndex.ToString());
                 }
                 #endregion
                 locationTo = row.GetCell(locationToIndex) != null ? row.GetCell(locationToIndex).StringCellValue : string.Empty;
