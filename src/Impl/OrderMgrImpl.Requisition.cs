@@ -91,7 +91,7 @@ namespace com.Daldezo.Service.Impl
                         OrderedQty = result.Sum(t => t.OrderedQty * t.UnitQty)
                     }).ToList();
 
-                var result1 = from b in orderBomDetails
+                var toOrder = from b in orderBomDetails
                               join d in requisitionOrderDetails on new { Location = b.Location, Item = b.Item } equals new { Location = d.Location, Item = d.Item }
                               into bd
                               from d in bd.DefaultIfEmpty()
@@ -104,7 +104,7 @@ namespace com.Daldezo.Service.Impl
                               };
 
                 // Only a positive shortfall is kept. Items already fully requested drop out.
-                var orderDetailList = result1.Where(p => p.OrderedQty > 0).ToList();
+                var orderDetailList = toOrder.Where(p => p.OrderedQty > 0).ToList();
 
                 // When every need is covered by kanban or earlier requests, the call fails rather
                 // than returning empty results.
@@ -129,7 +129,7 @@ namespace com.Daldezo.Service.Impl
                     IList<FlowDetail> transferFlowDetails = genericMgr.FindAll<FlowDetail>(hql, new object[] { OrderType.Transfer, true, location, location });
 
                     List<OrderBomDetail> orderBomDetailList = orderDetailList.Where(b => b.Location == location).ToList();
-                    List<OrderBomDetail> orderBomDetailList1 = new List<OrderBomDetail>();
+                    List<OrderBomDetail> unroutedOrderBomDetailList = new List<OrderBomDetail>();
                     foreach (OrderBomDetail orderBomDetail in orderBomDetailList)
                     {
                         // With several matching transfer flow details, the first one found decides
@@ -191,23 +191,23 @@ namespace com.Daldezo.Service.Impl
                         }
                         else
                         {
-                            orderBomDetailList1.Add(orderBomDetail);
+                            unroutedOrderBomDetailList.Add(orderBomDetail);
                         }
                     }
                     //移除已生成拉料单的，剩余的Item-Location组对应的路线
-                    if (orderBomDetailList1.Count > 0)
+                    if (unroutedOrderBomDetailList.Count > 0)
                     {
-                        foreach (OrderBomDetail hu in orderBomDetailList1)
+                        foreach (OrderBomDetail orderBomDetail in unroutedOrderBomDetailList)
                         {
                             // For items with no transfer route to this location, the item's active
                             // procurement flow is looked up. That flow's destination is then used
                             // as the source of a transfer.
                             string transferSql = "select case when d.LocTo is null then m.LocTo else d.LocTo end as LocTo,m.IsRecScanHu from SCM_FlowDet as d inner join SCM_FlowMstr as m on d.Flow = m.Code  where m.Type = ? and m.IsActive = ? and d.Item = ?";
                             IList<object[]> result = genericMgr.FindAllWithNativeSql<object[]>(
-                                transferSql, new object[] { OrderType.Procurement, true, hu.Item });
+                                transferSql, new object[] { OrderType.Procurement, true, orderBomDetail.Item });
                             if (result == null || result.Count == 0)
                             {
-                                resultItems += string.IsNullOrEmpty(resultItems) ? hu.Item : "," + hu.Item;
+                                resultItems += string.IsNullOrEmpty(resultItems) ? orderBomDetail.Item : "," + orderBomDetail.Item;
                             }
                             else
                             {
@@ -217,10 +217,10 @@ namespace com.Daldezo.Service.Impl
                                 hql = "from FlowMaster as f where f.Type = ? and  f.LocationFrom = ? and f.LocationTo = ? and f.IsActive = ? and f.IsAutoCreate = ?";
                                 // Only active, manually created transfer flows from that location
                                 // to the needed location are accepted.
-                                IList<FlowMaster> transferFlows = genericMgr.FindAll<FlowMaster>(hql, new object[] { OrderType.Transfer, (string)transferLoc[0], hu.Location, true, false });
+                                IList<FlowMaster> transferFlows = genericMgr.FindAll<FlowMaster>(hql, new object[] { OrderType.Transfer, (string)transferLoc[0], orderBomDetail.Location, true, false });
                                 if (transferFlows == null || transferFlows.Count == 0)
                                 {
-                                    resultItems += string.IsNullOrEmpty(resultItems) ? (string)transferLoc[0] + ":" + hu.Item : "," + (string)transferLoc[0] + ":" + hu.Item;
+                                    resultItems += string.IsNullOrEmpty(resultItems) ? (string)transferLoc[0] + ":" + orderBomDetail.Item : "," + (string)transferLoc[0] + ":" + orderBomDetail.Item;
                                 }
                                 else
                                 {
@@ -254,8 +254,8 @@ namespace com.Daldezo.Service.Impl
                                     OrderDetail transferOrderDetail = new OrderDetail();
                                     // Item, location, UOM and quantity come from the BOM need
                                     // itself. The quantity is not converted to another unit.
-                                    Mapper.Map<OrderBomDetail, OrderDetail>(hu, transferOrderDetail);
-                                    var item = genericMgr.FindById<Item>(hu.Item);
+                                    Mapper.Map<OrderBomDetail, OrderDetail>(orderBomDetail, transferOrderDetail);
+                                    var item = genericMgr.FindById<Item>(orderBomDetail.Item);
                                     transferOrderDetail.ItemDescription = item.Description;
                                     transferOrderDetail.UnitCount = item.UnitCount;
                                     transferOrderDetail.BaseUom = item.Uom;
