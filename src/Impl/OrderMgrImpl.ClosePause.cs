@@ -408,10 +408,10 @@ namespace com.Daldezo.Service.Impl
 
             #region 找出绑定单
 
-            string sequenceOrderSatement = string.Empty;
             string kitOrderSatement = string.Empty;
-            List<object> sequenceOrderParamList = new List<object>();
+            string sequenceOrderSatement = string.Empty;
             List<object> kitOrderParamList = new List<object>();
+            List<object> sequenceOrderParamList = new List<object>();
 
             //生成查询顺序生产单绑定和采购看板绑定生产单的语句
 
@@ -421,47 +421,47 @@ namespace com.Daldezo.Service.Impl
                 // fixed leading parameters, and each later binding adds ", ?". For example, three
                 // bindings give "in (?, ?, ?)", with 3 or 4 fixed parameters in front. The list is
                 // never empty here, because an empty binding list returned earlier.
-                if (sequenceOrderSatement == string.Empty)
+                if (kitOrderSatement == string.Empty)
                 {
-                    // The query named for sequence orders selects orders whose strategy is KIT and
+                    // The kit order query selects orders whose strategy is KIT and
                     // that are still Submit and not paused; the bound order numbers are appended
                     // after the three fixed parameters, so the parameter order must match the
                     // placeholders exactly.
-                    sequenceOrderSatement = "from OrderMaster where OrderStrategy = ? and Status = ? and IsPause = ? and OrderNo in (?";
-                    kitOrderSatement = "from OrderMaster where OrderStrategy = ? and Status in (?, ?) and IsPause = ? and OrderNo in (?";
+                    kitOrderSatement = "from OrderMaster where OrderStrategy = ? and Status = ? and IsPause = ? and OrderNo in (?";
+                    sequenceOrderSatement = "from OrderMaster where OrderStrategy = ? and Status in (?, ?) and IsPause = ? and OrderNo in (?";
 
-                    sequenceOrderParamList.Add(FlowStrategy.KIT);
-                    sequenceOrderParamList.Add(OrderStatus.Submit);
-                    sequenceOrderParamList.Add(false);
+                    kitOrderParamList.Add(FlowStrategy.KIT);
+                    kitOrderParamList.Add(OrderStatus.Submit);
+                    kitOrderParamList.Add(false);
 
-                    // The query named for kit orders selects orders whose strategy is SEQ, in
+                    // The sequence order query selects orders whose strategy is SEQ, in
                     // Submit or InProcess, and not paused. This list is the one whose picking
                     // sequences are looked up and later cancelled when they have no open lines.
-                    kitOrderParamList.Add(FlowStrategy.SEQ);
-                    kitOrderParamList.Add(OrderStatus.Submit);
-                    kitOrderParamList.Add(OrderStatus.InProcess);
-                    kitOrderParamList.Add(false);
+                    sequenceOrderParamList.Add(FlowStrategy.SEQ);
+                    sequenceOrderParamList.Add(OrderStatus.Submit);
+                    sequenceOrderParamList.Add(OrderStatus.InProcess);
+                    sequenceOrderParamList.Add(false);
                 }
                 else
                 {
-                    sequenceOrderSatement += ", ?";
                     kitOrderSatement += ", ?";
+                    sequenceOrderSatement += ", ?";
                 }
                 //顺序生产单绑定和采购看板绑定生产单的参数列表
-                sequenceOrderParamList.Add(orderBinding.BindOrderNo);
                 kitOrderParamList.Add(orderBinding.BindOrderNo);
+                sequenceOrderParamList.Add(orderBinding.BindOrderNo);
             }
-            sequenceOrderSatement += ")";
             kitOrderSatement += ")";
+            sequenceOrderSatement += ")";
 
             //查询找出看板绑定
-            IList<OrderMaster> sequenceOrderMasterList = genericMgr.FindAll<OrderMaster>(sequenceOrderSatement, sequenceOrderParamList.ToArray());
             IList<OrderMaster> kitOrderMasterList = genericMgr.FindAll<OrderMaster>(kitOrderSatement, kitOrderParamList.ToArray());
+            IList<OrderMaster> sequenceOrderMasterList = genericMgr.FindAll<OrderMaster>(sequenceOrderSatement, sequenceOrderParamList.ToArray());
 
             // When neither query finds an order, nothing is bound to pause and no sequence is
             // cancelled.
-            if ((sequenceOrderMasterList == null || sequenceOrderMasterList.Count == 0)
-                && (kitOrderMasterList == null || kitOrderMasterList.Count == 0))
+            if ((kitOrderMasterList == null || kitOrderMasterList.Count == 0)
+                && (sequenceOrderMasterList == null || sequenceOrderMasterList.Count == 0))
             {
                 log.Debug("No sequence and kit order to pause.");
                 return;
@@ -474,12 +474,12 @@ namespace com.Daldezo.Service.Impl
             //拉料单的拉料顺序单
             IList<SequenceMaster> sequenceMasterList = null;
 
-            if (kitOrderMasterList != null && kitOrderMasterList.Count > 0)
+            if (sequenceOrderMasterList != null && sequenceOrderMasterList.Count > 0)
             {
                 string sequenceMasterStatment = string.Empty;
                 List<object> sequenceMasterParamList = new List<object>();
 
-                foreach (OrderMaster kitOrderMaster in kitOrderMasterList)
+                foreach (OrderMaster sequenceOrderMaster in sequenceOrderMasterList)
                 {
                     if (sequenceMasterStatment == string.Empty)
                     {
@@ -498,7 +498,7 @@ namespace com.Daldezo.Service.Impl
                         sequenceMasterStatment += ", ?";
                     }
 
-                    sequenceMasterParamList.Add(kitOrderMaster.OrderNo);
+                    sequenceMasterParamList.Add(sequenceOrderMaster.OrderNo);
                 }
                 sequenceMasterStatment += "))";
                 sequenceMasterList = genericMgr.FindAll<SequenceMaster>(sequenceMasterStatment, sequenceMasterParamList.ToArray());
@@ -536,21 +536,21 @@ namespace com.Daldezo.Service.Impl
             IList<string> pauseNestLocationList = new List<string>();
 
             //遍历暂停看中的生产单
-            if (sequenceOrderMasterList != null && sequenceOrderMasterList.Count > 0)
+            if (kitOrderMasterList != null && kitOrderMasterList.Count > 0)
             {
-                // Sequence-list orders are paused without sequence data. Kit-list orders are
+                // Kit orders are paused without sequence data. Sequence orders are
                 // passed the sequences and detail lines so their open lines can be handled as
                 // well.
-                foreach (OrderMaster kitOrderMaster in sequenceOrderMasterList.Where(o => !o.IsPause))
+                foreach (OrderMaster kitOrderMaster in kitOrderMasterList.Where(o => !o.IsPause))
                 {
                     this.DoPauseOrder(kitOrderMaster, null, null, pauseNestLocationList, now);
                 }
             }
 
-            if (kitOrderMasterList != null && kitOrderMasterList.Count > 0)
+            if (sequenceOrderMasterList != null && sequenceOrderMasterList.Count > 0)
             {
                 //暂停顺序单
-                IList<OrderMaster> needPauseOrderMasterList = kitOrderMasterList.Where(o => !o.IsPause).ToList();
+                IList<OrderMaster> needPauseOrderMasterList = sequenceOrderMasterList.Where(o => !o.IsPause).ToList();
                 if (needPauseOrderMasterList != null && needPauseOrderMasterList.Count > 0)
                 {
                     foreach (OrderMaster sequenceOrderMaster in needPauseOrderMasterList)
@@ -565,15 +565,15 @@ namespace com.Daldezo.Service.Impl
             List<OrderMaster> directPauseBindOrderMasterList = new List<OrderMaster>();
             // These lists are rebuilt only from orders that are still unpaused after the direct
             // pauses above.
-            List<OrderMaster> directPauseSequenceOrderMasterList = sequenceOrderMasterList != null && sequenceOrderMasterList.Count > 0 ? sequenceOrderMasterList.Where(o => !o.IsPause).ToList() : null;
-            if (directPauseSequenceOrderMasterList != null)
-            {
-                directPauseBindOrderMasterList.AddRange(directPauseSequenceOrderMasterList);
-            }
             List<OrderMaster> directPauseKitOrderMasterList = kitOrderMasterList != null && kitOrderMasterList.Count > 0 ? kitOrderMasterList.Where(o => !o.IsPause).ToList() : null;
             if (directPauseKitOrderMasterList != null)
             {
                 directPauseBindOrderMasterList.AddRange(directPauseKitOrderMasterList);
+            }
+            List<OrderMaster> directPauseSequenceOrderMasterList = sequenceOrderMasterList != null && sequenceOrderMasterList.Count > 0 ? sequenceOrderMasterList.Where(o => !o.IsPause).ToList() : null;
+            if (directPauseSequenceOrderMasterList != null)
+            {
+                directPauseBindOrderMasterList.AddRange(directPauseSequenceOrderMasterList);
             }
 
             //开始递归暂停
