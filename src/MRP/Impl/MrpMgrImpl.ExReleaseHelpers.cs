@@ -166,7 +166,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 .Select(g => new { g.Key.ProductLine, g.Key.PlanVersion, g.Key.PlanDate, g.Key.DateIndex, List = g.ToList() });
             // Only EX shifts are used, and they are filled in code order, so the order of the
             // codes is the order in which capacity is filled.
-            var shiftMasterList = ((IList<ShiftMaster>)genericMgr.FindAll<ShiftMaster>("from ShiftMaster where Code like ? order by Code", "EX%"));
+            var shiftMasterList = genericMgr.FindAll<ShiftMaster>("from ShiftMaster where Code like ? order by Code", "EX%");
             List<MrpExSectionPlan> mrpExSectionPlanNewList = new List<MrpExSectionPlan>();
             foreach (var d in groups)
             {

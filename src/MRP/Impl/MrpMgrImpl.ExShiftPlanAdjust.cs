@@ -57,7 +57,7 @@ namespace com.Daldezo.Service.MRP.Impl
                             .Where(p => p.Sequence < shiftPlan.Sequence && p.Qty > 0)
                             .LastOrDefault();
 
-                        var prodLineExInstance = ((IQueryMgr)genericMgr).FindAll<ProdLineExInstance>(" from ProdLineExInstance where ProductLine =? and Item =? and DateIndex=? and DateType=? ",
+                        var prodLineExInstance = genericMgr.FindAll<ProdLineExInstance>(" from ProdLineExInstance where ProductLine =? and Item =? and DateIndex=? and DateType=? ",
                          new object[] { shiftPlan.ProductLine, shiftPlan.Section, shiftPlan.DateIndex, TimeUnit.Week }).FirstOrDefault();
 
                         // A virtual section never uses the looked-up resource. It uses a synthetic
@@ -103,7 +103,7 @@ namespace com.Daldezo.Service.MRP.Impl
 
                         genericMgr.Create(shiftPlan);
 
-                        var mrpExOrderList = ((IQueryMgr)genericMgr).FindAll<MrpExOrder>(" from MrpExOrder where PlanNo=? ", shiftPlan.PlanNo);
+                        var mrpExOrderList = genericMgr.FindAll<MrpExOrder>(" from MrpExOrder where PlanNo=? ", shiftPlan.PlanNo);
                         // An order is created only when none exists yet for this PlanNo. Plans
                         // that share a PlanNo share one order.
                         if (mrpExOrderList == null || mrpExOrderList.Count == 0)
@@ -322,7 +322,7 @@ namespace com.Daldezo.Service.MRP.Impl
         public List<MrpExShiftPlan> GetMrpExShiftPlanList(DateTime planDate, string flow, string shift = null)
         {
             //根据生产线/计划日期 找到的计划主表，可能会有多个班次
-            IList<MrpExPlanMaster> mrpExPlanMasterList = ((IQueryMgr)this.genericMgr).FindAll<MrpExPlanMaster>("from MrpExPlanMaster where PlanDate =? and ProductLine=? and IsActive=? ",
+            IList<MrpExPlanMaster> mrpExPlanMasterList = this.genericMgr.FindAll<MrpExPlanMaster>("from MrpExPlanMaster where PlanDate =? and ProductLine=? and IsActive=? ",
                 new object[] { planDate, flow, true });
 
             if (mrpExPlanMasterList == null || mrpExPlanMasterList.Count == 0)
@@ -343,7 +343,7 @@ namespace com.Daldezo.Service.MRP.Impl
                     string hql = "from MrpExShiftPlan s where s.ProductLine = ? and s.ReleaseVersion =? and Shift=? order by s.Shift,s.Sequence ";
                     List<Object> paraList = new List<object>() { flow, mrpExPlanMaster.ReleaseVersion, mrpExPlanMaster.Shift };
 
-                    IList<MrpExShiftPlan> childList = ((IQueryMgr)this.genericMgr).FindAll<MrpExShiftPlan>(hql, paraList.ToArray());
+                    IList<MrpExShiftPlan> childList = this.genericMgr.FindAll<MrpExShiftPlan>(hql, paraList.ToArray());
 
                     mrpExShiftPlanList.AddRange(childList);
                 }

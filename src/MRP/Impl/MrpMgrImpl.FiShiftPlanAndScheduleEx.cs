@@ -204,7 +204,7 @@ namespace com.Daldezo.Service.MRP.Impl
 
             // The latest released EX plan of the previous week is taken as the baseline. First
             // throws when no such plan exists.
-            MrpPlanMaster oldMrpPlanMaster = ((IList<MrpPlanMaster>)genericMgr.FindAll<MrpPlanMaster>("from MrpPlanMaster where IsRelease = ? and ResourceGroup=? and DateIndex=? order by PlanVersion desc", new object[] { true, ResourceGroup.EX, dateIndex }, 0, 1)).First();
+            MrpPlanMaster oldMrpPlanMaster = genericMgr.FindAll<MrpPlanMaster>("from MrpPlanMaster where IsRelease = ? and ResourceGroup=? and DateIndex=? order by PlanVersion desc", new object[] { true, ResourceGroup.EX, dateIndex }, 0, 1).First();
 
             List<MrpExPlan> mrpExPlanList = GetMrpExPlan(oldMrpPlanMaster, groupShipPlans, mrpFlowDetailList, inventoryBalanceList, newPlanVersion, weekIndex, businessException);//零件物料计划
 
@@ -224,7 +224,7 @@ namespace com.Daldezo.Service.MRP.Impl
                                                 MinLotSize = g.Min(q => q.MinLotSize) * (24 / (int)(g.First().ShiftType)) * 60,
                                                 Qty = g.Sum(q => q.Qty),
                                                 CorrectionQty = g.Sum(q => q.Qty * (q.Correction - 1)),
-                                                MrpExPlanList = g.OrderBy(p => p.ProductLine).ThenBy(p => (int)p.TotalAps).ThenByDescending(p => (int)p.ApsPriority).ToList()
+                                                MrpExPlanList = g.OrderBy(p => p.ProductLine).ThenBy(p => p.TotalAps).ThenByDescending(p => (int)p.ApsPriority).ToList()
                                             };
 
             var mrpExPlanTimeList = GetMrpPlanTime(snapTime, mrpExSectionPlanList);
