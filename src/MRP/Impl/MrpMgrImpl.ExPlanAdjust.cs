@@ -318,9 +318,8 @@ namespace com.Daldezo.Service.MRP.Impl
                         {
                             // One item plan per item of the section is copied for the new row.
                             var itemPlanListTemp = itemExPlanList.Where(p => p.Section == sectionExPlan.Section).Where(p => p.EffectiveDate <= p.DateTimeTo && p.EffectiveDate > p.DateTimeFrom).GroupBy(p => p.Item, (k, g) => g.First());
-                            foreach (var itemPlanTemp in itemPlanListTemp)
+                            foreach (var itemPlan in itemPlanListTemp)
                             {
-                                MrpExItemPlan itemPlan = itemPlanTemp as MrpExItemPlan;
                                 var newMrpExItemPlan = Mapper.Map<MrpExItemPlan, MrpExItemPlan>(itemPlan);
                                 newMrpExItemPlan.SectionId = sectionExPlan.Id;
                                 // Item quantities use the same ratio as their section, based on
@@ -363,9 +362,8 @@ namespace com.Daldezo.Service.MRP.Impl
                     {
                         //修改的情况
                         var itemPlanListTemp = itemExPlanList.Where(p => p.SectionId == sectionExPlan.Id).Where(p => p.EffectiveDate <= p.DateTimeTo && p.EffectiveDate > p.DateTimeFrom);
-                        foreach (var itemPlanTemp in itemPlanListTemp)
+                        foreach (var itemPlan in itemPlanListTemp)
                         {
-                            MrpExItemPlan itemPlan = itemPlanTemp as MrpExItemPlan;
                             itemPlan.Qty = totalPlanQty == 0 ? 0 : (itemMapQty.ValueOrDefault(itemPlan.Item) * (totalShitNum / totalPlanQty));
                             itemPlan.CorrectionQty = itemPlan.Qty * (sectionExPlan.Correction - 1);
                             itemPlan.AdjustQty = sectionExPlan.Qty == 0 ? 0 : (itemPlan.Qty * (sectionExPlan.AdjustQty / sectionExPlan.Qty));
@@ -444,9 +442,8 @@ namespace com.Daldezo.Service.MRP.Impl
 
                 if (newMrpExSectionPlan.MrpExItemPlanList != null)
                 {
-                    foreach (var mrpExItemPlan in newMrpExSectionPlan.MrpExItemPlanList)
+                    foreach (var itemPlan in newMrpExSectionPlan.MrpExItemPlanList)
                     {
-                        var itemPlan = mrpExItemPlan as MrpExItemPlan;
                         // Item plan sequences keep counting up across all section plans in steps
                         // of 10. Section plans count separately, also in steps of 10.
                         itemPlan.Sequence = strategySequence;
@@ -467,9 +464,8 @@ namespace com.Daldezo.Service.MRP.Impl
                 // Only the deleted row's own item plans go; the surviving merged row keeps its
                 // item plans, which now carry the merged quantities.
                 var itemPlanListTemp = itemExPlanList.Where(p => p.SectionId == deleteSectionPlan.Id);
-                foreach (var itemPlanTemp in itemPlanListTemp)
+                foreach (var itemPlan in itemPlanListTemp)
                 {
-                    MrpExItemPlan itemPlan = itemPlanTemp as MrpExItemPlan;
                     genericMgr.Delete(itemPlan);
                 }
             }
