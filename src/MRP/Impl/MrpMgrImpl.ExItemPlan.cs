@@ -174,8 +174,7 @@ namespace com.Daldezo.Service.MRP.Impl
             // Every row is inserted, including those with no section found. Only rows that got a
             // section go on to section planning.
             genericMgr.BulkInsert(mrpExPlanList);
-            var filterList = mrpExPlanList.Where(p => !string.IsNullOrWhiteSpace(p.Section)).ToList();
-            return filterList;
+            return mrpExPlanList.Where(p => !string.IsNullOrWhiteSpace(p.Section)).ToList();
 
         }
 
@@ -192,11 +191,10 @@ namespace com.Daldezo.Service.MRP.Impl
             {
                 if (oldSectionExPlan.MrpExItemPlanList != null)
                 {
-                    foreach (var mrpExItemPlan in oldSectionExPlan.MrpExItemPlanList)
+                    foreach (var exItemPlan in oldSectionExPlan.MrpExItemPlanList)
                     {
                         // This is the same object as in the list, so setting SectionId changes the
                         // existing item plan.
-                        MrpExItemPlan exItemPlan = mrpExItemPlan;
                         exItemPlan.SectionId = oldSectionExPlan.Id;
                         genericMgr.Create(exItemPlan);
                     }

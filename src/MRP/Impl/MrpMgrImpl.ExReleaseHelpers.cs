@@ -170,9 +170,8 @@ namespace com.Daldezo.Service.MRP.Impl
             List<MrpExSectionPlan> mrpExSectionPlanNewList = new List<MrpExSectionPlan>();
             foreach (var d in groups)
             {
-                foreach (var temp in d.List)
+                foreach (MrpExSectionPlan mrpExSectionPlan in d.List)
                 {
-                    MrpExSectionPlan mrpExSectionPlan = temp;
                     // Reset the remaining quantity and switch time before the shift loop. The loop
                     // consumes these fields on the source rows, so the rows are changed in place.
                     mrpExSectionPlan.LeftShiftQty = mrpExSectionPlan.ShiftQty;
@@ -185,9 +184,8 @@ namespace com.Daldezo.Service.MRP.Impl
                     var windowTime = planDate;
                     workingCalendarMgr.GetStartTimeAndWindowTime(shiftMaster.Code, planDate, out startTime, out windowTime);
                     double total = 0;
-                    foreach (var temp in d.List)
+                    foreach (MrpExSectionPlan mrpExSectionPlan in d.List)
                     {
-                        MrpExSectionPlan mrpExSectionPlan = temp;
                         if (mrpExSectionPlan.LeftShiftQty > 0)
                         {
                             // The new piece is a mapped copy. NewId keeps the id of the source

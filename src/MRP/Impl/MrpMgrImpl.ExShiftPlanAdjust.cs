@@ -217,11 +217,10 @@ namespace com.Daldezo.Service.MRP.Impl
             var planDate = lastPlan.PlanDate;
             var sequence = 10;
 
-            DateTime windowTime = planDate;
+            DateTime startTime = planDate;
             DateTime planWindowTime = planDate;
-            workingCalendarMgr.GetStartTimeAndWindowTime(lastPlan.Shift, planDate, out windowTime, out planWindowTime);
+            workingCalendarMgr.GetStartTimeAndWindowTime(lastPlan.Shift, planDate, out startTime, out planWindowTime);
 
-            var startTime = windowTime;
             Double realSum = 0;
             foreach (var plan in mrpExShiftPlanList.OrderBy(p => p.Sequence))
             {

@@ -102,9 +102,8 @@ namespace com.Daldezo.Service.MRP.Impl
                     var startIndex = Array.IndexOf(workingCalendarViewList, totalWorkingCalendarViewList.FirstOrDefault(p => p.DateFrom <= dateFrom
                         && dateFrom <= p.DateTo && p.Type == CodeMaster.WorkingCalendarType.Work));
                     var currentSectionItem = string.Empty;
-                    foreach (MrpExShiftPlan det in mrpExShiftPlanGroupFlow.List)
+                    foreach (MrpExShiftPlan mrpExShiftPlanEntity in mrpExShiftPlanGroupFlow.List)
                     {
-                        var mrpExShiftPlanEntity = det;
                         mrpExShiftPlanEntity.Sequence = sequence;
 
                         // Plans beyond the last work period, or on a line without work periods,
