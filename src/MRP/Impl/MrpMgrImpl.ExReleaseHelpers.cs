@@ -60,9 +60,7 @@ namespace com.Daldezo.Service.MRP.Impl
             {
                 return null;
             }
-            var section = itemPlanList.FirstOrDefault().Section;
             var maxSeq = itemPlanList.OrderBy(p => p.Sequence).FirstOrDefault().Sequence;
-            var minItemPlan = itemPlanList.OrderByDescending(p => p.Sequence).FirstOrDefault();
             // The last EX1/EX2/EX3 entry in list order marks where the previous special shift
             // ended.
             var preMrpExShiftPlanList = mrpExShiftPlanList.Where(p => p.Shift == "EX1"
