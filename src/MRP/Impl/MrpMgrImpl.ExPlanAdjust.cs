@@ -401,7 +401,7 @@ namespace com.Daldezo.Service.MRP.Impl
 
             //Sequence系数
             var sectionPlanSequence = 10;
-            var strategySequence = 10;
+            var itemPlanSequence = 10;
 
             foreach (var newMrpExSectionPlan in newMrpExSectionPlanList)
             {
@@ -446,8 +446,8 @@ namespace com.Daldezo.Service.MRP.Impl
                     {
                         // Item plan sequences keep counting up across all section plans in steps
                         // of 10. Section plans count separately, also in steps of 10.
-                        itemPlan.Sequence = strategySequence;
-                        strategySequence += 10;
+                        itemPlan.Sequence = itemPlanSequence;
+                        itemPlanSequence += 10;
                         genericMgr.Update(itemPlan);
                     }
                 }

@@ -187,7 +187,7 @@ namespace com.Daldezo.Service.MRP.Impl
                     // planned on this line. It is cleared after it has been used once.
                     MrpExShiftPlan preShiftPlan = preAllMrpExShiftPlanList.FirstOrDefault(p => p.ProductLine == productLine.Key);
                     string itemCode = null;
-                    string lastItem = null;
+                    string lastSection = null;
                     foreach (var shift in productLine.List)
                     {
                         // Shifts that have already started are neither rescheduled nor retired.
@@ -224,11 +224,11 @@ namespace com.Daldezo.Service.MRP.Impl
                             // itemCode tracks the item currently running inside one section. It
                             // resets when the section changes, so a new section can start with any
                             // item.
-                            if (lastItem != mrpSectionPlan.Section)
+                            if (lastSection != mrpSectionPlan.Section)
                             {
                                 itemCode = null;
                             }
-                            lastItem = mrpSectionPlan.Section;
+                            lastSection = mrpSectionPlan.Section;
                             bool isFreeze = productTypeForFreezeList.Contains(mrpSectionPlan.ProductType);
                             var itemPlanList = allItemDic.ValueOrDefault(mrpSectionPlan.NewId);
                             if (itemPlanList == null)

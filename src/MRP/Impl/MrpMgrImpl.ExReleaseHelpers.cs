@@ -60,22 +60,22 @@ namespace com.Daldezo.Service.MRP.Impl
             {
                 return null;
             }
-            var maxSeq = itemPlanList.OrderBy(p => p.Sequence).FirstOrDefault().Sequence;
+            var minSeq = itemPlanList.OrderBy(p => p.Sequence).FirstOrDefault().Sequence;
             // The last EX1/EX2/EX3 entry in list order marks where the previous special shift
             // ended.
-            var preMrpExShiftPlanList = mrpExShiftPlanList.Where(p => p.Shift == "EX1"
+            var preMrpExShiftPlan = mrpExShiftPlanList.Where(p => p.Shift == "EX1"
                 || p.Shift == "EX2"
                 || p.Shift == "EX3").LastOrDefault();
             // With no previous EX shift, preSeq is one below the smallest sequence, so the first
             // pick is the smallest sequence.
-            var preSeq = maxSeq - 1;
-            if (preMrpExShiftPlanList != null)
+            var preSeq = minSeq - 1;
+            if (preMrpExShiftPlan != null)
             {
-                if (itemPlanList.Where(p => p.Shift == preMrpExShiftPlanList.Shift).FirstOrDefault() != null)
+                if (itemPlanList.Where(p => p.Shift == preMrpExShiftPlan.Shift).FirstOrDefault() != null)
                 {
                     // preSeq is read from the unfiltered list, so it may come from a plan whose
                     // quantity is used up.
-                    preSeq = mrpExItemPlanList.Where(p => p.Shift == preMrpExShiftPlanList.Shift).FirstOrDefault().Sequence;
+                    preSeq = mrpExItemPlanList.Where(p => p.Shift == preMrpExShiftPlan.Shift).FirstOrDefault().Sequence;
                 }
             }
             // Continue after the previous shift's item, and wrap around to the smallest sequence

@@ -224,7 +224,7 @@ namespace com.Daldezo.Service.MRP.Impl
                                                 MinLotSize = g.Min(q => q.MinLotSize) * (24 / (int)(g.First().ShiftType)) * 60,
                                                 Qty = g.Sum(q => q.Qty),
                                                 CorrectionQty = g.Sum(q => q.Qty * (q.Correction - 1)),
-                                                MrpExPlanList = g.OrderBy(p => p.ProductLine).ThenBy(p => p.TotalAps).ThenByDescending(p => (int)p.ApsPriority).ToList()
+                                                MrpExSectionPlanList = g.OrderBy(p => p.ProductLine).ThenBy(p => p.TotalAps).ThenByDescending(p => (int)p.ApsPriority).ToList()
                                             };
 
             var mrpExPlanTimeList = GetMrpPlanTime(snapTime, mrpExSectionPlanList);
@@ -232,8 +232,8 @@ namespace com.Daldezo.Service.MRP.Impl
             foreach (var mrpExSectionPlanGroup in mrpExSectionPlanGroupList)
             {
                 double workQty = mrpExSectionPlanGroup.Qty + mrpExSectionPlanGroup.CorrectionQty;
-                var apsMinExSectionPlans = mrpExSectionPlanGroup.MrpExPlanList.Where(p => p.ApsPriority == ApsPriorityType.Min);
-                var stockExSectionPlans = mrpExSectionPlanGroup.MrpExPlanList.Where(p => p.ApsPriority == ApsPriorityType.Stock);
+                var apsMinExSectionPlans = mrpExSectionPlanGroup.MrpExSectionPlanList.Where(p => p.ApsPriority == ApsPriorityType.Min);
+                var stockExSectionPlans = mrpExSectionPlanGroup.MrpExSectionPlanList.Where(p => p.ApsPriority == ApsPriorityType.Stock);
 
                 if (workQty > 0)
                 {
@@ -268,10 +268,10 @@ namespace com.Daldezo.Service.MRP.Impl
                     {
                         // Leftover work is added to the first Stock-priority plan, or to the first
                         // Min-priority plan when the section has no Stock-priority plans.
-                        var lastStockExSectionPlan = stockExSectionPlans.Concat(apsMinExSectionPlans).First();
-                        var totalQty = lastStockExSectionPlan.TotalQty + workQty;
-                        lastStockExSectionPlan.AdjustQty = totalQty - (lastStockExSectionPlan.Qty + lastStockExSectionPlan.CorrectionQty);
-                        lastStockExSectionPlan.Logs += " 常备都溢出调整" + (totalQty - lastStockExSectionPlan.Qty - lastStockExSectionPlan.CorrectionQty);
+                        var leftoverExSectionPlan = stockExSectionPlans.Concat(apsMinExSectionPlans).First();
+                        var totalQty = leftoverExSectionPlan.TotalQty + workQty;
+                        leftoverExSectionPlan.AdjustQty = totalQty - (leftoverExSectionPlan.Qty + leftoverExSectionPlan.CorrectionQty);
+                        leftoverExSectionPlan.Logs += " 常备都溢出调整" + (totalQty - leftoverExSectionPlan.Qty - leftoverExSectionPlan.CorrectionQty);
                     }
                 }
                 else
