@@ -62,13 +62,13 @@ namespace com.Daldezo.Service.MRP.Impl
 
             foreach (MrpExPlan mrpExPlan in mrpExPlanList)
             {
-                var addMgrBomList = GetMrpBomList(mrpExPlan.Item, mrpExPlan.Item, mrpExPlan.StartTime, businessException, true);
+                var mrpBomList = GetMrpBomList(mrpExPlan.Item, mrpExPlan.Item, mrpExPlan.StartTime, businessException, true);
 
                 // Only the first BOM entry marked as a section is used. Its scrap rate, rate and
                 // item drive the whole calculation.
-                var findMgrBom = addMgrBomList.FirstOrDefault(p => p.IsSection);
+                var sectionBom = mrpBomList.FirstOrDefault(p => p.IsSection);
 
-                if (findMgrBom != null)
+                if (sectionBom != null)
                 {
                     var invPair = inventoryDic.ValueOrDefault(mrpExPlan.Item);
                     if (invPair != null)
@@ -84,11 +84,11 @@ namespace com.Daldezo.Service.MRP.Impl
 
                     // Scrap inflates both planned outflow and demand by the same factor. Planned
                     // inflow is not inflated.
-                    mrpExPlan.PlanOutQty = planOut * (1 + findMgrBom.ScrapPercentage);
-                    mrpExPlan.ItemQty = mrpExPlan.ItemQty * (1 + findMgrBom.ScrapPercentage);
+                    mrpExPlan.PlanOutQty = planOut * (1 + sectionBom.ScrapPercentage);
+                    mrpExPlan.ItemQty = mrpExPlan.ItemQty * (1 + sectionBom.ScrapPercentage);
 
-                    mrpExPlan.Section = findMgrBom.Item;
-                    mrpExPlan.RateQty = findMgrBom.RateQty;
+                    mrpExPlan.Section = sectionBom.Item;
+                    mrpExPlan.RateQty = sectionBom.RateQty;
 
                     if (mrpExPlan.DateIndex == weekIndex)
                     {

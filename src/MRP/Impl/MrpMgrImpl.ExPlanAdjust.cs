@@ -32,18 +32,18 @@ namespace com.Daldezo.Service.MRP.Impl
             if (workIndex < workingCalendarViewArray.Length)
             {
                 //有工厂日历的
-                WorkingCalendarView workCalender = workingCalendarViewArray[workIndex];
+                WorkingCalendarView workCalendar = workingCalendarViewArray[workIndex];
                 // The plan is copied through AutoMapper, so each split part becomes its own object
                 // and the source plan is left unchanged.
                 var newExPlan = Mapper.Map<MrpExSectionPlan, MrpExSectionPlan>(plan);
                 //记录新切分后计划
-                newExPlan.StartTime = workCalender.DateFrom;
-                newExPlan.WindowTime = workCalender.DateTo; ;
+                newExPlan.StartTime = workCalendar.DateFrom;
+                newExPlan.WindowTime = workCalendar.DateTo; ;
                 newMrpExSectionPlanList.Add(newExPlan);
 
 
                 //工厂日历的分钟数
-                var totalWorkMinutes = (workCalender.DateTo - workCalender.DateFrom).TotalMinutes;
+                var totalWorkMinutes = (workCalendar.DateTo - workCalendar.DateFrom).TotalMinutes;
 
                 //计算漏的折扣时间
                 newExPlan.CurrentSwitchTime = (newExPlan.SwitchTime < totalWorkMinutes) ? leftSwitchTime : totalWorkMinutes;
@@ -55,7 +55,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 {
                     //当天工作时间大于等于漏的工作时间
                     //初始本月结束时间= 本月开始时间+ 漏的工作时间(分钟数)
-                    dateFrom = workCalender.DateFrom.AddMinutes(workMinites);
+                    dateFrom = workCalendar.DateFrom.AddMinutes(workMinites);
                     //漏计划的结束时间
                     newExPlan.WindowTime = dateFrom;
 
@@ -134,7 +134,7 @@ namespace com.Daldezo.Service.MRP.Impl
                     // The minutes not covered here, together with the unused switch time, pass to
                     // the recursive call for the next calendar period.
                     workMinites -= totalWorkMinutes; //剩余工作时间
-                    dateFrom = workCalender.DateTo; //从下一个时间开始分配
+                    dateFrom = workCalendar.DateTo; //从下一个时间开始分配
 
                     leftSwitchTime = leftSwitchTime - newExPlan.CurrentSwitchTime;//剩余折扣时间全部增加到下一个计划中
 
@@ -251,18 +251,18 @@ namespace com.Daldezo.Service.MRP.Impl
 
             foreach (var groupPlan in summarySectionPlanGroupList)
             {
-                MrpExSectionPlan _firstPlan = groupPlan.List.First();
+                MrpExSectionPlan firstPlan = groupPlan.List.First();
                 #region 每个断面的总数
                 var totalPlanQty = groupPlan.List.Sum(p => p.Qty);
                 // Item plans are selected by comparing each item's own EffectiveDate with its own
                 // DateTimeFrom and DateTimeTo. The boundaries are an open lower bound and a closed
                 // upper bound.
-                var itemExPlanPatter = itemExPlanList.Where(p => p.Section == _firstPlan.Section).Where(p => p.EffectiveDate <= p.DateTimeTo && p.EffectiveDate > p.DateTimeFrom);
+                var sectionItemExPlanList = itemExPlanList.Where(p => p.Section == firstPlan.Section).Where(p => p.EffectiveDate <= p.DateTimeTo && p.EffectiveDate > p.DateTimeFrom);
 
                 var itemMapQty = (
                                     from itemPlan in
                                         (
-                                            from i1 in itemExPlanPatter
+                                            from i1 in sectionItemExPlanList
                                             select new { Item = i1.Item, Qty = i1.Qty }
                                         )
                                     group itemPlan by itemPlan.Item into g
@@ -290,22 +290,22 @@ namespace com.Daldezo.Service.MRP.Impl
                     sectionExPlan.PlanNo = this.GetExPlanNo(sectionExPlan, index);
 
                     //抹零 + 权重
-                    var totalShitNum = (shiftMinutes * sectionExPlan.ShiftQty - sectionExPlan.SwitchTime) * sectionExPlan.Speed * sectionExPlan.SpeedTimes;
+                    var shiftCapacityQty = (shiftMinutes * sectionExPlan.ShiftQty - sectionExPlan.SwitchTime) * sectionExPlan.Speed * sectionExPlan.SpeedTimes;
                     // Capacity is clamped at zero when the switch time exceeds the shift minutes.
                     // Otherwise Qty, CorrectionQty and the item quantities derived from it would
                     // all come out negative.
-                    totalShitNum = totalShitNum < 0 ? 0 : totalShitNum;
+                    shiftCapacityQty = shiftCapacityQty < 0 ? 0 : shiftCapacityQty;
                     // Each plan gets a share of the section's summed Qty in proportion to its
                     // capacity. Example: plans of 100 and 300 Qty sum to 400, so a plan whose
                     // capacity is 200 gets 400 * (200 / 400) = 200. When the section total is
                     // zero, Qty stays zero, which avoids dividing by zero.
-                    sectionExPlan.Qty = totalPlanQty == 0 ? 0 : totalSectionSpeedQty * (totalShitNum / totalPlanQty); //(权重)
+                    sectionExPlan.Qty = totalPlanQty == 0 ? 0 : totalSectionSpeedQty * (shiftCapacityQty / totalPlanQty); //(权重)
                     // A Correction factor of 1 gives no correction. For example, 1.1 on a Qty of
                     // 200 gives a CorrectionQty of 20.
                     sectionExPlan.CorrectionQty = sectionExPlan.Qty * (sectionExPlan.Correction - 1); //(修正额度)
                     // AdjustQty takes whatever capacity Qty and CorrectionQty leave over, so Qty +
-                    // CorrectionQty + AdjustQty always equals totalShitNum for the plan.
-                    sectionExPlan.AdjustQty = totalShitNum - sectionExPlan.Qty - sectionExPlan.CorrectionQty;
+                    // CorrectionQty + AdjustQty always equals shiftCapacityQty for the plan.
+                    sectionExPlan.AdjustQty = shiftCapacityQty - sectionExPlan.Qty - sectionExPlan.CorrectionQty;
 
 
                     if (sectionExPlan.Id == 0)
@@ -325,7 +325,7 @@ namespace com.Daldezo.Service.MRP.Impl
                                 // Item quantities use the same ratio as their section, based on
                                 // the item's summed Qty across the whole section. Items that are
                                 // missing from the map fall back to the default value.
-                                newMrpExItemPlan.Qty = totalPlanQty == 0 ? 0 : (itemMapQty.ValueOrDefault(newMrpExItemPlan.Item) * (totalShitNum / totalPlanQty));
+                                newMrpExItemPlan.Qty = totalPlanQty == 0 ? 0 : (itemMapQty.ValueOrDefault(newMrpExItemPlan.Item) * (shiftCapacityQty / totalPlanQty));
                                 newMrpExItemPlan.CorrectionQty = newMrpExItemPlan.Qty * (sectionExPlan.Correction - 1);
                                 // The item adjust amount follows the section's AdjustQty/Qty
                                 // ratio. It is zero when the section Qty is zero, which avoids
@@ -364,7 +364,7 @@ namespace com.Daldezo.Service.MRP.Impl
                         var itemPlanListTemp = itemExPlanList.Where(p => p.SectionId == sectionExPlan.Id).Where(p => p.EffectiveDate <= p.DateTimeTo && p.EffectiveDate > p.DateTimeFrom);
                         foreach (var itemPlan in itemPlanListTemp)
                         {
-                            itemPlan.Qty = totalPlanQty == 0 ? 0 : (itemMapQty.ValueOrDefault(itemPlan.Item) * (totalShitNum / totalPlanQty));
+                            itemPlan.Qty = totalPlanQty == 0 ? 0 : (itemMapQty.ValueOrDefault(itemPlan.Item) * (shiftCapacityQty / totalPlanQty));
                             itemPlan.CorrectionQty = itemPlan.Qty * (sectionExPlan.Correction - 1);
                             itemPlan.AdjustQty = sectionExPlan.Qty == 0 ? 0 : (itemPlan.Qty * (sectionExPlan.AdjustQty / sectionExPlan.Qty));
                             genericMgr.Update(itemPlan);

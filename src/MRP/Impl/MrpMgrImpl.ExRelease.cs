@@ -79,7 +79,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 string currentShift = "EX3-3";
                 DateTime currentShiftDate = planDate.AddDays(-1);
                 GetExShift(mrpExSectionPlanList[0].ProductLine, planDate, out currentShift, out currentShiftDate);
-                IList<MrpExPlanMaster> lastExMestPlanMasterList = mrpExPlanMasterList;
+                IList<MrpExPlanMaster> lastExPlanMasterList = mrpExPlanMasterList;
                 // When the current shift began on an earlier day, the previous shift plans are
                 // looked up from that day's active masters for that shift, instead of this date's
                 // masters.
@@ -92,15 +92,15 @@ namespace com.Daldezo.Service.MRP.Impl
                         hql += " and ProductLine=? ";
                         parm.Add(flow);
                     }
-                    lastExMestPlanMasterList = this.genericMgr.FindAll<MrpExPlanMaster>(hql, parm.ToArray());
+                    lastExPlanMasterList = this.genericMgr.FindAll<MrpExPlanMaster>(hql, parm.ToArray());
                 }
                 List<MrpExShiftPlan> preAllMrpExShiftPlanList = new List<MrpExShiftPlan>();
-                if (lastExMestPlanMasterList != null)
+                if (lastExPlanMasterList != null)
                 {
-                    foreach (MrpExPlanMaster mrpExMestPlanMaster in lastExMestPlanMasterList)
+                    foreach (MrpExPlanMaster lastExPlanMaster in lastExPlanMasterList)
                     {
                         // The previous release of each line is queried with the line of its master.
-                        parm = new List<object> { mrpExMestPlanMaster.ProductLine, mrpExMestPlanMaster.ReleaseVersion, currentShift };
+                        parm = new List<object> { lastExPlanMaster.ProductLine, lastExPlanMaster.ReleaseVersion, currentShift };
                         hql = @"from MrpExShiftPlan s where s.ProductLine = ? and s.ReleaseVersion =? and s.Shift =? and s.Qty>0
                                 order by s.Shift desc,s.Sequence desc ";
                         // Only the last row (the highest shift and sequence, with Qty > 0) of each
@@ -579,14 +579,14 @@ namespace com.Daldezo.Service.MRP.Impl
                 SequenceMrpExShiftPlanList(ref allMrpExShiftPlanList, productTypeList);
                 this.genericMgr.BulkInsert(allMrpExShiftPlanList);
                 this.genericMgr.FlushSession();
-                SqlParameter[] parm1 = new SqlParameter[] 
+                SqlParameter[] sqlParameters = new SqlParameter[] 
                 {
                     new SqlParameter("@SnapTime", snapTime),
                     new SqlParameter("@PlanVersion", planVersion),
                     new SqlParameter("@DateIndex", planDateIndex),
                     new SqlParameter("@PlanDate", planDate)
                 };
-                this.genericMgr.ExecuteStoredProcedure("USP_Busi_MRP_ReleaseExPlan", parm1);
+                this.genericMgr.ExecuteStoredProcedure("USP_Busi_MRP_ReleaseExPlan", sqlParameters);
             }
         }
     }

@@ -88,11 +88,11 @@ namespace com.Daldezo.Service.MRP.Impl
             return firstrecord;
         }
 
-        private void GetExShift(string flow, DateTime planDate, out string shfitCode, out DateTime prePlanDate)
+        private void GetExShift(string flow, DateTime planDate, out string shiftCode, out DateTime prePlanDate)
         {
             // Default when planDate is not the current production day: last EX3 shift of the
             // previous day.
-            shfitCode = "EX3-3";
+            shiftCode = "EX3-3";
             prePlanDate = planDate.AddDays(-1);
             // The production day starts at 07:45, so times before then still count as the previous
             // day.
@@ -104,7 +104,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 var workingCalendarView = t.FirstOrDefault(p => p.DateFrom <= DateTime.Now && p.DateTo > DateTime.Now);
                 if (workingCalendarView != null)
                 {
-                    shfitCode = workingCalendarView.ShiftCode;
+                    shiftCode = workingCalendarView.ShiftCode;
                     prePlanDate = workingCalendarView.Date;
                 }
             }
