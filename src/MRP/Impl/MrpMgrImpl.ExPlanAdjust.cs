@@ -38,7 +38,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 var newExPlan = Mapper.Map<MrpExSectionPlan, MrpExSectionPlan>(plan);
                 //记录新切分后计划
                 newExPlan.StartTime = workCalendar.DateFrom;
-                newExPlan.WindowTime = workCalendar.DateTo; ;
+                newExPlan.WindowTime = workCalendar.DateTo;
                 newMrpExSectionPlanList.Add(newExPlan);
 
 

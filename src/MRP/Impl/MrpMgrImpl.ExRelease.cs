@@ -341,7 +341,7 @@ namespace com.Daldezo.Service.MRP.Impl
                                         // This is always true once remainQty has been clamped, so
                                         // a matched previous item is always continued, even with a
                                         // remainder of 0.
-                                        isChangeBom = (remainQty >= 0 ? 1 : 0) > 0;
+                                        isChangeBom = remainQty >= 0;
                                         itemCode = usedItemPlan.Item;
                                     }
                                     if (remainQty <= 0 && !isChangeBom)
