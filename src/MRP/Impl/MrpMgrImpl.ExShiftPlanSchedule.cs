@@ -132,14 +132,14 @@ namespace com.Daldezo.Service.MRP.Impl
                             // Minutes left in the current work period from the running start time;
                             // if the run does not fit, the rest spills into the following work
                             // periods.
-                            var windowTime = (workingCalendarViewEntity.DateTo - dateFrom).TotalMinutes;
-                            if (windowTime >= requireRunTime)
+                            var periodMinutes = (workingCalendarViewEntity.DateTo - dateFrom).TotalMinutes;
+                            if (periodMinutes >= requireRunTime)
                             {
                                 dateFrom = dateFrom.AddMinutes(requireRunTime);
                             }
                             else
                             {
-                                requireRunTime = requireRunTime - windowTime;
+                                requireRunTime = requireRunTime - periodMinutes;
                                 dateFrom = workingCalendarViewEntity.DateTo;
                                 GetExPlanWindowTime(workingCalendarViewList, requireRunTime, ref dateFrom, ref startIndex);
                             }
@@ -172,8 +172,8 @@ namespace com.Daldezo.Service.MRP.Impl
                 var workingCalendarViewEntity = workingCalendarViewArray[workIndex];
                 // A later period is available from its start, so its full length counts, unlike
                 // the first period, which is counted only from dateFrom.
-                var windowTime = (workingCalendarViewEntity.DateTo - workingCalendarViewEntity.DateFrom).TotalMinutes;
-                if (windowTime >= workMinites)
+                var periodMinutes = (workingCalendarViewEntity.DateTo - workingCalendarViewEntity.DateFrom).TotalMinutes;
+                if (periodMinutes >= workMinites)
                 {
 
                     // The run ends inside this period, counted from its start, so a gap before
@@ -182,7 +182,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 }
                 else
                 {
-                    workMinites = workMinites - windowTime;
+                    workMinites = workMinites - periodMinutes;
                     dateFrom = workingCalendarViewEntity.DateTo;
                     GetExPlanWindowTime(workingCalendarViewArray, workMinites, ref dateFrom, ref workIndex);
                 }
