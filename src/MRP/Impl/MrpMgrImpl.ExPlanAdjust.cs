@@ -22,7 +22,7 @@ namespace com.Daldezo.Service.MRP.Impl
 {
     public partial class MrpMgrImpl : BaseMgr, IMrpMgr
     {
-        private void GetNewExPlanList(MrpExSectionPlan plan, WorkingCalendarView[] workingCalendarViewArray, double workMinites
+        private void GetNewExPlanList(MrpExSectionPlan plan, WorkingCalendarView[] workingCalendarViewArray, double workMinutes
             , ref DateTime dateFrom, ref int workIndex, ref List<MrpExSectionPlan> newMrpExSectionPlanList, ref double leftSwitchTime)
         {
 
@@ -51,11 +51,11 @@ namespace com.Daldezo.Service.MRP.Impl
                 // If the remaining minutes fit into this period, the plan ends here, counted from
                 // the period's start, and takes all of the remaining quantities. The Left* amounts
                 // are then cleared so that nothing carries further.
-                if (totalWorkMinutes >= workMinites)
+                if (totalWorkMinutes >= workMinutes)
                 {
                     //当天工作时间大于等于漏的工作时间
                     //初始本月结束时间= 本月开始时间+ 漏的工作时间(分钟数)
-                    dateFrom = workCalendar.DateFrom.AddMinutes(workMinites);
+                    dateFrom = workCalendar.DateFrom.AddMinutes(workMinutes);
                     //漏计划的结束时间
                     newExPlan.WindowTime = dateFrom;
 
@@ -133,12 +133,12 @@ namespace com.Daldezo.Service.MRP.Impl
 
                     // The minutes not covered here, together with the unused switch time, pass to
                     // the recursive call for the next calendar period.
-                    workMinites -= totalWorkMinutes; //剩余工作时间
+                    workMinutes -= totalWorkMinutes; //剩余工作时间
                     dateFrom = workCalendar.DateTo; //从下一个时间开始分配
 
                     leftSwitchTime = leftSwitchTime - newExPlan.CurrentSwitchTime;//剩余折扣时间全部增加到下一个计划中
 
-                    GetNewExPlanList(newExPlan, workingCalendarViewArray, workMinites, ref dateFrom, ref workIndex, ref newMrpExSectionPlanList, ref leftSwitchTime);
+                    GetNewExPlanList(newExPlan, workingCalendarViewArray, workMinutes, ref dateFrom, ref workIndex, ref newMrpExSectionPlanList, ref leftSwitchTime);
                 }
 
                 //换班设置的变更 
@@ -148,7 +148,7 @@ namespace com.Daldezo.Service.MRP.Impl
             else
             {
                 //没有工厂日历的
-                dateFrom = dateFrom.AddMinutes(workMinites);
+                dateFrom = dateFrom.AddMinutes(workMinutes);
                 plan.WindowTime = dateFrom;
 
                 //换班设置的变更 
@@ -407,7 +407,7 @@ namespace com.Daldezo.Service.MRP.Impl
             {
                 newMrpExSectionPlan.Sequence = sectionPlanSequence;
                 newMrpExSectionPlan.StartTime = dateFrom;
-                var workMinites = newMrpExSectionPlan.ShiftQty * shiftMinutes;//当前计划的工作分钟数
+                var workMinutes = newMrpExSectionPlan.ShiftQty * shiftMinutes;//当前计划的工作分钟数
 
                 if (workIndex >= 0 && workIndex < workCalendarArray.Length)
                 {
@@ -419,24 +419,24 @@ namespace com.Daldezo.Service.MRP.Impl
                     // When the plan fits inside the current working period, its window ends inside
                     // that period. Otherwise the leftover minutes are spread forward over the
                     // following periods.
-                    if (totalTimes >= workMinites)
+                    if (totalTimes >= workMinutes)
                     {
                         //当天工作时间大于等于 当前计划的工作分钟数
-                        dateFrom = dateFrom.AddMinutes(workMinites);
+                        dateFrom = dateFrom.AddMinutes(workMinutes);
                     }
                     else
                     {
-                        workMinites -= totalTimes; //剩余工作时间
+                        workMinutes -= totalTimes; //剩余工作时间
                         dateFrom = firstPlanWorkCalendar.DateTo; //从下一个时间开始分配
 
-                        GetExPlanWindowTime(workCalendarArray, workMinites, ref dateFrom, ref workIndex);
+                        GetExPlanWindowTime(workCalendarArray, workMinutes, ref dateFrom, ref workIndex);
                     }
                     newMrpExSectionPlan.WindowTime = dateFrom;
                 }
                 else
                 {
                     //没有工厂日历的 直接顺延时间
-                    newMrpExSectionPlan.WindowTime = dateFrom.AddMinutes(workMinites);
+                    newMrpExSectionPlan.WindowTime = dateFrom.AddMinutes(workMinutes);
                     dateFrom = newMrpExSectionPlan.WindowTime;
                 }
 

@@ -163,7 +163,7 @@ namespace com.Daldezo.Service.MRP.Impl
         /// the next plan starts in the period where this one ended. If the work periods run out,
         /// dateFrom stays at the end of the last one consumed.
         /// </summary>
-        private void GetExPlanWindowTime(WorkingCalendarView[] workingCalendarViewArray, double workMinites, ref DateTime dateFrom, ref int workIndex)
+        private void GetExPlanWindowTime(WorkingCalendarView[] workingCalendarViewArray, double workMinutes, ref DateTime dateFrom, ref int workIndex)
         {
             workIndex = workIndex + 1;
             if (workIndex < workingCalendarViewArray.Length)
@@ -173,18 +173,18 @@ namespace com.Daldezo.Service.MRP.Impl
                 // A later period is available from its start, so its full length counts, unlike
                 // the first period, which is counted only from dateFrom.
                 var periodMinutes = (workingCalendarViewEntity.DateTo - workingCalendarViewEntity.DateFrom).TotalMinutes;
-                if (periodMinutes >= workMinites)
+                if (periodMinutes >= workMinutes)
                 {
 
                     // The run ends inside this period, counted from its start, so a gap before
                     // the period's DateFrom is not worked.
-                    dateFrom = workingCalendarViewEntity.DateFrom.AddMinutes(workMinites);
+                    dateFrom = workingCalendarViewEntity.DateFrom.AddMinutes(workMinutes);
                 }
                 else
                 {
-                    workMinites = workMinites - periodMinutes;
+                    workMinutes = workMinutes - periodMinutes;
                     dateFrom = workingCalendarViewEntity.DateTo;
-                    GetExPlanWindowTime(workingCalendarViewArray, workMinites, ref dateFrom, ref workIndex);
+                    GetExPlanWindowTime(workingCalendarViewArray, workMinutes, ref dateFrom, ref workIndex);
                 }
             }
         }
