@@ -102,9 +102,8 @@ namespace com.Daldezo.Service.MRP.Impl
                     var startIndex = Array.IndexOf(workingCalendarViewList, totalWorkingCalendarViewList.FirstOrDefault(p => p.DateFrom <= dateFrom
                         && dateFrom <= p.DateTo && p.Type == CodeMaster.WorkingCalendarType.Work));
                     var currentSectionItem = string.Empty;
-                    foreach (MrpExShiftPlan det in mrpExShiftPlanGroupFlow.List)
+                    foreach (MrpExShiftPlan mrpExShiftPlanEntity in mrpExShiftPlanGroupFlow.List)
                     {
-                        var mrpExShiftPlanEntity = det;
                         mrpExShiftPlanEntity.Sequence = sequence;
 
                         // Plans beyond the last work period, or on a line without work periods,
@@ -133,14 +132,14 @@ namespace com.Daldezo.Service.MRP.Impl
                             // Minutes left in the current work period from the running start time;
                             // if the run does not fit, the rest spills into the following work
                             // periods.
-                            var windowTime = (workingCalendarViewEntity.DateTo - dateFrom).TotalMinutes;
-                            if (windowTime >= requireRunTime)
+                            var periodMinutes = (workingCalendarViewEntity.DateTo - dateFrom).TotalMinutes;
+                            if (periodMinutes >= requireRunTime)
                             {
                                 dateFrom = dateFrom.AddMinutes(requireRunTime);
                             }
                             else
                             {
-                                requireRunTime = requireRunTime - windowTime;
+                                requireRunTime = requireRunTime - periodMinutes;
                                 dateFrom = workingCalendarViewEntity.DateTo;
                                 GetExPlanWindowTime(workingCalendarViewList, requireRunTime, ref dateFrom, ref startIndex);
                             }
@@ -164,7 +163,7 @@ namespace com.Daldezo.Service.MRP.Impl
         /// the next plan starts in the period where this one ended. If the work periods run out,
         /// dateFrom stays at the end of the last one consumed.
         /// </summary>
-        private void GetExPlanWindowTime(WorkingCalendarView[] workingCalendarViewArray, double workMinites, ref DateTime dateFrom, ref int workIndex)
+        private void GetExPlanWindowTime(WorkingCalendarView[] workingCalendarViewArray, double workMinutes, ref DateTime dateFrom, ref int workIndex)
         {
             workIndex = workIndex + 1;
             if (workIndex < workingCalendarViewArray.Length)
@@ -173,19 +172,19 @@ namespace com.Daldezo.Service.MRP.Impl
                 var workingCalendarViewEntity = workingCalendarViewArray[workIndex];
                 // A later period is available from its start, so its full length counts, unlike
                 // the first period, which is counted only from dateFrom.
-                var windowTime = (workingCalendarViewEntity.DateTo - workingCalendarViewEntity.DateFrom).TotalMinutes;
-                if (windowTime >= workMinites)
+                var periodMinutes = (workingCalendarViewEntity.DateTo - workingCalendarViewEntity.DateFrom).TotalMinutes;
+                if (periodMinutes >= workMinutes)
                 {
 
                     // The run ends inside this period, counted from its start, so a gap before
                     // the period's DateFrom is not worked.
-                    dateFrom = workingCalendarViewEntity.DateFrom.AddMinutes(workMinites);
+                    dateFrom = workingCalendarViewEntity.DateFrom.AddMinutes(workMinutes);
                 }
                 else
                 {
-                    workMinites = workMinites - windowTime;
+                    workMinutes = workMinutes - periodMinutes;
                     dateFrom = workingCalendarViewEntity.DateTo;
-                    GetExPlanWindowTime(workingCalendarViewArray, workMinites, ref dateFrom, ref workIndex);
+                    GetExPlanWindowTime(workingCalendarViewArray, workMinutes, ref dateFrom, ref workIndex);
                 }
             }
         }

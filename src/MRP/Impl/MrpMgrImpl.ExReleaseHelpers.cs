@@ -60,24 +60,22 @@ namespace com.Daldezo.Service.MRP.Impl
             {
                 return null;
             }
-            var section = itemPlanList.FirstOrDefault().Section;
-            var maxSeq = itemPlanList.OrderBy(p => p.Sequence).FirstOrDefault().Sequence;
-            var minItemPlan = itemPlanList.OrderByDescending(p => p.Sequence).FirstOrDefault();
+            var minSeq = itemPlanList.OrderBy(p => p.Sequence).FirstOrDefault().Sequence;
             // The last EX1/EX2/EX3 entry in list order marks where the previous special shift
             // ended.
-            var preMrpExShiftPlanList = mrpExShiftPlanList.Where(p => p.Shift == "EX1"
+            var preMrpExShiftPlan = mrpExShiftPlanList.Where(p => p.Shift == "EX1"
                 || p.Shift == "EX2"
                 || p.Shift == "EX3").LastOrDefault();
             // With no previous EX shift, preSeq is one below the smallest sequence, so the first
             // pick is the smallest sequence.
-            var preSeq = maxSeq - 1;
-            if (preMrpExShiftPlanList != null)
+            var preSeq = minSeq - 1;
+            if (preMrpExShiftPlan != null)
             {
-                if (itemPlanList.Where(p => p.Shift == preMrpExShiftPlanList.Shift).FirstOrDefault() != null)
+                if (itemPlanList.Where(p => p.Shift == preMrpExShiftPlan.Shift).FirstOrDefault() != null)
                 {
                     // preSeq is read from the unfiltered list, so it may come from a plan whose
                     // quantity is used up.
-                    preSeq = mrpExItemPlanList.Where(p => p.Shift == preMrpExShiftPlanList.Shift).FirstOrDefault().Sequence;
+                    preSeq = mrpExItemPlanList.Where(p => p.Shift == preMrpExShiftPlan.Shift).FirstOrDefault().Sequence;
                 }
             }
             // Continue after the previous shift's item, and wrap around to the smallest sequence
@@ -90,11 +88,11 @@ namespace com.Daldezo.Service.MRP.Impl
             return firstrecord;
         }
 
-        private void GetExShift(string flow, DateTime planDate, out string shfitCode, out DateTime prePlanDate)
+        private void GetExShift(string flow, DateTime planDate, out string shiftCode, out DateTime prePlanDate)
         {
             // Default when planDate is not the current production day: last EX3 shift of the
             // previous day.
-            shfitCode = "EX3-3";
+            shiftCode = "EX3-3";
             prePlanDate = planDate.AddDays(-1);
             // The production day starts at 07:45, so times before then still count as the previous
             // day.
@@ -106,7 +104,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 var workingCalendarView = t.FirstOrDefault(p => p.DateFrom <= DateTime.Now && p.DateTo > DateTime.Now);
                 if (workingCalendarView != null)
                 {
-                    shfitCode = workingCalendarView.ShiftCode;
+                    shiftCode = workingCalendarView.ShiftCode;
                     prePlanDate = workingCalendarView.Date;
                 }
             }
@@ -166,13 +164,12 @@ namespace com.Daldezo.Service.MRP.Impl
                 .Select(g => new { g.Key.ProductLine, g.Key.PlanVersion, g.Key.PlanDate, g.Key.DateIndex, List = g.ToList() });
             // Only EX shifts are used, and they are filled in code order, so the order of the
             // codes is the order in which capacity is filled.
-            var shiftMasterList = ((IList<ShiftMaster>)genericMgr.FindAll<ShiftMaster>("from ShiftMaster where Code like ? order by Code", "EX%"));
+            var shiftMasterList = genericMgr.FindAll<ShiftMaster>("from ShiftMaster where Code like ? order by Code", "EX%");
             List<MrpExSectionPlan> mrpExSectionPlanNewList = new List<MrpExSectionPlan>();
             foreach (var d in groups)
             {
-                foreach (var temp in d.List)
+                foreach (MrpExSectionPlan mrpExSectionPlan in d.List)
                 {
-                    MrpExSectionPlan mrpExSectionPlan = temp;
                     // Reset the remaining quantity and switch time before the shift loop. The loop
                     // consumes these fields on the source rows, so the rows are changed in place.
                     mrpExSectionPlan.LeftShiftQty = mrpExSectionPlan.ShiftQty;
@@ -185,9 +182,8 @@ namespace com.Daldezo.Service.MRP.Impl
                     var windowTime = planDate;
                     workingCalendarMgr.GetStartTimeAndWindowTime(shiftMaster.Code, planDate, out startTime, out windowTime);
                     double total = 0;
-                    foreach (var temp in d.List)
+                    foreach (MrpExSectionPlan mrpExSectionPlan in d.List)
                     {
-                        MrpExSectionPlan mrpExSectionPlan = temp;
                         if (mrpExSectionPlan.LeftShiftQty > 0)
                         {
                             // The new piece is a mapped copy. NewId keeps the id of the source
