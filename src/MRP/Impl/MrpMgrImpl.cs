@@ -12,7 +12,7 @@ namespace com.Daldezo.Service.MRP.Impl
         /// <summary>
         /// Data access and items of the planning runs. The collaborators for working calendar,
         /// flow, order, system settings and customization data are the properties of
-        /// MrpMgrImpl.2.cs; the container fills them all.
+        /// MrpMgrImpl.GenMrpSnapShot.cs; the container fills them all.
         /// </summary>
         public IGenericMgr genericMgr { get; set; }
         public IItemMgr itemMgr { get; set; }
