@@ -124,7 +124,7 @@ namespace com.Daldezo.Service.MRP.Impl
                                               Qty = q.Qty,
                                               Sequence = r.Sequence,
                                               UnitCount = r.UnitCount,
-                                              MrpPriority = (double)r.MrpPriority,
+                                              MrpPriority = r.MrpPriority,
                                               MaxStock = r.MaxStock,
                                               SafeStock = r.SafeStock,
                                               LocationFrom = r.LocationFrom,
@@ -267,7 +267,7 @@ namespace com.Daldezo.Service.MRP.Impl
                         // becomes 3. For example, TotalQty 250, BatchSize 2 and UnitCount 50 give
                         // 250 / 100 = 2.5, which becomes 3 batches and a target of 300. A zero
                         // BatchSize or UnitCount makes the division non-finite.
-                        var targetQty = (double)Math.Ceiling(Math.Round(miPlan.TotalQty / (miPlan.BatchSize * miPlan.UnitCount), 2))
+                        var targetQty = Math.Ceiling(Math.Round(miPlan.TotalQty / (miPlan.BatchSize * miPlan.UnitCount), 2))
                             * miPlan.BatchSize * miPlan.UnitCount;
 
                         miPlan.Logs += String.Format(" Round:前{0},后:{1}",

@@ -166,13 +166,13 @@ namespace com.Daldezo.Service.MRP.Impl
                                       select f.Flow;
 
                         mrpFlow = mrpFlow.Distinct();
-                        IList<MrpShipPlan> orderProductPlanSourceList = ((IGenericMgr)genericMgr).FindAllIn<MrpShipPlan>("from MrpShipPlan where PlanVersion=? and Flow in" + "(? ", mrpFlow, new object[] { orderProductPlanSourceMaster.PlanVersion });
+                        IList<MrpShipPlan> orderProductPlanSourceList = genericMgr.FindAllIn<MrpShipPlan>("from MrpShipPlan where PlanVersion=? and Flow in" + "(? ", mrpFlow, new object[] { orderProductPlanSourceMaster.PlanVersion });
                         mrpShipPlanList.AddRange(orderProductPlanSourceList);
                         // M runs also carry forward the ship plans of the source plan's own source
                         // version, so demand from two plan generations is merged.
                         if (resourceGroup == ResourceGroup.M)
                         {
-                            IList<MrpShipPlan> sourceOrderProductPlanSourceList = ((IGenericMgr)genericMgr).FindAllIn<MrpShipPlan>("from MrpShipPlan where PlanVersion=? and Flow in" + "(? ", mrpFlow, new object[] { orderProductPlanSourceMaster.SourcePlanVersion });
+                            IList<MrpShipPlan> sourceOrderProductPlanSourceList = genericMgr.FindAllIn<MrpShipPlan>("from MrpShipPlan where PlanVersion=? and Flow in" + "(? ", mrpFlow, new object[] { orderProductPlanSourceMaster.SourcePlanVersion });
                             mrpShipPlanList.AddRange(sourceOrderProductPlanSourceList);
                         }
                     }
