@@ -134,11 +134,7 @@ namespace com.Daldezo.Service.MRP.Impl
                                               ParentItem = q.ParentItem,
                                               SourceFlow = q.SourceFlow,
                                               SourceParty = q.SourceParty
-                                          })
-                 .Select(a =>
-                {
-                    return a;
-                }).ToList();
+                                          }).ToList();
 
             // Rows that differ only in ParentItem, SourceFlow or SourceParty are merged here, and
             // their quantities are summed.
@@ -186,9 +182,8 @@ namespace com.Daldezo.Service.MRP.Impl
 
             foreach (var plan in groupByitem)
             {
-                foreach (var temp in plan)
+                foreach (var miPlan in plan)
                 {
-                    var miPlan = temp;
                     // WorkHour and UnitCount are later used as divisors in the capacity sums.
                     // Items with zero values give non-finite results.
                     var item = itemMgr.GetCacheItem(miPlan.Item);

@@ -314,7 +314,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 sleep = sleep > 0 ? sleep : 0;
                 System.Threading.Thread.Sleep((int)sleep);
 
-                string message = string.Format("完成时间:{0},时间总计:{1}秒", DateTime.Now.ToLocalTime(), (DateTime.Now - newPlanVersion).TotalSeconds); ;
+                string message = string.Format("完成时间:{0},时间总计:{1}秒", DateTime.Now.ToLocalTime(), (DateTime.Now - newPlanVersion).TotalSeconds);
                 logRunMrp.Info(message);
                 MrpLog mrpLogFinished = new MrpLog();
                 mrpLogFinished.ErrorLevel = MessageType.Success.ToString();
