@@ -92,10 +92,10 @@ namespace com.Daldezo.Service.MRP.Impl
                         }
                     }
                 }
-                var machineInstanceOfYear = from w in workCalendars where w.WorkYear == currentDate.Year select w;
+                var workCalendarsOfYear = from w in workCalendars where w.WorkYear == currentDate.Year select w;
                 // If an old period holds more than one entry with the same code, only the first is
                 // refreshed and the rest stay as they are.
-                Dictionary<string, MD.MachineInstance> machineInstanceDicByDateIndex = machineInstanceList.GroupBy(p => p.Code).Distinct().ToDictionary(d => d.Key, d => d.First());
+                Dictionary<string, MD.MachineInstance> machineInstanceDicByCode = machineInstanceList.GroupBy(p => p.Code).Distinct().ToDictionary(d => d.Key, d => d.First());
                 var machineDic = machineList.GroupBy(p => p.Code).Distinct().ToDictionary(d => d.Key, d => d.ToList());
                 foreach (var machine in machineDic)
                 {
@@ -119,14 +119,14 @@ namespace com.Daldezo.Service.MRP.Impl
                         // The calendar is matched by year and by the area's string form equal to
                         // the machine's region. If nothing matches, an empty calendar supplies
                         // default trial, halt and holiday values.
-                        var machineInstanceOfYear_v = machineInstanceOfYear.FirstOrDefault(w => w.WorkYear == currentDate.Year
+                        var workCalendarOfYear = workCalendarsOfYear.FirstOrDefault(w => w.WorkYear == currentDate.Year
                                                                                      && w.Area.ToString() == machine_v.Region);
-                        machineInstanceOfYear_v = machineInstanceOfYear_v ?? new WorkCalendar();
+                        workCalendarOfYear = workCalendarOfYear ?? new WorkCalendar();
                         // A machine whose island isn't found gets the default quantity,
                         // description and region of an empty Island.
                         var island = islands.FirstOrDefault(p => p.Code == machine_v.Island);
                         island = island ?? new Island();
-                        var machineInstance = machineInstanceDicByDateIndex.ValueOrDefault(machine_v.Code);
+                        var machineInstance = machineInstanceDicByCode.ValueOrDefault(machine_v.Code);
                         // Shifts per day are capped at the numeric value of the shift type. For
                         // example, a ShiftPerDay of 4 with a ShiftType that casts to 3 gives 3,
                         // and a ShiftPerDay of 2 stays 2.
@@ -153,9 +153,9 @@ namespace com.Daldezo.Service.MRP.Impl
                             machineInstance_v.IslandQty = island.Qty;
                             machineInstance_v.IslandDescription = island.Description;
                             machineInstance_v.Region = island.Region;
-                            machineInstance_v.TrailTime = machineInstanceOfYear_v.TrialTime;
-                            machineInstance_v.HaltTime = machineInstanceOfYear_v.HaltTime;
-                            machineInstance_v.Holiday = machineInstanceOfYear_v.Holiday;
+                            machineInstance_v.TrailTime = workCalendarOfYear.TrialTime;
+                            machineInstance_v.HaltTime = workCalendarOfYear.HaltTime;
+                            machineInstance_v.Holiday = workCalendarOfYear.Holiday;
                             machineInstance_v.Flow = flowDetail.Flow;
                             newMachineInstanceList.Add(machineInstance_v);
                         }
@@ -179,9 +179,9 @@ namespace com.Daldezo.Service.MRP.Impl
                                     machineInstance_v.IslandQty != island.Qty ||
                                     machineInstance_v.IslandDescription != island.Description ||
                                     machineInstance_v.Region != island.Region ||
-                                    machineInstance_v.TrailTime != machineInstanceOfYear_v.TrialTime ||
-                                    machineInstance_v.HaltTime != machineInstanceOfYear_v.HaltTime ||
-                                    machineInstance_v.Holiday != machineInstanceOfYear_v.Holiday ||
+                                    machineInstance_v.TrailTime != workCalendarOfYear.TrialTime ||
+                                    machineInstance_v.HaltTime != workCalendarOfYear.HaltTime ||
+                                    machineInstance_v.Holiday != workCalendarOfYear.Holiday ||
                                     machineInstance_v.Flow != flowDetail.Flow
                                     )
                                 )
@@ -201,9 +201,9 @@ namespace com.Daldezo.Service.MRP.Impl
                                 machineInstance_v.IslandQty = island.Qty;
                                 machineInstance_v.IslandDescription = island.Description;
                                 machineInstance_v.Region = island.Region;
-                                machineInstance_v.TrailTime = machineInstanceOfYear_v.TrialTime;
-                                machineInstance_v.HaltTime = machineInstanceOfYear_v.HaltTime;
-                                machineInstance_v.Holiday = machineInstanceOfYear_v.Holiday;
+                                machineInstance_v.TrailTime = workCalendarOfYear.TrialTime;
+                                machineInstance_v.HaltTime = workCalendarOfYear.HaltTime;
+                                machineInstance_v.Holiday = workCalendarOfYear.Holiday;
                                 machineInstance_v.Flow = flowDetail.Flow;
                                 this.genericMgr.Update(machineInstance_v);
                             }
