@@ -38,12 +38,12 @@ namespace com.Daldezo.Service.MRP.Impl
             //减去MI下线库存
             mrpShipPlanList = mrpShipPlanList.Where(p => !(miFlowCodes.Contains(p.Flow) && p.OrderType == CodeMaster.OrderType.Transfer)).ToList();
 
-            List<MrpShipPlan> mrpShipPlanList0 = Mapper.Map<List<MrpShipPlan>, List<MrpShipPlan>>(mrpShipPlanList);
+            List<MrpShipPlan> mrpShipPlanListCopy = Mapper.Map<List<MrpShipPlan>, List<MrpShipPlan>>(mrpShipPlanList);
 
             logRunMrp.Info(String.Format("-{0} - Mi汇总ShipPlan-", newPlanVersion));
             // Plans are grouped by calendar day, so several window times on one date are summed
             // into a single quantity.
-            List<MrpShipPlanGroup> miMrpShipPlanGroupList = mrpShipPlanList0
+            List<MrpShipPlanGroup> miMrpShipPlanGroupList = mrpShipPlanListCopy
                 .OrderBy(p => p.WindowTime).GroupBy(p => new
                 {
                     WindowTime = p.WindowTime.Date,
@@ -194,9 +194,9 @@ namespace com.Daldezo.Service.MRP.Impl
 
             // Daily minutes are 480 minus the MrpTaktTime preference, which must parse as a
             // double. The total is then multiplied by the three MRP days.
-            var beginTime = 480 - double.Parse(systemMgr.GetEntityPreferenceValue(EntityPreference.CodeEnum.MrpTaktTime, true));
+            var dailyMinutes = 480 - double.Parse(systemMgr.GetEntityPreferenceValue(EntityPreference.CodeEnum.MrpTaktTime, true));
             var mrpDay = 3;  //MRP跑三天
-            var capcity = beginTime * mrpDay;  //可用产能
+            var capacity = dailyMinutes * mrpDay;  //可用产能
 
 
             //按产线获取MRP计划
@@ -218,9 +218,9 @@ namespace com.Daldezo.Service.MRP.Impl
                 //按时间开始检测MRP计划投料是否合理
                 foreach (var miPlanByPlanDate in miPlanByPlanDateList)
                 {
-                    // Used minutes restart at zero for each date, while capcity stays the same for
+                    // Used minutes restart at zero for each date, while capacity stays the same for
                     // every date.
-                    double totalHours = 0;
+                    double totalMinutes = 0;
 
                     foreach (var miPlan in miPlanByPlanDate.List)
                     {
@@ -235,11 +235,11 @@ namespace com.Daldezo.Service.MRP.Impl
                         // this line, e.g. carried stock 30 and Qty 100 give 70.
                         var availableQty = 0 - (preInventory - miPlan.Qty);
 
-                        // Turns the minutes left in capcity into units. For example, 600 minutes
+                        // Turns the minutes left in capacity into units. For example, 600 minutes
                         // left, WorkHour 2 and UnitCount 10 give 600 / 2 * 10 = 3000 units, which
                         // then caps the net requirement.
-                        var availableTime = (capcity - totalHours) / miPlan.WorkHour * miPlan.UnitCount;
-                        availableQty = availableQty < availableTime ? availableQty : availableTime;
+                        var availableCapacityQty = (capacity - totalMinutes) / miPlan.WorkHour * miPlan.UnitCount;
+                        availableQty = availableQty < availableCapacityQty ? availableQty : availableCapacityQty;
 
                         miPlan.AdjustQty = availableQty - miPlan.Qty;
 
@@ -282,27 +282,27 @@ namespace com.Daldezo.Service.MRP.Impl
 
                         // Minutes used are the quantity in units of UnitCount times WorkHour. For
                         // example, 300 / 50 * 2 gives 12.
-                        var usedHours = miPlan.TotalQty / miPlan.UnitCount * miPlan.WorkHour;
+                        var usedMinutes = miPlan.TotalQty / miPlan.UnitCount * miPlan.WorkHour;
 
 
-                        totalHours += usedHours;
+                        totalMinutes += usedMinutes;
                     }
 
 
 
-                    if (totalHours > capcity)
+                    if (totalMinutes > capacity)
                     {
                         businessException.AddMessage(new Message(com.Daldezo.CodeMaster.MessageType.Error, "生产线{0}在时间{1}产能不足:缺口:{2}分钟",
                     pl.ProductLine,
                     miPlanByPlanDate.PlanDate.ToString("yyyy-MM-dd"),
-                    (totalHours - capcity).ToString("0")));
+                    (totalMinutes - capacity).ToString("0")));
                     }
-                    if (totalHours < capcity)
+                    if (totalMinutes < capacity)
                     {
                         businessException.AddMessage(new Message(com.Daldezo.CodeMaster.MessageType.Error, "生产线{0}在时间{1}产能剩余:{2}分钟",
                    pl.ProductLine,
                    miPlanByPlanDate.PlanDate.ToString("yyyy-MM-dd"),
-                   (capcity - totalHours).ToString("0")));
+                   (capacity - totalMinutes).ToString("0")));
                     }
 
                 }
