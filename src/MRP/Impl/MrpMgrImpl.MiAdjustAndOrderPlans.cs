@@ -41,13 +41,13 @@ namespace com.Daldezo.Service.MRP.Impl
             double planTotalMinute = 24 * 60 - double.Parse(lastShiftMinuteStr) * 3;
 
             double adjustMinute = 0;
-            int mrpMiShiftPlanId = 0;
+            int mrpMiPlanId = 0;
             // New rows get ids counting up from the current highest id, since Create here is given
             // an explicit Id.
             IList<MrpMiPlan> lastPlanIdList = genericMgr.FindAll<MrpMiPlan>(" from MrpMiPlan Order by Id desc ", 0, 1);
             if (lastPlanIdList != null && lastPlanIdList.Count > 0)
             {
-                mrpMiShiftPlanId = lastPlanIdList.First().Id;
+                mrpMiPlanId = lastPlanIdList.First().Id;
             }
 
             foreach (MrpMiPlan mrpMiPlan in mrpMiPlanList)
@@ -61,8 +61,8 @@ namespace com.Daldezo.Service.MRP.Impl
                 }
                 else
                 {
-                    mrpMiShiftPlanId++;
-                    mrpMiPlan.Id = mrpMiShiftPlanId;
+                    mrpMiPlanId++;
+                    mrpMiPlan.Id = mrpMiPlanId;
                     genericMgr.Create(mrpMiPlan);
                 }
                 // Minutes used are counted from TotalQty, not AdjustQty; a negative result means
@@ -70,8 +70,8 @@ namespace com.Daldezo.Service.MRP.Impl
                 adjustMinute = adjustMinute + (mrpMiPlan.TotalQty / mrpMiPlan.UnitCount) * mrpMiPlan.WorkHour;
             }
 
-            double remainaLeft = planTotalMinute - adjustMinute;
-            return remainaLeft;
+            double remainingMinutes = planTotalMinute - adjustMinute;
+            return remainingMinutes;
         }
 
         [Transaction(TransactionMode.Requires)]
@@ -79,7 +79,7 @@ namespace com.Daldezo.Service.MRP.Impl
         {
             // Adjusting first saves the daily rows and gives them ids; the release then works on
             // the saved values.
-            double remainaLeft = this.AdjustMrpMiPlan(mrpMiPlanList);
+            double remainingMinutes = this.AdjustMrpMiPlan(mrpMiPlanList);
             //先停用之前释放的日期版本
             IList<MrpMiDateIndex> lastReleaseMrpMiDateIndexList = genericMgr.FindAll<MrpMiDateIndex>(" from MrpMiDateIndex where PlanDate=? and ProductLine=? and IsActive=? ", new object[] { mrpMiPlanList.First().PlanDate, mrpMiPlanList.First().ProductLine, true });
             foreach (MrpMiDateIndex mrpMiDateIndex in lastReleaseMrpMiDateIndexList)
@@ -110,7 +110,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 new SqlParameter("@MrpMiDateIndexId",newMrpMiDateIndex.Id)
             };
             genericMgr.ExecuteStoredProcedure("USP_Busi_MRP_ReleaseMiPlan", parm);
-            return remainaLeft;
+            return remainingMinutes;
         }
 
         #region 天计划转化为班计划
@@ -180,10 +180,10 @@ namespace com.Daldezo.Service.MRP.Impl
             return mrpMiShiftPlanList;
         }
 
-        private void GetNewMiShiftPlan(IList<ShiftDetail> shiftDetailList, List<MrpMiShiftPlan> shiftPlanList, string entityPre, ref double shiftMinutes, ref int i, MrpMiPlan mrpMiPlan, MrpMiShiftPlan mrpMiShiftPlan, double requiredTime)
+        private void GetNewMiShiftPlan(IList<ShiftDetail> shiftDetailList, List<MrpMiShiftPlan> shiftPlanList, string lastShiftMinuteStr, ref double shiftMinutes, ref int i, MrpMiPlan mrpMiPlan, MrpMiShiftPlan mrpMiShiftPlan, double requiredTime)
         {
             //计算出班次里能生产的时间
-            double shiftMinute = 24 / shiftDetailList.Count() * 60 - double.Parse(entityPre);
+            double shiftMinute = 24 / shiftDetailList.Count() * 60 - double.Parse(lastShiftMinuteStr);
             // The time already placed in the previous shift is taken off here; shiftMinutes on
             // entry is the room that shift had left.
             requiredTime = requiredTime - shiftMinutes;
@@ -218,7 +218,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 // The next overflow shift starts full, so the remaining requirement is checked
                 // against a whole shift again.
                 shiftMinutes = shiftMinute;
-                GetNewMiShiftPlan(shiftDetailList, shiftPlanList, entityPre, ref shiftMinutes, ref i, mrpMiPlan, fillMrpMiShiftPlan, requiredTime);
+                GetNewMiShiftPlan(shiftDetailList, shiftPlanList, lastShiftMinuteStr, ref shiftMinutes, ref i, mrpMiPlan, fillMrpMiShiftPlan, requiredTime);
             }
             else
             {
@@ -279,8 +279,8 @@ namespace com.Daldezo.Service.MRP.Impl
                 adjustMinute = adjustMinute + (mrpMiShiftPlan2.TotalQty / mrpMiShiftPlan2.UnitCount) * mrpMiShiftPlan2.WorkHour;
             }
 
-            double remainaLeft = planTotalMinute - adjustMinute;
-            return remainaLeft;
+            double remainingMinutes = planTotalMinute - adjustMinute;
+            return remainingMinutes;
         }
 
         #endregion MIShiftPlan
@@ -293,8 +293,8 @@ namespace com.Daldezo.Service.MRP.Impl
             // Uses the newest released MES plan as source; First throws if none has been released.
             // The Order run makes the purchase and transfer plans.
             MrpPlanMaster lastMrpPlanMaster = genericMgr.FindAll<MrpPlanMaster>("from MrpPlanMaster where IsRelease = ? and ResourceGroup=? order by PlanVersion desc", new object[] { true, ResourceGroup.MES }, 0, 1).First();
-            DateTime snapTime = DateTime.Now;
-            this.RunMrp(snapTime, lastMrpPlanMaster.PlanVersion, ResourceGroup.Order, null, user);
+            DateTime newPlanVersion = DateTime.Now;
+            this.RunMrp(newPlanVersion, lastMrpPlanMaster.PlanVersion, ResourceGroup.Order, null, user);
         }
 
         private void SchedulePurchasePlan(IList<MrpShipPlanGroup> groupShipPlanList, DateTime newPlanVersion, DateTime snapTime, DateTime sourcePlanVersion, User user)
@@ -327,15 +327,15 @@ namespace com.Daldezo.Service.MRP.Impl
             IEnumerable<string> flowList = purchasePlanList.Select(p => p.Flow).Distinct();
             // Plan masters are made only for flows whose strategy turns on the daily-plan check,
             // while the detail rows below are inserted for every flow.
-            var flowStategys = genericMgr.FindAllIn<com.Daldezo.Entity.SCM.FlowStrategy>("from FlowStrategy where IsCheckMrpDailyPlan =? and Flow in(?", flowList, new object[] { true });
+            var flowStrategies = genericMgr.FindAllIn<com.Daldezo.Entity.SCM.FlowStrategy>("from FlowStrategy where IsCheckMrpDailyPlan =? and Flow in(?", flowList, new object[] { true });
             var flowDescDic = genericMgr.FindAllIn<FlowMaster>("from FlowMaster where Code in(?", flowList).GroupBy(p => p.Code, (k, g) => new { k, Description = g.First().Description }).ToDictionary(d => d.k, d => d.Description);
-            foreach (var flowStategy in flowStategys)
+            foreach (var flowStrategy in flowStrategies)
             {
                 PurchasePlanMaster purchasePlanMaster = new PurchasePlanMaster();
                 purchasePlanMaster.DateType = TimeUnit.Day;
-                purchasePlanMaster.Flow = flowStategy.Flow;
+                purchasePlanMaster.Flow = flowStrategy.Flow;
                 // Throws if a flow with a strategy has no FlowMaster row.
-                purchasePlanMaster.FlowDescription = flowDescDic[flowStategy.Flow];
+                purchasePlanMaster.FlowDescription = flowDescDic[flowStrategy.Flow];
                 purchasePlanMaster.PlanVersion = newPlanVersion;
                 purchasePlanMaster.SnapTime = snapTime;
                 purchasePlanMaster.SourcePlanVersion = sourcePlanVersion;
