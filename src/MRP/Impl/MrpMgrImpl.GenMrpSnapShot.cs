@@ -57,8 +57,8 @@ namespace com.Daldezo.Service.MRP.Impl
                     if (snapType == SnapType.Automatic)
                     {
                         logGenMrpSnapShot.Info(string.Format("-{0} - 开始获取库存明细-", snapTime));
-                        var _iList = this.GetInventoryBalance(snapTime, mrpFlowDetails);
-                        genericMgr.BulkInsert(_iList);
+                        var inventoryBalances = this.GetInventoryBalance(snapTime, mrpFlowDetails);
+                        genericMgr.BulkInsert(inventoryBalances);
                         logGenMrpSnapShot.Info(string.Format("-{0} - 结束获取库存明细-", snapTime));
 
                         logGenMrpSnapShot.Info(string.Format("-{0} - 开始获取在途库存明细-", snapTime));
@@ -104,21 +104,21 @@ namespace com.Daldezo.Service.MRP.Impl
                 {
                     // Identical text and type pairs collapse into one log row, so a repeated
                     // message is written once.
-                    var _messageList = businessException.GetMessages().GroupBy(p => new { Message = p.GetMessageString(), p.MessageType }, (k, g) => new { k.Message, k.MessageType });
-                    foreach (var a in _messageList)
+                    var messageList = businessException.GetMessages().GroupBy(p => new { Message = p.GetMessageString(), p.MessageType }, (k, g) => new { k.Message, k.MessageType });
+                    foreach (var logMessage in messageList)
                     {
                         MrpSnapLog mrpSnapLog = new MrpSnapLog();
-                        mrpSnapLog.ErrorLevel = a.MessageType.ToString();
-                        mrpSnapLog.Message = a.Message;
+                        mrpSnapLog.ErrorLevel = logMessage.MessageType.ToString();
+                        mrpSnapLog.Message = logMessage.Message;
                         mrpSnapLog.Logger = "GenMrpSnapShot";
                         mrpSnapLog.SnapTime = snapTime;
                         mrpSnapLogList.Add(mrpSnapLog);
 
-                        if (a.MessageType == MessageType.Warning)
+                        if (logMessage.MessageType == MessageType.Warning)
                         {
                             logGenMrpSnapShot.Warn(mrpSnapLog.Message);
                         }
-                        else if (a.MessageType == MessageType.Error)
+                        else if (logMessage.MessageType == MessageType.Error)
                         {
                             logGenMrpSnapShot.Error(mrpSnapLog.Message);
                         }
@@ -130,11 +130,11 @@ namespace com.Daldezo.Service.MRP.Impl
 
                     // Status is Error if any error exists, otherwise Warning if any warning,
                     // otherwise it stays Info.
-                    if (_messageList.Count(f => f.MessageType == MessageType.Error) > 0)
+                    if (messageList.Count(f => f.MessageType == MessageType.Error) > 0)
                     {
                         messageType = MessageType.Error;
                     }
-                    else if (_messageList.Count(f => f.MessageType == MessageType.Warning) > 0)
+                    else if (messageList.Count(f => f.MessageType == MessageType.Warning) > 0)
                     {
                         messageType = MessageType.Warning;
                     }

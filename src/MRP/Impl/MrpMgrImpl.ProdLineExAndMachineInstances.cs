@@ -101,14 +101,14 @@ namespace com.Daldezo.Service.MRP.Impl
                 //上次已经生成的产线例外实例 
                 Dictionary<KeyValuePair<string, string>, ProdLineExInstance> dicOldPLEI = oldProdLineExInstanceListTemp.GroupBy(p => new KeyValuePair<string, string>(p.ProductLine, p.Item)).ToDictionary(k => k.Key, g => g.First());
 
-                var dicProdLineExs = prodLineExList.GroupBy(p => new KeyValuePair<string, string>(p.ProductLine, p.Item));
+                var prodLineExGroups = prodLineExList.GroupBy(p => new KeyValuePair<string, string>(p.ProductLine, p.Item));
 
 
 
-                foreach (var dicProdLineEx in dicProdLineExs)
+                foreach (var prodLineExGroup in prodLineExGroups)
                 {
                     //需要生产实例的产线例外
-                    var q = dicProdLineEx.Where(p => currentDate >= p.StartDate && currentDate <= p.EndDate)
+                    var q = prodLineExGroup.Where(p => currentDate >= p.StartDate && currentDate <= p.EndDate)
                                        .OrderBy(p => p.StartDate).LastOrDefault();//快速循环时,多个区间重叠的产线例外,StartDate越大,说明越靠后且越生生效
 
                     if (q != null)
