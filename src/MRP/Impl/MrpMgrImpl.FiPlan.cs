@@ -229,9 +229,9 @@ namespace com.Daldezo.Service.MRP.Impl
                     }
                 }
             }
-            foreach (var no in couldnotFindMachineList.Distinct())
+            foreach (var flowDetail in couldnotFindMachineList.Distinct())
             {
-                logRunMrp.Info(string.Format("物料{0}在生产线{1}上没有维护模具", no.Item, no.Flow));
+                logRunMrp.Info(string.Format("物料{0}在生产线{1}上没有维护模具", flowDetail.Item, flowDetail.Flow));
             }
             return FiPlanList;
         }

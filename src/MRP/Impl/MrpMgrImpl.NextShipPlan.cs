@@ -46,8 +46,8 @@ namespace com.Daldezo.Service.MRP.Impl
                 if (flowDetailsRight.Count() == 0)
                 {
                     //自制件扩展出库没匹配到，匹配系统级附属出库
-                    var locationFromSBag = flowDetails.Where(p => !string.IsNullOrWhiteSpace(p.ExtraLocationTo)).SelectMany(p => p.ExtraLocationTo.Split('|')).Distinct();
-                    foreach (var location in locationFromSBag)
+                    var extraLocationToBag = flowDetails.Where(p => !string.IsNullOrWhiteSpace(p.ExtraLocationTo)).SelectMany(p => p.ExtraLocationTo.Split('|')).Distinct();
+                    foreach (var location in extraLocationToBag)
                     {
                         // 路线采用扩展入库
                         flowDetailsRight = flowDetails.Where(p => !string.IsNullOrWhiteSpace(p.ExtraLocationTo) && p.ExtraLocationTo.Split('|').Contains(location) && p.LocationFrom == receivePlan.LocationFrom).ToList();

@@ -56,7 +56,7 @@ namespace com.Daldezo.Service.MRP.Impl
                     List<MrpFlowDetail> orderFlowDetailList = allMrpFlowDetailList.Where(f => f.Type == OrderType.Procurement).ToList();
                     logRunMrp.Info(string.Format("-{0} - 结束获取路线-", newPlanVersion));
 
-                    Dictionary<string, Location> locationDefineringDic = genericMgr.FindAll<Location>().ToDictionary(d => d.Code, d => d);
+                    Dictionary<string, Location> locationDic = genericMgr.FindAll<Location>().ToDictionary(d => d.Code, d => d);
 
                     #region 库存
                     logRunMrp.Info(string.Format("-{0} - 开始获取库存(在途)-", newPlanVersion));
