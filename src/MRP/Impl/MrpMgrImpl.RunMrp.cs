@@ -56,7 +56,7 @@ namespace com.Daldezo.Service.MRP.Impl
                     List<MrpFlowDetail> orderFlowDetailList = allMrpFlowDetailList.Where(f => f.Type == OrderType.Procurement).ToList();
                     logRunMrp.Info(string.Format("-{0} - 结束获取路线-", newPlanVersion));
 
-                    Dictionary<string, Location> locationDefineringDic = genericMgr.FindAll<Location>().ToDictionary(d => d.Code, d => d);
+                    Dictionary<string, Location> locationDic = genericMgr.FindAll<Location>().ToDictionary(d => d.Code, d => d);
 
                     #region 库存
                     logRunMrp.Info(string.Format("-{0} - 开始获取库存(在途)-", newPlanVersion));
@@ -166,13 +166,13 @@ namespace com.Daldezo.Service.MRP.Impl
                                       select f.Flow;
 
                         mrpFlow = mrpFlow.Distinct();
-                        IList<MrpShipPlan> orderProductPlanSourceList = ((IGenericMgr)genericMgr).FindAllIn<MrpShipPlan>("from MrpShipPlan where PlanVersion=? and Flow in" + "(? ", mrpFlow, new object[] { orderProductPlanSourceMaster.PlanVersion });
+                        IList<MrpShipPlan> orderProductPlanSourceList = genericMgr.FindAllIn<MrpShipPlan>("from MrpShipPlan where PlanVersion=? and Flow in" + "(? ", mrpFlow, new object[] { orderProductPlanSourceMaster.PlanVersion });
                         mrpShipPlanList.AddRange(orderProductPlanSourceList);
                         // M runs also carry forward the ship plans of the source plan's own source
                         // version, so demand from two plan generations is merged.
                         if (resourceGroup == ResourceGroup.M)
                         {
-                            IList<MrpShipPlan> sourceOrderProductPlanSourceList = ((IGenericMgr)genericMgr).FindAllIn<MrpShipPlan>("from MrpShipPlan where PlanVersion=? and Flow in" + "(? ", mrpFlow, new object[] { orderProductPlanSourceMaster.SourcePlanVersion });
+                            IList<MrpShipPlan> sourceOrderProductPlanSourceList = genericMgr.FindAllIn<MrpShipPlan>("from MrpShipPlan where PlanVersion=? and Flow in" + "(? ", mrpFlow, new object[] { orderProductPlanSourceMaster.SourcePlanVersion });
                             mrpShipPlanList.AddRange(sourceOrderProductPlanSourceList);
                         }
                     }
@@ -314,7 +314,7 @@ namespace com.Daldezo.Service.MRP.Impl
                 sleep = sleep > 0 ? sleep : 0;
                 System.Threading.Thread.Sleep((int)sleep);
 
-                string message = string.Format("完成时间:{0},时间总计:{1}秒", DateTime.Now.ToLocalTime(), (DateTime.Now - newPlanVersion).TotalSeconds); ;
+                string message = string.Format("完成时间:{0},时间总计:{1}秒", DateTime.Now.ToLocalTime(), (DateTime.Now - newPlanVersion).TotalSeconds);
                 logRunMrp.Info(message);
                 MrpLog mrpLogFinished = new MrpLog();
                 mrpLogFinished.ErrorLevel = MessageType.Success.ToString();
